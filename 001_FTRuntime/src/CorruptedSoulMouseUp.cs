@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class CorruptedSoulMouseUp : MonoBehaviour {
+
+    void OnMouseUp () {
+        CorruptedSoulAnims.instance.StopPeekGrabTable();
+    }
+}

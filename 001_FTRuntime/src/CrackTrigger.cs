@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CrackTrigger : MonoBehaviour
+{
+    [SerializeField] private EndCracks endCracks;
+    public int myIndex;
+}

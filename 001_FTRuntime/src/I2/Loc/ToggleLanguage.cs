@@ -1,0 +1,27 @@
+/*
+ * Every three seconds, finds the index of the language that follows the current one.
+ */
+using UnityEngine;
+
+namespace I2.Loc{
+    public class ToggleLanguage : MonoBehaviour { 
+        private void Start() {
+            Invoke("test", 3);
+        }
+        void test() { 
+            var languages = LocalizationManager.GetAllLanguages(true);
+            var current = LocalizationManager.CurrentLanguage;
+            var n = languages.IndexOf(current);
+            // An unknown current language gives 0; otherwise the index wraps, so the last of three
+            // languages gives (2+1)%3 = 0.
+            if (n < 0)
+                n = 0;
+            else
+                n = (n + 1) % languages.Count;
+            Invoke("test", 3);
+
+        }
+    }
+
+    
+}

@@ -1,0 +1,60 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class OpenHyperlinks : MonoBehaviour
+{
+    [SerializeField]
+    TMP_Text pTextMeshPro;
+
+    [SerializeField]
+    Camera pCamera;
+
+    public void OnPointerClick()
+    {
+        pTextMeshPro.ForceMeshUpdate();
+
+        if (pTextMeshPro.text.IndexOf("Discord") != -1)
+        {
+            Vector3[] verts = pTextMeshPro.mesh.vertices;
+
+            TMP_CharacterInfo charInfo = pTextMeshPro.textInfo.characterInfo[pTextMeshPro.text.IndexOf("Discord")];
+
+            int vertIndex = charInfo.vertexIndex;
+
+            Vector2 charMidBasline = new Vector2((verts[vertIndex + 0].x + verts[vertIndex + 2].x) / 2, (charInfo.bottomLeft.y + charInfo.topLeft.y) / 2);
+            Vector3 worldPos = pTextMeshPro.transform.TransformPoint(charMidBasline);
+
+
+
+            if (Vector3.Distance(InputProcessor.instance.GetPointerPosition(), worldPos) < Screen.width / 10)
+            {
+                Application.OpenURL("https://discord.gg/example-invite");
+                return;
+            }
+        }
+
+        if (pTextMeshPro.text.IndexOf("</u>") != -1)
+        {
+            Vector3[] verts = pTextMeshPro.mesh.vertices;
+
+            TMP_CharacterInfo charInfo = pTextMeshPro.textInfo.characterInfo[pTextMeshPro.text.IndexOf("server")];
+
+
+            int vertIndex = charInfo.vertexIndex;
+
+
+            Vector2 charMidBasline = new Vector2((verts[vertIndex + 0].x + verts[vertIndex + 2].x) / 2, (charInfo.bottomLeft.y + charInfo.topLeft.y) / 2);
+            Vector3 worldPos = pTextMeshPro.transform.TransformPoint(charMidBasline);
+
+
+
+            if (Vector3.Distance(InputProcessor.instance.GetPointerPosition(), worldPos) < Screen.width / 10)
+            {
+                Application.OpenURL("https://discord.gg/example-invite");
+
+            }
+
+        }
+    }
+}

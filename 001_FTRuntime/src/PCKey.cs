@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class PCKey : MonoBehaviour
+{
+    [SerializeField] private SimpleAudioEvent pinSound;
+
+    public void PlayPinSound()
+    {
+        pinSound.Play(GetComponent<AudioSource>(), 0);
+    }
+}

@@ -1,0 +1,99 @@
+using UnityEngine;
+
+public class PanelOptimalisation : MonoBehaviour
+{
+	[SerializeField]
+	private float threshold = 0.7f;
+
+	private Camera currentCamera;
+
+	[SerializeField]
+	private GameObject FrontPanel;
+
+	[SerializeField]
+	private GameObject BackPanel;
+
+	[SerializeField]
+	private GameObject LeftPanel;
+
+	[SerializeField]
+	private GameObject RightPanel;
+
+	private void Start()
+	{
+		currentCamera = Camera.main;
+	}
+
+	private void Update()
+	{
+		if (!currentCamera)
+		{
+			currentCamera = Camera.main;
+			return;
+		}
+		Vector3 forward = ((Component)currentCamera).transform.forward;
+		if ((bool)CameraManager3D.instance)
+		{
+			if (Mathf.Abs(forward.x) > Mathf.Abs(forward.z))
+			{
+				if (forward.x > 0f)
+				{
+					BackPanel.SetActive(false);
+					LeftPanel.SetActive(false);
+					RightPanel.SetActive(false);
+				}
+				else
+				{
+					FrontPanel.SetActive(false);
+					LeftPanel.SetActive(false);
+					RightPanel.SetActive(false);
+				}
+			}
+			else if (forward.z > 0f)
+			{
+				FrontPanel.SetActive(false);
+				BackPanel.SetActive(false);
+				RightPanel.SetActive(false);
+			}
+			else
+			{
+				FrontPanel.SetActive(false);
+				LeftPanel.SetActive(false);
+				BackPanel.SetActive(false);
+			}
+			return;
+		}
+		if (((Component)currentCamera).transform.forward.x < 0f - threshold)
+		{
+			BackPanel.SetActive(false);
+		}
+		else
+		{
+			BackPanel.SetActive(true);
+		}
+		if (((Component)currentCamera).transform.forward.x > threshold)
+		{
+			FrontPanel.SetActive(false);
+		}
+		else
+		{
+			FrontPanel.SetActive(true);
+		}
+		if (((Component)currentCamera).transform.forward.z > threshold)
+		{
+			RightPanel.SetActive(false);
+		}
+		else
+		{
+			RightPanel.SetActive(true);
+		}
+		if (((Component)currentCamera).transform.forward.z < 0f - threshold)
+		{
+			LeftPanel.SetActive(false);
+		}
+		else
+		{
+			LeftPanel.SetActive(true);
+		}
+	}
+}

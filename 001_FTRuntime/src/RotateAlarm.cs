@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class RotateAlarm : MonoBehaviour
+{
+    public float rotateSpeed = 15;
+    private void Update()
+    {
+        transform.Rotate(Vector3.up, rotateSpeed);
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ScrewdriverPlacePuzzle : PuzzleBase {
+
+
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+
+    }
+
+
+
+}

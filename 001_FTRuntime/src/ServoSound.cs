@@ -1,0 +1,57 @@
+/*
+ * A singleton helper plays cutscene audio events on this object's AudioSource, with looping
+ * switched off.
+ */
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+public class ServoSound : MonoBehaviour
+{
+    public static ServoSound instance;
+    [SerializeField] private SimpleAudioEvent servoSound;
+    [SerializeField] private AudioEvent cutsceneScreen;
+    [SerializeField] private AudioEvent cutsceneCards;
+    [SerializeField] private AudioEvent cutsceneStartCards;
+    private AudioSource myAudio;
+    float timeLeft;
+    float targetVolume;
+
+
+    void Start()
+    {
+       // Requires an AudioSource on the same GameObject.
+       myAudio = GetComponent<AudioSource>();
+    }
+
+    private void Awake()
+    {
+        // A later instance overwrites this reference.
+        instance = this;
+    }
+
+    public void StartServoSound(float time)
+    {
+    }
+
+    public void StartScreenCutscene()
+    {
+        cutsceneScreen.Play(myAudio,0);
+        // Set after Play, so the source does not loop however it was configured.
+        myAudio.loop = false;
+    }
+    public void StartCardCutscene()
+    {
+        cutsceneStartCards.Play(myAudio, 0);
+        myAudio.loop = false;
+    }
+    public void StartStartCardCutscene()
+    {
+        cutsceneCards.Play(myAudio, 0);
+        myAudio.loop = false;
+    }
+
+    IEnumerator startServo()
+    {
+        yield return null;
+    }
+}

@@ -1,0 +1,9 @@
+/*
+ * An empty component with no fields or behaviour of its own.
+ */
+using UnityEngine;
+
+public class SetCameraView : MonoBehaviour
+{
+
+}

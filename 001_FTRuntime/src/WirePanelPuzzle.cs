@@ -1,0 +1,15 @@
+using Game.Dialogue;
+using UnityEngine;
+
+public class WirePanelPuzzle : PuzzleBase
+{
+    protected override void Start()
+    {
+        base.Start();
+    }
+
+    protected override void InteractableCompleted(bool isFinished, InteractableBase interactable)
+    {
+        base.InteractableCompleted(isFinished, interactable);
+    }
+}
