@@ -5,7 +5,6 @@
  * horizontal drag distance, and StopInteraction lets the book finish it. PageCompleted resets the
  * flags that gate the next tap.
  */
-using echo17.EndlessBook.Example02;
 using UnityEngine;
 
 public class BookInteractable : DragInteractable

@@ -1,4 +1,3 @@
-using Gaskellgames;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UIElements;

@@ -1,4 +1,3 @@
-using JSAM;
 using UnityEngine;
 using UnityEngine.Rendering;
 using Debug = UnityEngine.Debug;

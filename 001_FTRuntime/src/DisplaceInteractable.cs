@@ -32,7 +32,7 @@ public class DisplaceInteractable : DragInteractable
     {
         base.Initialize();
 
-        if (MyCurrentState == InteractableState.f_StateCompleteted)
+        if (MyCurrentState == CurrentState.Completed)
         {
             lerpValue = 1;
             currentValue = 1;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using CorruptedSouls;
 
 public class EarLeverRotateInteractable : DragInteractable
 {

@@ -1,4 +1,3 @@
-using DiceGameCore;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using Gear2GameFramework;
 using UnityEngine.Playables;
 
 public class FirstGearRotateInteractable : DragInteractable 

@@ -38,7 +38,7 @@ public class FlickerInteractable : InteractableBase
     {
         yield return new WaitForSeconds(2);
         CameraManager3D.instance.CanZoomOut = true;
-        InteractionManager.instance.SetInteractionMode(E_InteractionMode.Interacting, force: true);
+        InteractionManager.instance.SetInteractionMode(E_InteractionMode.Interacting, changeCaseMode: true);
         FindObjectOfType<CameraZoomArrow>().ActivateArrow();
     }
 

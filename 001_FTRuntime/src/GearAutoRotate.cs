@@ -1,5 +1,4 @@
 using UnityEngine;
-using Gear2GameFramework;
 using UnityEngine.Playables;
 
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using DG.Tweening;
-using Gear2GameFramework;
 using UnityEngine.Playables;
 
 public class GearDisplaceInteractable : DragInteractable
@@ -47,7 +46,7 @@ public class GearDisplaceInteractable : DragInteractable
     public override void Initialize()
     {
         base.Initialize();
-        if (MyCurrentState == State.Complete)
+        if (MyCurrentState == CurrentState.Completed)
         {
             lerpValue = 1;
             currentValue = 1;

@@ -1,4 +1,3 @@
-using Gear2GameFramework;
 using Newtonsoft.Json.Bson;
 using System;
 using System.Collections;

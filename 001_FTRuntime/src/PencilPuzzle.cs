@@ -13,7 +13,6 @@ using UnityEngine;
 using I2.Loc;
 using DG.Tweening;
 using TMPro;
-using LanvoTro;
 
 /// <summary>
 /// This is the puzzle that has the player draw their own words

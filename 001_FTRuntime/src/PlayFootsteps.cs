@@ -4,8 +4,6 @@
  * below 1.
  */
 using UnityEngine;
-using LanvoTro;
-using LanvoTro.DialogueSystem;
 
 /// <summary>
 /// Quick script to play footsteps from animations

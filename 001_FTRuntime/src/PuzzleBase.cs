@@ -9,11 +9,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using static KingsGame;
 
 public class PuzzleBase : MonoBehaviour
 {
     public delegate void PuzzleComplete(bool isFinished, PuzzleBase puzzle);
+    public static class CurrentState { public const int Started = 1, Completed = 2; }
 
     [SerializeField]
     public List<InteractableBase> interactables;

@@ -1,4 +1,3 @@
-using Nortero;
 using UnityEngine;
 
 public class RotateBackInteractable : DragInteractable {

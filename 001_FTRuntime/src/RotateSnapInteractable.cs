@@ -1,4 +1,3 @@
-using Nortero;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

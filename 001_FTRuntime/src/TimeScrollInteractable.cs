@@ -1,4 +1,3 @@
-using Game.Dialogue;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -66,7 +65,7 @@ public class TimeScrollInteractable : DragInteractable
 
             Vector3 screenPoint = Camera.main.WorldToScreenPoint(transform.position);
 
-            Vector3 offset = InputProcessor.instance.GetPointerPosition() - screenPoint;
+            Vector3 offset = (Vector3)InputProcessor.instance.GetPointerPosition() - screenPoint;
 
             goalAngle = ((StartPosition.y - InputProcessor.instance.GetPointerPosition().y) / (float)Screen.height) * 250f - rotationOnStartInteraction;
 
@@ -119,7 +118,7 @@ public class TimeScrollInteractable : DragInteractable
         base.Interact(position);
         Vector3 screenPoint = Camera.main.WorldToScreenPoint(transform.position);
 
-        Vector3 offset = InputProcessor.instance.GetPointerPosition() - screenPoint;
+        Vector3 offset = (Vector3)InputProcessor.instance.GetPointerPosition() - screenPoint;
 
         rotationOnStartInteraction = -currentAngle;
     }

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using TMPro;
 using System.Collections.Generic;
 using System.Collections;
-using Game.Dialogue;
 public class TimeTurnOnInteractable : InteractableBase
 {
     private List<string> allTimes = new List<string>();

@@ -47,7 +47,7 @@ public class ToothKeyRotateInteractable : DragInteractable
         {
             Vector3 center = Camera.main.WorldToScreenPoint((transform.position) + 0.1f * Vector3.right);
 
-            Vector3 direction = InputProcessor.instance.GetPointerPosition() - center;
+            Vector3 direction = (Vector3)InputProcessor.instance.GetPointerPosition() - center;
 
             lastGoalAngle = goalAngle;
 
@@ -128,7 +128,7 @@ public class ToothKeyRotateInteractable : DragInteractable
 
         Vector3 center = Camera.main.WorldToScreenPoint((transform.position) + 0.1f * Vector3.right);
 
-        Vector3 direction = InputProcessor.instance.GetPointerPosition() - center;
+        Vector3 direction = (Vector3)InputProcessor.instance.GetPointerPosition() - center;
 
         if (rotationIsInverted == false)
         {

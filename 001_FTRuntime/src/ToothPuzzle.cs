@@ -1,4 +1,3 @@
-using Project.GameToken;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

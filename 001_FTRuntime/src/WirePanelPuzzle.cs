@@ -1,4 +1,3 @@
-using Game.Dialogue;
 using UnityEngine;
 
 public class WirePanelPuzzle : PuzzleBase

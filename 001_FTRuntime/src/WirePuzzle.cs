@@ -1,4 +1,3 @@
-using Game.Dialogue;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,0 +1,28 @@
+// Replacement for DOTween (tweening library): the enums the game names.
+namespace DG.Tweening
+{
+    public enum Ease
+    {
+        Unset, Linear,
+        InSine, OutSine, InOutSine,
+        InQuad, OutQuad, InOutQuad,
+        InCubic, OutCubic, InOutCubic,
+        InQuart, OutQuart, InOutQuart,
+        InQuint, OutQuint, InOutQuint,
+        InExpo, OutExpo, InOutExpo,
+        InCirc, OutCirc, InOutCirc,
+        InElastic, OutElastic, InOutElastic,
+        InBack, OutBack, InOutBack,
+        InBounce, OutBounce, InOutBounce
+    }
+
+    public enum LoopType { Restart, Yoyo, Incremental }
+
+    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+}
+
+namespace DG.Tweening.Core
+{
+    public delegate T DOGetter<out T>();
+    public delegate void DOSetter<in T>(T pNewValue);
+}
