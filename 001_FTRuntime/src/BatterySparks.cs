@@ -16,7 +16,7 @@ public class BatterySparks : MonoBehaviour
         battery.onInteractableComplete += EnableSparks;
     }
 
-    public void EnableSparks(bool onComplete, InteractableBase interactable)
+    public void EnableSparks(bool onComplete, InteractableBase interactable = null)
     {
         GetComponent<Animator>().enabled = true;
         GetComponent<SpriteRenderer>().enabled = true;

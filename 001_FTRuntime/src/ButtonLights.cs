@@ -41,7 +41,7 @@ public class ButtonLights : MonoBehaviour
         flickerLights = StartCoroutine(FlickerLights());
     }
 
-    public void EnableLight(bool onComplete,InteractableBase interactable)
+    public void EnableLight(bool onComplete,InteractableBase interactable = null)
     {
         if (onComplete)
         {

@@ -1055,7 +1055,7 @@ public class ComputerPuzzle : PuzzleBase
                 powerButtonNode.gameObject.SetActive(false);
             }
 
-            CameraManager3D.instance.SetCameraNode(computerNode, contextSensitive: false);
+            CameraManager3D.instance.SetCameraNode(computerNode, overrideCheck: true);
             computerNode.onNodeSelected += StartScreenHelp;
 
             yield return new WaitForSeconds(1.5f);

@@ -49,7 +49,7 @@ public class EnableAllPCLights : MonoBehaviour
         }
     }
 
-    public void EnableLights(bool onComplete, InteractableBase interactable)
+    public void EnableLights(bool onComplete, InteractableBase interactable = null)
     {
         if (onComplete)
         {

@@ -11,7 +11,7 @@ public class FadeImage : MonoBehaviour {
         instance = this;
     }
 
-    public void Fade(float targetAlpha, float duration, bool ignoreTimeScale) {
+    public void Fade(float targetAlpha, float duration, bool ignoreTimeScale = true) {
         GetComponent<Image>().color = Color.black;
         if (GetComponentInChildren<TMP_Text>()) {
             GetComponentInChildren<TMP_Text>().color = Color.white;

@@ -8,10 +8,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class InventoryVisualiser2D : MonoBehaviour
+public class InventoryVisualiser2D : InventoryVisualiser
 {
-	public List<UIInteractable> inventoryRenderers;
-
 	/// <summary>
 	/// Links each held pickup to the slot showing it; removal searches this list, and its count is
 	/// the reported item count.

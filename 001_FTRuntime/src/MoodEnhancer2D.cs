@@ -36,7 +36,7 @@ public class MoodEnhancer2D : MonoBehaviour
         LerpSceneColor(baseSceneColor, 0.01f);
     }
 
-    public void LerpVignette(Color colorToLerpTo, float lerpDuration)
+    public void LerpVignette(Color colorToLerpTo, float lerpDuration = 1f)
     {
         if (lerpVignetteRoutine != null)
         {
@@ -62,7 +62,7 @@ public class MoodEnhancer2D : MonoBehaviour
         lerpSceneRoutine = StartCoroutine(LerpSceneColorSequence(colorToLerpTo, lerpDuration));
     }
 
-    public void DisableVignette(float duration)
+    public void DisableVignette(float duration = 1f)
     {
         if (disableLerpVignetteRoutine != null)
         {
@@ -75,7 +75,7 @@ public class MoodEnhancer2D : MonoBehaviour
         disableLerpVignetteRoutine = StartCoroutine(DisableVignetteLerp(duration));
     }
 
-    public void DisableColor(float duration)
+    public void DisableColor(float duration = 1f)
     {
         if (disableLerpSceneRoutine != null)
         {

@@ -144,7 +144,7 @@ public class MouseManager : PuzzleBase
 
 	}
 
-	public void ClickedMouse(bool selected, InteractableBase mouse)
+	public void ClickedMouse(bool clicked, InteractableBase mouse = null)
 	{
 		// klop op stilstaande achterhoofd als stilstaande muis nog mag klikken en springen
 		if (!clickedMouseThisView)

@@ -21,7 +21,7 @@ public class WoodCreakSound : MonoBehaviour
     {
         instance = this;
     }
-    public void StartWoodSound(float time)
+    public void StartWoodSound(float time = 1f)
     {
     }
 

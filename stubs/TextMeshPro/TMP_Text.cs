@@ -20,42 +20,21 @@ namespace TMPro
     {
         public char character;
         public int index;
-        public int stringLength;
         public bool isVisible;
         public int lineNumber;
-        public int pageNumber;
         public int vertexIndex;
-        public float pointSize;
         public Vector3 bottomLeft;
         public Vector3 topLeft;
         public Vector3 topRight;
         public Vector3 bottomRight;
-        public float ascender;
-        public float descender;
-        public float baseLine;
-    }
-
-    public struct TMP_LineInfo
-    {
-        public int characterCount;
-        public int firstCharacterIndex;
-        public int lastCharacterIndex;
-        public float lineHeight;
     }
 
     public class TMP_TextInfo
     {
-        public TMP_Text textComponent;
         public int characterCount;
-        public int spaceCount;
-        public int wordCount;
         public int lineCount;
         public int pageCount;
         public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[8];
-        public TMP_LineInfo[] lineInfo = new TMP_LineInfo[2];
-
-        public TMP_TextInfo() { }
-        public TMP_TextInfo(TMP_Text textComponent) { this.textComponent = textComponent; }
     }
 
     public abstract class TMP_Text : MaskableGraphic
@@ -72,7 +51,6 @@ namespace TMPro
 
         [SerializeField] protected string m_text = "";
         [SerializeField] protected float m_fontSize = 36f;
-        [SerializeField] protected float m_fontSizeBase = 36f;
         [SerializeField] protected float m_fontSizeMin = 18f;
         [SerializeField] protected float m_fontSizeMax = 72f;
         [SerializeField] protected bool m_enableAutoSizing;
@@ -85,6 +63,7 @@ namespace TMPro
         TMP_TextInfo info;
         Mesh textMesh;
         Bounds bounds;
+        Rect laidOutIn;
         bool dirty = true;
 
         public virtual string text
@@ -96,15 +75,13 @@ namespace TMPro
         public float fontSize
         {
             get { return m_fontSize; }
-            set { m_fontSize = value; m_fontSizeBase = value; dirty = true; }
+            set { m_fontSize = value; dirty = true; }
         }
         public float fontSizeMin { get { return m_fontSizeMin; } set { m_fontSizeMin = value; dirty = true; } }
         public float fontSizeMax { get { return m_fontSizeMax; } set { m_fontSizeMax = value; dirty = true; } }
         public bool enableAutoSizing { get { return m_enableAutoSizing; } set { m_enableAutoSizing = value; dirty = true; } }
         public FontStyles fontStyle { get { return m_fontStyle; } set { m_fontStyle = value; } }
         public int maxVisibleCharacters { get { return m_maxVisibleCharacters; } set { m_maxVisibleCharacters = value; } }
-        public bool richText { get { return m_isRichText; } set { m_isRichText = value; dirty = true; } }
-        public bool enableWordWrapping { get { return m_enableWordWrapping; } set { m_enableWordWrapping = value; dirty = true; } }
 
         public float alpha
         {
@@ -136,10 +113,6 @@ namespace TMPro
         public Bounds textBounds { get { Refresh(); return bounds; } }
         public Mesh mesh { get { Refresh(); return textMesh; } }
         public float preferredWidth { get { return TextMetrics.PreferredWidth(Parse(out _), m_fontSize); } }
-        public float preferredHeight
-        {
-            get { return TextMetrics.Wrap(Parse(out _), m_fontSize, WrapWidth()).Count * TextMetrics.LineHeight * m_fontSize; }
-        }
 
         public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false)
         {
@@ -190,12 +163,13 @@ namespace TMPro
 
         void Refresh()
         {
-            if (!dirty && info != null) return;
-            dirty = false;
-            if (info == null) info = new TMP_TextInfo(this);
-            string shown = Parse(out List<int> source);
             RectTransform rt = rectTransform;
             Rect area = rt != null ? rt.rect : new Rect(0f, 0f, 0f, 0f);
+            if (!dirty && info != null && area == laidOutIn) return;
+            dirty = false;
+            laidOutIn = area;
+            if (info == null) info = new TMP_TextInfo();
+            string shown = Parse(out List<int> source);
             float wrap = WrapWidth();
 
             if (m_enableAutoSizing)
@@ -209,7 +183,6 @@ namespace TMPro
             int capacity = Mathf.Max(8, Mathf.Max(shown.Length, (m_text ?? "").Length));
             if (info.characterInfo.Length < capacity) info.characterInfo = new TMP_CharacterInfo[capacity];
             else System.Array.Clear(info.characterInfo, 0, info.characterInfo.Length);
-            if (info.lineInfo.Length < lines.Count) info.lineInfo = new TMP_LineInfo[lines.Count];
 
             var lineOf = new int[shown.Length];
             for (int l = 0; l < lines.Count; l++)
@@ -224,7 +197,6 @@ namespace TMPro
 
             bool any = false;
             Vector3 min = Vector3.zero, max = Vector3.zero;
-            int spaces = 0, words = 0;
             var vertices = new Vector3[info.characterInfo.Length * 4];
             for (int k = 0; k < shown.Length; k++)
             {
@@ -233,18 +205,13 @@ namespace TMPro
                 float x = area.xMin + (k - lines[l].start) * advance;
                 char ch = shown[k];
                 bool visible = !char.IsWhiteSpace(ch);
-                if (ch == ' ') spaces++;
-                if (visible && (k == 0 || char.IsWhiteSpace(shown[k - 1]))) words++;
+                float top = baseline + TextMetrics.Ascender * size, bottom = baseline + TextMetrics.Descender * size;
                 var ci = new TMP_CharacterInfo
                 {
-                    character = ch, index = source[k], stringLength = 1, isVisible = visible, lineNumber = l, vertexIndex = k * 4,
-                    pointSize = size, baseLine = baseline, ascender = baseline + TextMetrics.Ascender * size,
-                    descender = baseline + TextMetrics.Descender * size
+                    character = ch, index = source[k], isVisible = visible, lineNumber = l, vertexIndex = k * 4,
+                    bottomLeft = new Vector3(x, bottom, 0f), topLeft = new Vector3(x, top, 0f),
+                    topRight = new Vector3(x + advance, top, 0f), bottomRight = new Vector3(x + advance, bottom, 0f)
                 };
-                ci.bottomLeft = new Vector3(x, ci.descender, 0f);
-                ci.topLeft = new Vector3(x, ci.ascender, 0f);
-                ci.topRight = new Vector3(x + advance, ci.ascender, 0f);
-                ci.bottomRight = new Vector3(x + advance, ci.descender, 0f);
                 info.characterInfo[k] = ci;
                 vertices[k * 4] = ci.bottomLeft;
                 vertices[k * 4 + 1] = ci.topLeft;
@@ -255,17 +222,9 @@ namespace TMPro
                 else { min = Vector3.Min(min, ci.bottomLeft); max = Vector3.Max(max, ci.topRight); }
             }
 
-            for (int l = 0; l < lines.Count; l++)
-                info.lineInfo[l] = new TMP_LineInfo
-                {
-                    characterCount = lines[l].length, firstCharacterIndex = lines[l].start,
-                    lastCharacterIndex = lines[l].start + Mathf.Max(0, lines[l].length - 1), lineHeight = lineHeight
-                };
             info.characterCount = shown.Length;
-            info.spaceCount = spaces;
-            info.wordCount = words;
             info.lineCount = shown.Length == 0 ? 0 : lines.Count;
-            info.pageCount = 1;
+            info.pageCount = shown.Length == 0 ? 0 : 1;
             bounds = new Bounds();
             if (any) bounds.SetMinMax(min, max);
             if (textMesh == null) textMesh = new Mesh();

@@ -54,7 +54,7 @@ namespace UnityEngine
             ownTransform = t;
             if (old != null)
             {
-                t.CopyFrom(old);
+                old.HandOver(t);
                 components[components.IndexOf(old)] = t;
                 old.destroyed = true;
             }

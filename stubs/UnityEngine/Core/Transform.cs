@@ -30,6 +30,17 @@ namespace UnityEngine
         }
         internal virtual void CopyExtra(Transform other) { }
 
+        /// Hands this transform's place in the hierarchy to its replacement (a RectTransform added later).
+        internal void HandOver(Transform replacement)
+        {
+            replacement.CopyFrom(this);
+            replacement.m_Parent = m_Parent;
+            if (m_Parent != null) m_Parent.children[m_Parent.children.IndexOf(this)] = replacement;
+            foreach (Transform child in children) { child.m_Parent = replacement; replacement.children.Add(child); }
+            children.Clear();
+            m_Parent = null;
+        }
+
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; hasChanged = true; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; eulerHint = null; hasChanged = true; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; hasChanged = true; } }
