@@ -121,6 +121,7 @@ namespace UnityEngine
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
             so.name = "";
+            FillSerializedDefaults(so);
             Host.CallIfDefined(so, "Awake");
             Host.CallIfDefined(so, "OnEnable");
             return so;

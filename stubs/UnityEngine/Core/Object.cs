@@ -133,7 +133,7 @@ namespace UnityEngine
 
         /// Unity's serializer leaves no serialized field null: strings are empty, lists, arrays,
         /// curves and [Serializable] classes exist, empty.
-        internal static void FillSerializedDefaults(Component c)
+        internal static void FillSerializedDefaults(Object c)
         {
             foreach (FieldInfo f in SerializedFields(c.GetType()))
             {
