@@ -35,11 +35,12 @@ public class PuzzleBase : MonoBehaviour
         get { return currentPuzzleStep; }
         set
         {
-            // Notifies the serializer only on an actual change, and before the field is written,
-            // so the serializer call still sees the old step.
-            if (Serializer.instance != null && currentPuzzleStep != value)
-                Serializer.instance.CheckUpdatePuzzle();
+            // Notifies the serializer only on an actual change, once the field is written, so
+            // the autosave holds the new step.
+            bool changed = currentPuzzleStep != value;
             currentPuzzleStep = value;
+            if (Serializer.instance != null && changed)
+                Serializer.instance.CheckUpdatePuzzle();
         }
     }
 

@@ -88,6 +88,7 @@ public class SettingsHolder : PuzzleBase
 		// RemoveTutorialIdentifer.
 		if (myTutorialIdentifiers != "" && myTutorialIdentifiers != null)
 		{
+            identifierList = JsonConvert.DeserializeObject<List<string>>(myTutorialIdentifiers);
             TutorialManager.instance.SetDeactivatedIdentifiers(JsonConvert.DeserializeObject<List<string>>(myTutorialIdentifiers));
 		}
 

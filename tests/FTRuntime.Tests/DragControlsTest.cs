@@ -1,0 +1,66 @@
+// Job: interactable controls, the drags family: a displacement follows the pointer along its
+// direction inside its limits and completes once at its goal; a slide-out moves to its end on a press.
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class DragControlsTest : EngineTest
+{
+    readonly List<string> reports = new List<string>();
+
+    DisplaceInteractable Displace(string name, float y)
+    {
+        var d = Rooms.Box(name, new Vector3(-2, y, 0)).AddComponent<DisplaceInteractable>();
+        d.minimalDisplacement = d.currentDisplacement = new Vector3(-2, y, 0);
+        d.maximumDisplacement = new Vector3(-1, y, 0);
+        d.moveDirection = Vector2.right;
+        Set(d, "goalValue", 1f);
+        d.onInteractableComplete += (done, i) => reports.Add(i.name + ":" + done);
+        return d;
+    }
+
+    /// Presses on the object, moves the pointer by dx pixels over some frames, and lets go.
+    static void Drag(Transform t, float dx)
+    {
+        Vector3 p = Camera.main.WorldToScreenPoint(t.position);
+        Host.Pointer(p.x, p.y);
+        Host.Press();
+        Host.Frame();
+        for (int i = 1; i <= 10; i++) { Host.Pointer(p.x + dx * i / 10, p.y); Host.Frame(); }
+        Host.Run(0.5f);
+        Host.Release();
+        Host.Frame();
+    }
+
+    [Fact]
+    public void DragsMoveInsideTheirLimitsAndCompleteAtTheGoal()
+    {
+        DisplaceInteractable full = null, shortOne = null;
+        SlideOutInteractable slide = null;
+        Host.Build(() =>
+        {
+            Rooms.Camera3D();
+            full = Displace("Full", 1);
+            shortOne = Displace("Short", -1);
+            slide = Rooms.Box("Slide", new Vector3(2, 0, 0)).AddComponent<SlideOutInteractable>();
+            Set(slide, "curve", AnimationCurve.Linear(0, 0, 1, 1));
+            Set(slide, "endPosition", new Vector3(2, 2, 0));
+        });
+        Host.Frame();
+
+        Drag(full.transform, Screen.width * 0.3f);
+        Assert.Equal(new[] { "Full:True" }, reports);
+        Assert.Equal(-1f, full.transform.localPosition.x, 3);
+
+        Drag(shortOne.transform, Screen.width * 0.05f);
+        Assert.InRange(shortOne.transform.localPosition.x, -1.8f, -1.4f);
+        Drag(shortOne.transform, -Screen.width * 0.3f);
+        Assert.Equal(-2f, shortOne.transform.localPosition.x, 3);
+        Assert.Equal(new[] { "Full:True" }, reports);
+
+        Rooms.Click(slide.transform.position);
+        Host.Run(1.5f);
+        Assert.InRange(slide.transform.localPosition.y, 1.9f, 2f);
+        Assert.False(slide.GetComponent<BoxCollider>().enabled);
+    }
+}

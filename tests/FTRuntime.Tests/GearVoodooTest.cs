@@ -1,0 +1,84 @@
+// Job: 3D room puzzles, gears and voodoo: the hanging doll, punched enough times while zoomed in,
+// falls, moves the view to the floor and frees the hook; picking the hook up arms the needle.
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class GearVoodooTest : EngineTest
+{
+    static CameraNode Node(string name, Vector3 position, bool collider)
+    {
+        var node = (collider ? Rooms.Box(name, position, 1f) : new GameObject(name)).AddComponent<CameraNode>();
+        node.transform.position = position;
+        new GameObject("Pivot").transform.SetParent(node.transform, false);
+        return node;
+    }
+
+    [Fact]
+    public void PunchingTheZoomedDollFiveTimesDropsItAndThePickedHookArmsTheNeedle()
+    {
+        VoodooImpulse doll = null; VoodooDollPuzzle1 puzzle = null; CameraNode hangNode = null, floorNode = null;
+        PickUpInteractable hook = null; PlaceInteractable needle = null; CameraManager3D rig = null;
+        Host.Build(() =>
+        {
+            Rooms.Camera3D();
+            new GameObject("Interactables").AddComponent<InteractablesManager>().interactables = new List<InteractableBase>();
+            new GameObject("Inventory").AddComponent<InventorySystem>();
+            CameraNode baseNode = Node("Base", new Vector3(0, 0, -5), false);
+            hangNode = Node("HangNode", new Vector3(2, 0, 0), true);
+            floorNode = Node("FloorNode", new Vector3(0, -3, 0), false);
+            floorNode.gameObject.SetActive(false);
+            rig = new GameObject("CameraRig").AddComponent<CameraManager3D>();
+            rig.baseNode = rig.currentNode = baseNode;
+            rig.CameraMovement = rig.CameraMovementWhileTransitioning = rig.RotationAcceleratonCurve = AnimationCurve.Linear(0, 0, 1, 1);
+
+            var rope = new GameObject("RopeJoint").transform;
+            doll = new GameObject("Doll", typeof(SphereCollider), typeof(AudioSource)).AddComponent<VoodooImpulse>();
+            doll.transform.position = new Vector3(-1, 0, 0);
+            new GameObject("Rope").transform.SetParent(rope, false);
+            hook = Rooms.Box("Hook", new Vector3(-2, -1, 0)).AddComponent<PickUpInteractable>();
+            needle = Rooms.Box("Needle", new Vector3(1, -1, 0)).AddComponent<PlaceInteractable>();
+            var pin = Rooms.Box("Pin", new Vector3(1, 1, 0)).AddComponent<ButtonInteractable>();
+            SimpleAudioEvent sound = Rooms.Sound();
+            Set(doll, "anim", new GameObject("DollRig", typeof(Animator)).GetComponent<Animator>());
+            Set(doll, "rope", rope.GetChild(0));
+            Set(doll, "voodooDollNodeHang", hangNode.gameObject);
+            Set(doll, "voodooDollNode", floorNode.gameObject);
+            Set(doll, "hook", hook);
+            Set(doll, "needle", needle);
+            Set(doll, "myInteractAudio", sound);
+            Set(doll, "voodooFall", sound);
+
+            puzzle = new GameObject("VoodooDoll").AddComponent<VoodooDollPuzzle1>();
+            puzzle.interactables = new List<InteractableBase> { needle, pin };
+            Set(puzzle, "VoodooDollHanging", new GameObject("Hanging", typeof(Animator)));
+            Set(puzzle, "voodooNode", hangNode.gameObject);
+            Set(puzzle, "voodooFallenNode", floorNode);
+            Set(puzzle, "telescopeNode", new GameObject("TelescopeNode"));
+            Set(puzzle, "hook", hook.gameObject);
+            Set(puzzle, "impulse", doll);
+        });
+        Host.Run(2f);
+
+        // Punches from the overview do not count.
+        for (int i = 0; i < 5; i++) { Rooms.Click(doll.transform.position); Host.Run(1.6f); }
+        Assert.Equal(0, puzzle.CurrentPuzzleStep);
+        Assert.True(doll.GetComponent<SphereCollider>().enabled);
+
+        Rooms.Click(hangNode.transform.position);
+        Host.Run(3.5f);
+        Assert.Same(hangNode, rig.currentNode);
+        for (int i = 0; i < 5; i++) { Rooms.Click(doll.transform.position); Host.Run(1.6f); }
+        Host.Run(1f);
+        Assert.Equal(2, puzzle.CurrentPuzzleStep);
+        Assert.Same(floorNode, rig.currentNode);
+        Assert.True(floorNode.gameObject.activeSelf);
+        Assert.False(needle.GetComponent<Collider>().enabled);
+
+        Rooms.Click(hook.transform.position);
+        Host.Run(0.5f);
+        Assert.Equal(3, puzzle.CurrentPuzzleStep);
+        Assert.Contains(hook, InventorySystem.instance.interactables);
+        Assert.True(needle.GetComponent<Collider>().enabled);
+    }
+}

@@ -1,0 +1,104 @@
+// Job: save and load progress and the settings file (Serializer): a puzzle taken two steps is
+// autosaved, and loading its room again through the chapter loader restores it; settings persist.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using I2.Loc;
+using TMPro;
+using Xunit;
+
+public class SerializerTest : EngineTest
+{
+    AlbertNosePuzzle puzzle;
+    ToggleActive swab;
+    ButtonInteractable nose, blood;
+
+    void BuildRoom()
+    {
+        Rooms.Camera3D();
+        new GameObject("Serializer").AddComponent<Serializer>().TurnOffSerialiser = false;
+        swab = Rooms.Box("Swab", new Vector3(-1, 0, 0)).AddComponent<ToggleActive>();
+        nose = Rooms.Box("Nose", new Vector3(0, 0, 0)).AddComponent<ButtonInteractable>();
+        blood = Rooms.Box("Blood", new Vector3(1, 0, 0)).AddComponent<ButtonInteractable>();
+        foreach (var (i, id) in new[] { (0, "swab"), (1, "nose"), (2, "blood") })
+        {
+            InteractableBase it = new InteractableBase[] { swab, nose, blood }[i];
+            it.Id = id;
+            Set(it, "myInteractAudio", Rooms.Sound());
+            it.gameObject.AddComponent<SpriteRenderer>().enabled = false;
+        }
+        nose.enabled = blood.enabled = false;
+        foreach (string list in new[] { "initialStateRenderers", "newStateRenderers" }) Set(swab, list, new List<SpriteRenderer>());
+        foreach (string list in new[] { "initialStateColliders", "newStateColliders" }) Set(swab, list, new List<Collider>());
+        foreach (string list in new[] { "initialStateObjects", "newStateObjects" }) Set(swab, list, new List<GameObject>());
+        Set(swab, "initialStateInteractables", new List<InteractableBase>());
+        Set(swab, "newStateInteractables", new List<InteractableBase> { nose });
+        puzzle = new GameObject("Nose Puzzle").AddComponent<AlbertNosePuzzle>();
+        puzzle.Id = "nose-puzzle";
+        puzzle.interactables = new List<InteractableBase> { swab, nose, blood };
+        Set(puzzle, "cameraNodes", new List<CameraNode>());
+        Set(puzzle, "swabSmall", new GameObject("SwabSmall").AddComponent<SpriteRenderer>());
+        Set(puzzle, "bloodSmall", new GameObject("BloodSmall").AddComponent<SpriteRenderer>());
+    }
+
+    // The loader scene as the menu reaches it: ChapterLoad loads the chapter named in the helper.
+    void BuildChapterLoader()
+    {
+        var canvas = new GameObject("Canvas", typeof(CanvasGroup));
+        var loader = new GameObject("ChapterLoad").AddComponent<ChapterLoad>();
+        Set(loader, "canvasGrp", canvas.GetComponent<CanvasGroup>());
+        foreach (string label in new[] { "titleLbl", "subLbl", "continueLbl" })
+            Set(loader, label, new GameObject(label, typeof(TextMeshProUGUI)).AddComponent<Localize>());
+        Set(loader, "anim", canvas.AddComponent<Animator>());
+        Set(loader, "loadIcon", new GameObject("LoadIcon").AddComponent<Image>());
+    }
+
+    void LoadThroughChapterLoader()
+    {
+        ChapterLoadHelper.instance.levelToLoad = "Room";
+        ChapterLoadHelper.instance.loadSaveData = true;
+        UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("ChapterLoader");
+        Assert.True(Host.RunUntil(() => !ChapterLoadHelper.instance.loadSaveData, 5f));
+        Host.Run(0.2f);
+    }
+
+    void Setup()
+    {
+        Host.SetBuildScenes("Intro", "Menu", "Room", "ChapterLoader");
+        Host.OnSceneLoad("Room", BuildRoom);
+        Host.OnSceneLoad("ChapterLoader", BuildChapterLoader);
+        Host.Build(() => new GameObject("ChapterLoadHelper").AddComponent<ChapterLoadHelper>());
+    }
+
+    [Fact]
+    public void TwoStepsAreSavedAndComeBackWhenTheRoomLoadsFromSave()
+    {
+        Setup();
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Room");
+        Host.Frame();
+        Rooms.Click(swab.transform.position);
+        Rooms.Click(nose.transform.position);
+        Host.Run(1.2f);
+        Assert.Equal(2, puzzle.CurrentPuzzleStep);
+        Assert.True(System.IO.File.Exists(dataFolder + "/Serialization/SaveFiles/Room/AutoSave/Puzzles.json"));
+
+        Serializer.instance.ChangeSetting("MusicVolume", 0.25);
+        LoadThroughChapterLoader();
+        Assert.True(Serializer.instance.IsLoadingFromAutoSave);
+        Assert.Equal(2, puzzle.CurrentPuzzleStep);
+        Assert.False(swab.enabled);
+        Assert.True(nose.enabled && blood.enabled);
+        Assert.Equal(0.25, Serializer.instance.GetSetting("MusicVolume"));
+    }
+
+    [Fact]
+    public void LoadingWithNoSaveFolderLeavesTheFreshRoom()
+    {
+        Setup();
+        LoadThroughChapterLoader();
+        Assert.Equal(0, puzzle.CurrentPuzzleStep);
+        Assert.True(swab.enabled);
+        Assert.False(nose.enabled || blood.enabled);
+        Assert.False(System.IO.Directory.Exists(dataFolder + "/Serialization/SaveFiles/Room"));
+    }
+}
