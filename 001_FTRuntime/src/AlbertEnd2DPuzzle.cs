@@ -231,6 +231,7 @@ public class AlbertEnd2DPuzzle : PuzzleBase
         StartCoroutine(FadeInPortalIMG());
         yield return StartCoroutine(LerpCamToEnd());
         FindObjectOfType<SettingBaseMenu>().FadeOutSettingBtn();
+        LoadTransition();
 
         while (loadLevel.progress < .9f)
         {

@@ -380,7 +380,7 @@ public class AlbertMaskPuzzle : PuzzleBase {
     }
 
     private void CheckRadioView(Camera2DView view) {
-        if (view == bloodView) {
+        if (view == radioView) {
             musicChecked = true;
             if (bloodsideChecked && musicChecked && codeChecked) {
                 FindObjectOfType<PowerCubePuzzle>().UberReactivated();

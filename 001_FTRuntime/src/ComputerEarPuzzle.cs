@@ -76,7 +76,7 @@ public class ComputerEarPuzzle : PuzzleBase
             earPC.transform.localPosition -= Vector3.up * 0.5f;
         mask.sprite = spriteMaskSpritesReversed[spriteMaskSpritesReversed.Count - 1];
         gridScreen.SetActive(false);
-        earDropBig.Play(ear.GetComponent<AudioSource>(), 0);
+        earDropBig.Play(ear.transform.GetChild(0).GetComponent<AudioSource>(), 0);
         ear.SetActive(true);
         ear.transform.DOLocalMoveY(33.537f, 0.1f);
     }

@@ -98,6 +98,7 @@ public class GemPuzzle : PuzzleBase
         if (interactable is ButtonInteractable)
         {
             isPlaced = false;
+            placed.SetIsFinished(false);
             placed.GetComponent<MeshRenderer>().enabled = false;
             StartCoroutine(DelayActivated());
             interactables[3].enabled = false;

@@ -1,8 +1,9 @@
 /*
- * Mirrors the inventory system's contents in a fixed set of UI slots. Add events fill the first
- * empty slot and record a pickup-to-slot pair. Remove events look up that pair, clear and reset
- * its slot, then drop it. Selecting stores the pointer start and subscribes to click release,
- * whose handler clears the selected flag and unsubscribes again.
+ * Mirrors the inventory system's contents in a fixed set of UI slots. Add events fill the slot
+ * asked for when it is empty, else the first empty slot, and record a pickup-to-slot pair. Remove
+ * events look up that pair, clear and reset its slot, then drop it. Selecting stores the pointer
+ * start and subscribes to click release, whose handler clears the selected flag and unsubscribes
+ * again.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -59,8 +60,15 @@ public class InventoryVisualiser2D : InventoryVisualiser
 
 	private void OnInteractableAdded(PickUpInteractable interactable, int index, bool description)
 	{
-		// Slots are scanned in list order, so an item lands in the first slot whose myInteractable
-		// is null; with every slot full, no pair is added and the count stays the same.
+		// An empty slot asked for by index (an item switched onto it) takes the item.
+		if (index >= 0 && index < inventoryRenderers.Count && inventoryRenderers[index].myInteractable == null)
+		{
+			inventoryRenderers[index].SetInteractable(interactable);
+			InteractableRendererPairs.Add(new KeyValuePair<PickUpInteractable, UIInteractable>(interactable, inventoryRenderers[index]));
+			return;
+		}
+		// Otherwise slots are scanned in list order, so an item lands in the first slot whose
+		// myInteractable is null; with every slot full, no pair is added and the count stays the same.
 		foreach (UIInteractable inventoryRenderer in inventoryRenderers)
 		{
 			if (inventoryRenderer.myInteractable == null)

@@ -549,7 +549,7 @@ public class OutroBehaviour : MonoBehaviour
         while (flowers.Count > 0)
         {
             Image flower = flowers[UnityEngine.Random.Range(0, flowers.Count - 1)];
-            flower.sprite = flowerSprites[UnityEngine.Random.Range(0, flowerSprites.Count - 1)];
+            flower.sprite = flowerSprites[UnityEngine.Random.Range(0, flowerSprites.Count)];
 
             if (GameTokenManager.instance.id == 0)
             {

@@ -47,11 +47,13 @@ public class PipePuzzle : PuzzleBase
         interactables[4].onInteractableComplete -= InteractableCompleted;
         interactables[5].onInteractableComplete -= InteractableCompleted;
         interactables[6].onInteractableComplete -= InteractableCompleted;
+        interactables[7].onInteractableComplete -= InteractableCompleted;
         interactables[2].canBeInteractedWith = false;
         interactables[3].canBeInteractedWith = false;
         interactables[4].canBeInteractedWith = false;
         interactables[5].canBeInteractedWith = false;
         interactables[6].canBeInteractedWith = false;
+        interactables[7].canBeInteractedWith = false;
         completed = true;
         bottomDoor.SetActive(false);
         StartCoroutine(ShakePipes.instance.ShakeMaze());

@@ -3,8 +3,9 @@
  * subscribes to whichever camera manager is active, so every node or view change overwrites
  * myCurrentView with the new object's name. Initialize restores that name through a coroutine that
  * waits three frames and then searches the scene. It also hands the deserialized tutorial
- * identifier list to TutorialManager and passes the music index to MusicManager. Tutorial
- * identifiers are stored as a JSON string array rebuilt from identifierList on each add or remove.
+ * identifier list to TutorialManager (keeping a copy in identifierList) and passes the music
+ * index to MusicManager. Tutorial identifiers are stored as a JSON string array rebuilt from
+ * identifierList on each add or remove.
  */
 using System.Collections;
 using System.Collections.Generic;

@@ -35,6 +35,7 @@ public class TankEvent : MonoBehaviour
 
     public void PreviewCS()
     {
+        showPreview = true;
         StartCoroutine(PreviewCSSeq());
     }
 

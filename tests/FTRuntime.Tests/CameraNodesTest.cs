@@ -1,5 +1,6 @@
-// Job: 3D camera nodes and zoom: a tap on a node's collider moves the camera there and selects it,
-// the zoom arrow held and let go takes it back to the base node, and ZoomLocked mode holds it.
+// Job: 3D camera nodes and zoom: a tap on a node's collider moves the camera there and selects it
+// (remembered by SettingsHolder), the zoom arrow held and let go takes it back to the base node,
+// and ZoomLocked mode holds it.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -30,6 +31,8 @@ public class CameraNodesTest : EngineTest
         CameraManager3D cameras = null;
         CameraNode room = null, desk = null;
         CameraZoomArrow arrow = null;
+        ZoomInteractable deskZoom = null;
+        SettingsHolder settings = null;
         Host.Build(() =>
         {
             Camera cam = Rooms.Camera3D();
@@ -37,11 +40,16 @@ public class CameraNodesTest : EngineTest
             room.IsBaseNode = true;
             room.InitialRotation = new Vector3(0, 90, 0);
             desk = Node("Desk", new Vector3(2, 0, 0), 90, 2, true);
+            deskZoom = desk.gameObject.AddComponent<ZoomInteractable>();
 
             cameras = cam.gameObject.AddComponent<CameraManager3D>();
             cameras.baseNode = room;
             cameras.currentNode = room;
             cameras.CameraMovement = cameras.CameraMovementWhileTransitioning = AnimationCurve.Linear(0, 0, 1, 1);
+
+            settings = new GameObject("Settings").AddComponent<SettingsHolder>();
+            settings.interactables = new List<InteractableBase>();
+            Set(settings, "cameraNodes", new List<CameraNode>());
 
             var hud = new GameObject("HUD", typeof(Canvas), typeof(GraphicRaycaster));
             hud.AddComponent<UIRaycast>();
@@ -63,6 +71,8 @@ public class CameraNodesTest : EngineTest
         AssertNear(new Vector3(2, 0, -2), cameras.transform.position);
         AssertNear(Vector3.forward, cameras.transform.forward);
         Assert.Equal(new[] { "Room off", "Desk on" }, selections);
+        Assert.True(deskZoom.IsSelected);
+        Assert.Equal("Desk", settings.MyCurrentView);
 
         // Holding the zoom arrow and letting go on it steps back to the base node.
         Host.Pointer(100, 100);
@@ -74,6 +84,8 @@ public class CameraNodesTest : EngineTest
         Assert.Same(room, cameras.currentNode);
         AssertNear(new Vector3(0, 0, -10), cameras.transform.position);
         AssertNear(Vector3.forward, cameras.transform.forward);
+        Assert.False(deskZoom.IsSelected);
+        Assert.Equal("Room", settings.MyCurrentView);
 
         InteractionManager.instance.SetInteractionMode(E_InteractionMode.ZoomLocked);
         Rooms.Click(desk.transform.position);

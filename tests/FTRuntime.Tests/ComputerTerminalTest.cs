@@ -12,6 +12,7 @@ public class ComputerTerminalTest : EngineTest
     SliderPuzzle1 slider;
     List<ButtonHoldInteractable> keys;
     List<TMP_Text> yearTexts, codeTexts;
+    GameObject screenFX;
 
     static TMP_Text Text(string name, Transform parent = null)
     {
@@ -22,7 +23,7 @@ public class ComputerTerminalTest : EngineTest
 
     static List<T> Many<T>(int n, System.Func<int, T> make) => Enumerable.Range(0, n).Select(make).ToList();
 
-    void BuildTerminal(int variant, int savedStep)
+    void BuildTerminal(int variant, int savedStep, System.Action more = null)
     {
         Host.Build(() =>
         {
@@ -30,7 +31,9 @@ public class ComputerTerminalTest : EngineTest
             new GameObject("Token").AddComponent<GameTokenManager>().id = variant;
             var tutorial = new GameObject("Tutorial").AddComponent<TutorialManager>();
             Set(tutorial, "textBackground", new GameObject("Bg").AddComponent<UnityEngine.UI.Image>());
-            Set(tutorial, "TutorialCanvas", new GameObject("Canvas").AddComponent<CanvasGroup>());
+            Set(tutorial, "TutorialCanvas", new GameObject("Canvas", typeof(Animator)).AddComponent<CanvasGroup>());
+            Set(tutorial, "backgroundImage", new GameObject("TutorialBg").AddComponent<UnityEngine.UI.Image>());
+            Set(tutorial, "tutorialText", new GameObject("TutorialText").AddComponent<TextMeshProUGUI>());
             SimpleAudioEvent click = Rooms.Sound(0.1f);
 
             keys = Many(6, i =>
@@ -45,7 +48,9 @@ public class ComputerTerminalTest : EngineTest
             var pcLights = power.AddComponent<EnableAllPCLights>();
             power.AddComponent<FlickSwitchInteractable>();
             Set(pcLights, "lightsToEnable", new List<Renderer>());
-            Set(pcLights, "screenWithFX", new GameObject("ScreenFX"));
+            screenFX = new GameObject("ScreenWithFX");
+            screenFX.SetActive(false);
+            Set(pcLights, "screenWithFX", screenFX);
             Set(pcLights, "zoomedNode", new GameObject("PowerZoom").AddComponent<CameraNode>());
 
             var painting = Rooms.Box("PaintingKnob", new Vector3(-3, 2, 0));
@@ -104,8 +109,23 @@ public class ComputerTerminalTest : EngineTest
             Set(terminal, "hatchSpriteRenderer", new GameObject("Hatch", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>());
             Set(terminal, "hints", new List<GameObject> { new GameObject("Hint0") });
             Set(terminal, "sureTexts", new List<TMP_Text>());
+            var cameras = new GameObject("CameraManager").AddComponent<CameraManager3D>();
+            cameras.baseNode = cameras.currentNode = new GameObject("BaseNode").AddComponent<CameraNode>();
+            cameras.transform.position = cameras.baseNode.transform.position = new Vector3(0, 0, -10);
+            new GameObject("ViewPoint").transform.SetParent(cameras.baseNode.transform, false);
+            new GameObject("ViewPoint").transform.SetParent(Get<CameraNode>(terminal, "computerNode").transform, false);
+            cameras.CameraMovement = cameras.RotationAcceleratonCurve = AnimationCurve.Linear(0, 0, 1, 1);
+            new GameObject("Shake").AddComponent<CameraShake>();
+            Rooms.Box("Screen", new Vector3(0, 30, 0)).AddComponent<ScreenGlitch>();
+            Set(terminal, "beginAnimation", new GameObject("Begin", typeof(Animator)));
+            var startImage = new GameObject("StartImage", typeof(SpriteRenderer));
+            for (int i = 0; i < 3; i++) new GameObject("Part" + i).transform.SetParent(startImage.transform);
+            Set(terminal, "imageStart", startImage.GetComponent<SpriteRenderer>());
+            Set(terminal, "staticNoise", click);
+            Set(terminal, "backArrow", new GameObject("BackArrow", typeof(UnityEngine.UI.Image), typeof(CameraZoomArrow)));
+            more?.Invoke();
         });
-        Host.Frame();
+        Host.Run(1f); // the camera settles on the room
         terminal.CurrentPuzzleStep = savedStep;
         terminal.Initialize();
         WaitForScreen();
@@ -120,6 +140,27 @@ public class ComputerTerminalTest : EngineTest
             Rooms.Click(keys[key].transform.position);
             Host.Frame();
         }
+    }
+
+    [Fact]
+    public void ThePowerSwitchBootsTheTerminalToTheYearQuestion()
+    {
+        BuildTerminal(0, 0);
+        Rooms.Click(terminal.interactables[6].transform.position);
+        Host.Run(3f);
+        Assert.Equal(1, terminal.CurrentPuzzleStep);
+        Assert.Same(Get<CameraNode>(terminal, "computerNode"), CameraManager3D.instance.currentNode);
+        Assert.True(screenFX.activeSelf);
+        Host.Run(7f); // the boot text
+        Assert.Equal(-12, Get<int>(terminal, "currentProgress"));
+        Press(0); // the cubes
+        Assert.True(Host.RunUntil(() => Get<int>(terminal, "currentProgress") == -13, 10f));
+        Press(0); // the introduction
+        Assert.True(Host.RunUntil(() => Get<int>(terminal, "currentProgress") == 0, 10f));
+        Press(0);
+        Assert.True(Host.RunUntil(() => Get<int>(terminal, "currentProgress") == 1 && Get<bool>(terminal, "isInteractable"), 10f));
+        Assert.Equal(2, terminal.CurrentPuzzleStep);
+        Assert.All(yearTexts, t => Assert.True(t.enabled));
     }
 
     [Fact]
@@ -207,5 +248,53 @@ public class ComputerTerminalTest : EngineTest
         Assert.True(leg.activeSelf);
         Assert.False(coal.activeSelf);
         Assert.True(door.localPosition.y > 0.07f);
+    }
+
+    [Theory]
+    [InlineData(0, new[] { true, false, true, true, false, false })]
+    [InlineData(1, new[] { false, false, true, false, false, true })]
+    public void TheSwitchesInTheFusePatternRevealTheFuse(int variant, bool[] pattern)
+    {
+        FlickSwitchPuzzle panel = null;
+        List<FlickSwitchInteractable> switches = null;
+        PickUpInteractable fuse = null;
+        Transform keyDoor = null;
+        BuildTerminal(variant, 2, () =>
+        {
+            SimpleAudioEvent flick = Rooms.Sound(0.1f);
+            switches = Many(6, i =>
+            {
+                var s = Rooms.Box("Switch" + i, new Vector3(i - 2.5f, 4, 0)).AddComponent<FlickSwitchInteractable>();
+                Set(s, "onlyOnce", false);
+                return s;
+            });
+            var floppy = Rooms.Box("YellowFloppy", new Vector3(0, 9, 0)).AddComponent<PickUpInteractable>();
+            fuse = Rooms.Box("Fuse", new Vector3(0, 10, 0)).AddComponent<PickUpInteractable>();
+            Rooms.Box("FuseGlass", new Vector3(0, 10, 0), 0.1f, fuse.transform);
+            panel = new GameObject("Switches", typeof(AudioSource)).AddComponent<FlickSwitchPuzzle>();
+            panel.interactables = switches.Cast<InteractableBase>().ToList();
+            Set(panel, "cameraNodes", new List<CameraNode>());
+            Set(panel, "floppy", floppy);
+            Set(panel, "fuse", fuse);
+            Set(panel, "floppyAnimator", new GameObject("FloppyArm").AddComponent<Animator>());
+            Set(panel, "keyDoor", keyDoor = new GameObject("KeyDoor").transform);
+            foreach (string f in new[] { "up", "down", "floppyExtend", "fuseReveal" }) Set(panel, f, flick);
+        });
+        // The floppy was taken and the terminal allows the fuse: the switches show the floppy pattern.
+        panel.CurrentPuzzleStep = 3;
+        panel.Initialize();
+        Host.Frame();
+
+        for (int i = 0; i < 6; i++)
+            if (switches[i].CurrentState != pattern[i])
+            {
+                Assert.False(fuse.enabled);
+                Rooms.Click(switches[i].transform.position);
+            }
+        Host.Run(1f);
+        Assert.Equal(pattern, switches.Select(s => s.CurrentState));
+        Assert.True(fuse.enabled);
+        Assert.Equal(4, panel.CurrentPuzzleStep);
+        Assert.True(keyDoor.localPosition.x <= -0.02f);
     }
 }

@@ -1,5 +1,6 @@
 // Job: 3D room puzzles, gears and voodoo: the hanging doll, punched enough times while zoomed in,
-// falls, moves the view to the floor and frees the hook; picking the hook up arms the needle.
+// falls, moves the view to the floor and frees the hook; picking the hook up arms the needle. The
+// gear compartments, restored with two gears taken, give up the third once it is opened.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -80,5 +81,48 @@ public class GearVoodooTest : EngineTest
         Assert.Equal(3, puzzle.CurrentPuzzleStep);
         Assert.Contains(hook, InventorySystem.instance.interactables);
         Assert.True(needle.GetComponent<Collider>().enabled);
+    }
+
+    [Fact]
+    public void TheRestoredGearCompartmentsGiveUpTheLastGearOnceOpened()
+    {
+        GearPickUpPuzzle gears = null; var compartments = new List<AnimationInteractable>(); var pickups = new List<InteractableBase>();
+        Host.Build(() =>
+        {
+            Rooms.Camera3D();
+            new GameObject("Interactables").AddComponent<InteractablesManager>().interactables = new List<InteractableBase>();
+            new GameObject("Inventory").AddComponent<InventorySystem>();
+            for (int i = 0; i < 3; i++)
+            {
+                var box = Rooms.Box("Compartment" + i, new Vector3(i * 2 - 2, 0, 0));
+                box.AddComponent<Animator>();
+                var compartment = box.AddComponent<AnimationInteractable>();
+                Set(compartment, "myNode", Rooms.Box("GearNode" + i, new Vector3(i * 2 - 2, 3, 0)).AddComponent<CameraNode>());
+                var gear = Rooms.Box("Gear" + i, box.transform.position, 0.3f, box.transform);
+                Rooms.Box("Teeth", gear.transform.position, 0.1f, gear.transform);
+                compartments.Add(compartment);
+                pickups.Add(gear.AddComponent<PickUpInteractable>());
+            }
+            gears = new GameObject("GearPickUp").AddComponent<GearPickUpPuzzle>();
+            gears.interactables = pickups;
+            Set(gears, "animations", compartments);
+        });
+        Host.Frame();
+        gears.CurrentPuzzleStep = 5;
+        gears.Initialize();
+        Host.Run(2f);
+        Assert.False(pickups[0].enabled);
+        Assert.False(pickups[1].GetComponent<MeshRenderer>().enabled);
+
+        Vector3 last = pickups[2].transform.position;
+        Rooms.Click(last);
+        Host.Run(0.5f);
+        Assert.Empty(InventorySystem.instance.interactables);
+        Assert.True(pickups[2].enabled);
+
+        Rooms.Click(last);
+        Host.Run(0.5f);
+        Assert.Equal(8, gears.CurrentPuzzleStep);
+        Assert.Contains(pickups[2], InventorySystem.instance.interactables);
     }
 }

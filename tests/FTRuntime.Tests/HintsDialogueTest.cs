@@ -29,7 +29,7 @@ public class HintsDialogueTest : EngineTest
         settings.Id = "settings";
         settings.interactables = new List<InteractableBase>();
         Set(settings, "cameraNodes", new List<CameraNode>());
-        new GameObject("Settings Menu").AddComponent<SettingBaseMenu>().enabled = false;
+        new GameObject("Settings Menu").AddComponent<SettingBaseMenu>().enabled = false; // not part of this job: kept off
         var music = new GameObject("Music").AddComponent<MusicManager>();
         Set(music, "levelMusic", music.gameObject.AddComponent<AudioSource>());
         Set(music, "possibleMusic", new List<AudioClip> { Host.MakeAudioClip("theme", 60) });
@@ -117,5 +117,71 @@ public class HintsDialogueTest : EngineTest
         SaveAndReenter();
         Assert.False(HintShown("Chest"));
         Assert.False(HintShown("Drawer"));
+    }
+
+    [Fact]
+    public void ADialogueAdvancesALinePerClickAndSpeechTextRevealsInFull()
+    {
+        CorruptedSoulInteractable soul = null; DialogueManager dialogue = null; UISpaceText speech = null;
+        RectTransform holder = null; Text message = null; TextMeshProUGUI talk = null;
+        var lines = new[] { "Who is there?", "I have waited long.", "Free me." };
+        Host.Build(() =>
+        {
+            Rooms.Camera3D();
+            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+            var hud = new GameObject("HUD", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster));
+            hud.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+            ((RectTransform)hud.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+
+            // The dialogue box: a button over it proceeds the dialogue, as the scene wires it.
+            dialogue = hud.AddComponent<DialogueManager>();
+            holder = UI<Image>("Dialogue", hud.transform).rectTransform;
+            holder.sizeDelta = new Vector2(700, 150);
+            holder.gameObject.AddComponent<Button>().onClick.AddListener(dialogue.ProceedMessage);
+            var parent = UI<Image>("Message Box", holder);
+            parent.rectTransform.sizeDelta = new Vector2(600, 100);
+            message = UI<Text>("Message", parent.transform);
+            message.rectTransform.sizeDelta = new Vector2(560, 80);
+            Set(dialogue, "holderTransform", holder);
+            Set(dialogue, "messageText", message);
+            Set(dialogue, "expressionImage", UI<Image>("Face", holder));
+            Set(dialogue, "textAvailabeImage", UI<Image>("More", holder));
+            Set(dialogue, "lettersPerSecond", 40f);
+            Set(dialogue, "waitAfterReveal", 0.2f);
+            Set(dialogue, "textBoxAnimation", AnimationCurve.Linear(0, 0, 1, 1));
+
+            var talkObject = ScriptableObject.CreateInstance<DialogueObject>();
+            talkObject.Message = new List<ExpressionLinePair>();
+            foreach (string line in lines) talkObject.Message.Add(new ExpressionLinePair { Line = line });
+            soul = Rooms.Box("Soul", Vector3.zero).AddComponent<CorruptedSoulInteractable>();
+            Set(soul, "talk", talkObject);
+
+            speech = hud.AddComponent<UISpaceText>();
+            talk = UI<TextMeshProUGUI>("Speech", hud.transform);
+            Set(speech, "talkText", talk);
+            Set(speech, "background", UI<Image>("Bubble", hud.transform).rectTransform);
+        });
+        Host.Frame();
+
+        Rooms.Click(soul.transform.position);
+        Host.Run(2.5f);
+        Assert.Equal(lines[0], message.text);
+        for (int i = 1; i < 3; i++)
+        {
+            Host.Click(holder.position.x, holder.position.y);
+            Host.Run(2f);
+            Assert.Equal(lines[i], message.text);
+        }
+        Assert.Null(dialogue.GetCurrentDialogue());
+        Host.Click(holder.position.x, holder.position.y);
+        Host.Run(1f);
+        Assert.False(holder.gameObject.activeSelf);
+
+        speech.ShowText("The clock is wrong.");
+        Host.Run(0.6f);
+        Assert.InRange(talk.maxVisibleCharacters, 1, 18);
+        Host.Run(1f);
+        Assert.Equal("The clock is wrong.", talk.text);
+        Assert.Equal(19, talk.maxVisibleCharacters);
     }
 }

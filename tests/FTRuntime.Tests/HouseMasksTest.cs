@@ -1,7 +1,12 @@
 // Job: 2D house puzzles, masks and cube ending: a press on Albert's breast pocket opens it
-// (new sprite, the paper shows, the pocket's view change becomes usable) once only.
+// (new sprite, the paper shows, the pocket's view change becomes usable) once only; with the
+// cube placed (a saved step restored), holding it five seconds ends the level; with the music
+// mask on Albert, looking at the radio counts the music as heard.
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Rendering;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class HouseMasksTest : EngineTest
@@ -41,5 +46,185 @@ public class HouseMasksTest : EngineTest
         Rooms.Click(button.transform.position);
         Host.Run(0.5f);
         Assert.Null(pocket.sprite);
+    }
+
+    [Fact]
+    public void HoldingThePlacedCubeEndsTheLevel()
+    {
+        Host.SetBuildScenes("Menu", "House", "Transition");
+        AlbertEnd2DPuzzle end = null;
+        ButtonHoldInteractable cube = null;
+        Host.Build(() =>
+        {
+            Camera cam = Rooms.Camera3D();
+            new GameObject("Interactables").AddComponent<InteractablesManager>().interactables = new List<InteractableBase>();
+            var view = new GameObject("AlbertView").AddComponent<Camera2DView>();
+            view.transform.position = new Vector3(0, 0, -10);
+            Cameras(cam, view);
+            new GameObject("SpaceText").AddComponent<UISpaceText>();
+            new GameObject("Inventory").AddComponent<InventoryVisualiser>();
+            SettingsButton();
+
+            cube = Rooms.Box("Cube", Vector3.zero).AddComponent<ButtonHoldInteractable>();
+            Set(cube, "myInteractAudio", Rooms.Sound());
+            cube.enabled = false;
+            var albert = new GameObject("Albert", typeof(SpriteRenderer));
+            var withCube = new GameObject("AlbertWithCube");
+            withCube.transform.SetParent(albert.transform, false);
+            withCube.SetActive(false);
+            end = new GameObject("End", typeof(AudioSource), typeof(AudioSource)).AddComponent<AlbertEnd2DPuzzle>();
+            end.interactables = new List<InteractableBase> { Rooms.Box("CubePlace", new Vector3(3, 0, 0)).AddComponent<PlaceInteractable>() };
+            Set(end, "cubeHold", cube);
+            Set(end, "oldBody", new GameObject("OldBody"));
+            Set(end, "newBody", new GameObject("NewBody"));
+            Set(end, "AlbertWithoutCube", new GameObject("AlbertWithoutCube"));
+            Set(end, "AlbertWithCube", withCube);
+            Set(end, "endSound", Host.MakeAudioClip("end", 2f));
+            Set(end, "cameraEndCurve", AnimationCurve.Linear(0, 0, 1, 1));
+            foreach (string s in new[] { "CSTransitionPortal", "albertHands", "closeUpAlbert" })
+                Set(end, s, new GameObject(s).AddComponent<SpriteRenderer>());
+            Set(end, "drosteFirst", new GameObject("Droste"));
+        });
+        Host.Frame();
+        end.CurrentPuzzleStep = 1;
+        end.Initialize();
+        Host.Frame();
+
+        // Held at once, before any tap on Albert has shown his text.
+        Vector3 p = Camera.main.WorldToScreenPoint(cube.transform.position);
+        Host.Pointer(p.x, p.y);
+        Host.Press();
+        Host.Run(5.5f);
+        Host.Release();
+        Host.RunUntil(() => SceneManager.GetActiveScene().name == "Transition", 10f);
+        Assert.Equal("Transition", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void TheMusicMaskCountsOnceTheRadioIsSeen()
+    {
+        AlbertMaskPuzzle masks = null;
+        PickUpInteractable musicMask = null;
+        PlaceInteractable musicPlace = null;
+        ChangeCameraView2D toRadio = null;
+        Host.Build(() =>
+        {
+            Camera cam = Rooms.Camera3D();
+            var hud = new GameObject("HUD", typeof(Canvas), typeof(GraphicRaycaster));
+            hud.AddComponent<UIRaycast>();
+            hud.AddComponent<SelectionManager>();
+            hud.AddComponent<InventorySystem>();
+            new GameObject("Interactables").AddComponent<InteractablesManager>().interactables = new List<InteractableBase>();
+            var frame = new GameObject("Slot", typeof(Image));
+            frame.transform.SetParent(hud.transform, false);
+            frame.transform.position = new Vector3(100, 100, 0);
+            slot = new GameObject("Item", typeof(Image)).AddComponent<UIInteractable>();
+            slot.transform.SetParent(frame.transform, false);
+            new GameObject("Picture", typeof(Image)).transform.SetParent(slot.transform, false);
+            hud.AddComponent<InventoryVisualiser2D>().inventoryRenderers = new List<UIInteractable> { slot };
+            Camera2DView View(string name, float x)
+            {
+                var v = new GameObject(name).AddComponent<Camera2DView>();
+                v.transform.position = new Vector3(x, 0, -10);
+                return v;
+            }
+            Camera2DView albertView = View("Albert", 0), radioView = View("Radio", 20), bloodView = View("Blood", -20);
+            albertView.rightView = radioView;
+            radioView.leftView = albertView;
+            Cameras(cam, albertView);
+            toRadio = Rooms.Box("ToRadio", new Vector3(2, -2, 0)).AddComponent<ChangeCameraView2D>();
+            toRadio.direction = E_ViewDirection.Right;
+            toRadio.view = radioView;
+
+            SettingsButton();
+            var music = new GameObject("Music", typeof(AudioSource), typeof(AudioSource)).AddComponent<MusicManager>();
+            Set(music, "menuMusic", music.GetComponents<AudioSource>()[0]);
+            Set(music, "levelMusic", music.GetComponents<AudioSource>()[1]);
+            var mood = new GameObject("Mood", typeof(Volume)).AddComponent<MoodEnhancer2D>();
+            Set(mood, "vignette", new GameObject("Vignette").AddComponent<Image>());
+            Set(mood, "flickerImg", new GameObject("Flicker").AddComponent<Image>());
+            Set(mood, "postFXVolume", mood.GetComponent<Volume>());
+            var radio = Rooms.Box("Radio", new Vector3(20, 0, 0)).AddComponent<RadioInteractable>();
+            radio.gameObject.AddComponent<AudioSource>();
+            Set(radio, "myInteractAudio", Rooms.Sound());
+            Set(radio, "visual", new GameObject("RadioVisual").transform);
+            Set(radio, "letterPrefab", new GameObject("Letter", typeof(TMPro.TextMeshPro)));
+            new GameObject("Box").AddComponent<AlbertBoxPuzzle>().interactables = new List<InteractableBase>();
+
+            PickUpInteractable Mask(string name, float x)
+            {
+                var m = Rooms.Box(name, new Vector3(x, -3, 0)).AddComponent<PickUpInteractable>();
+                m.Name = name;
+                Set(m, "demoMode", true);
+                return m;
+            }
+            PlaceInteractable Face(string wants, float x)
+            {
+                var p = Rooms.Box(wants + "Place", new Vector3(x, 1, 0)).AddComponent<PlaceInteractable>();
+                p.ObjectName = wants;
+                p.InteractablesToEnable = new List<InteractableBase>();
+                p.RenderersToEnable = new List<Renderer>();
+                return p;
+            }
+            PickUpInteractable deer = Mask("DeerMask", -2), snow = Mask("SnowMask", 2);
+            musicMask = Mask("MusicMask", 0);
+            musicPlace = Face("MusicMask", 0);
+            var takeOff = Rooms.Box("TakeOff", new Vector3(0, 3, 0)).AddComponent<ButtonInteractable>();
+            takeOff.enabled = false;
+            masks = new GameObject("Albert", typeof(AudioSource)).AddComponent<AlbertMaskPuzzle>();
+            masks.interactables = new List<InteractableBase> { Face("DeerMask", -2), musicPlace, Face("SnowMask", 2), takeOff };
+            foreach (var (field, mask) in new[] { ("deerMask", deer), ("musicMask", musicMask), ("snowMask", snow),
+                ("bloodMaskPickup", deer), ("musicMaskPickup", musicMask), ("snowMaskPickup", snow) })
+                Set(masks, field, mask);
+            Set(masks, "cubePlace", Rooms.Box("CubePlace", new Vector3(4, 1, 0)).AddComponent<PlaceInteractable>());
+            foreach (string go in new[] { "bloodDrip", "oldBody", "normalStanding", "dancingStanding", "music" })
+                Set(masks, go, new GameObject(go));
+            Set(masks, "eyeRenderer", new GameObject("Eye").AddComponent<SpriteRenderer>());
+            Set(masks, "musicMaskSmall", new GameObject("MusicMaskSmall").AddComponent<SpriteRenderer>());
+            Set(masks, "danceObjects", new List<Transform>());
+            Set(masks, "myView", albertView);
+            Set(masks, "radioView", radioView);
+            Set(masks, "bloodView", bloodView);
+        });
+        Host.Frame();
+
+        Rooms.Click(musicMask.transform.position);
+        Host.Run(0.5f);
+        Vector3 to = Camera.main.WorldToScreenPoint(musicPlace.transform.position);
+        Host.Pointer(slot.transform.position.x, slot.transform.position.y);
+        Host.Press();
+        Host.Frame();
+        Host.Pointer(to.x, to.y);
+        Host.Run(0.3f);
+        Host.Release();
+        Host.Run(2.5f);
+        Assert.Equal(2, masks.CurrentPuzzleStep);
+
+        // With Albert dancing to the music mask, looking at the radio counts the music as heard.
+        Rooms.Click(toRadio.transform.position);
+        Host.Run(1f);
+        Assert.Equal(3, masks.CurrentPuzzleStep);
+    }
+
+    UIInteractable slot;
+
+    static void Cameras(Camera cam, Camera2DView start)
+    {
+        var cameras = cam.gameObject.AddComponent<CameraManager2D>();
+        Set(cameras, "startView", start);
+        Set(cameras, "curve", AnimationCurve.Linear(0, 0, 1, 1));
+        Set(cameras, "curveBack", AnimationCurve.Linear(0, 0, 1, 1));
+        Set(cameras, "fadeImage", new GameObject("Fade", typeof(Image)).GetComponent<Image>());
+        foreach (string arrow in new[] { "rightArrow", "leftArrow", "UpArrow", "DownArrow" })
+            Set(cameras, arrow, new GameObject(arrow, typeof(Image)));
+    }
+
+    // The settings button the HUD holds; its menu stays closed.
+    static void SettingsButton()
+    {
+        var settings = new GameObject("Settings", typeof(RectTransform), typeof(Image), typeof(Button));
+        var menu = new GameObject("SettingsMenu").AddComponent<SettingBaseMenu>();
+        menu.enabled = false;
+        Set(menu, "settings", settings.GetComponent<RectTransform>());
     }
 }

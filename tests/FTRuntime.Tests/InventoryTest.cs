@@ -55,14 +55,13 @@ public class InventoryTest : EngineTest
         return spot;
     }
 
-    // Presses at a screen point, drags to a world point and lets go there.
-    static void Drag(Vector2 from, Vector3 worldPoint)
+    // Presses at a screen point, drags to another and lets go there.
+    static void Drag(Vector2 from, Vector2 to)
     {
         Host.Pointer(from.x, from.y);
         Host.Press();
         Host.Frame();
-        Vector3 p = Camera.main.WorldToScreenPoint(worldPoint);
-        Host.Pointer(p.x, p.y);
+        Host.Pointer(to.x, to.y);
         Host.Run(0.3f);
         Host.Release();
         Host.Frame();
@@ -103,7 +102,7 @@ public class InventoryTest : EngineTest
         Assert.Same(slots[0], SelectionManager.instance.SelectedElement);
         Assert.Equal("Look closer.", description.text);
 
-        Drag(slots[0].transform.position, keyhole.transform.position);
+        Drag(slots[0].transform.position, Camera.main.WorldToScreenPoint(keyhole.transform.position));
         Host.Run(0.5f);
         Assert.DoesNotContain(key, InventorySystem.instance.interactables);
         Assert.Null(slots[0].myInteractable);
@@ -111,9 +110,13 @@ public class InventoryTest : EngineTest
         Assert.True(opened);
 
         // The gem dropped on a spot that wants a crown stays in the inventory, unselected.
-        Drag(slots[1].transform.position, pedestal.transform.position);
+        Drag(slots[1].transform.position, Camera.main.WorldToScreenPoint(pedestal.transform.position));
         Assert.False(pedestal.GetIsFinished());
         Assert.Same(gem, slots[1].myInteractable);
         Assert.Null(SelectionManager.instance.SelectedElement);
+
+        // Dragged onto an empty slot, the gem moves to that slot.
+        Drag(slots[1].transform.position, slots[2].transform.position);
+        Assert.Equal(new[] { null, null, gem }, slots.Select(s => s.myInteractable));
     }
 }

@@ -15,9 +15,9 @@ public class LabPowerTest : EngineTest
 
     static GameObject Sprite(string name, Vector3 position, params System.Type[] components)
     {
-        var go = Rooms.Box(name, position);
-        Object.Destroy(go.GetComponent<MeshRenderer>());
-        go.AddComponent<SpriteRenderer>();
+        var go = new GameObject(name, typeof(BoxCollider), typeof(SpriteRenderer), typeof(AudioSource));
+        go.transform.position = position;
+        go.GetComponent<BoxCollider>().size = Vector3.one * 0.5f;
         foreach (System.Type c in components) go.AddComponent(c);
         return go;
     }

@@ -1,8 +1,12 @@
 // Job: the radio (RadioInteractable with its RadioSlideInteractable indicator): dragging the dial to a
-// station plays its tune and shows its notes, at the variant's own positions.
+// station plays its tune and shows its notes, at the variant's own positions, and Harvey shows up on
+// his own station; the level music is turned down while the radio's view is shown. The right door
+// (OpenRightDoorPuzzle): the key placed in its lock, near or from the zoomed-out view, and turned opens it.
+using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.UI;
 using Xunit;
 
@@ -12,6 +16,20 @@ public class RadioDoorsTest : EngineTest
     RadioSlideInteractable indicator;
     AudioClip houseTrack;
     GameObject harvey;
+    AudioMixer music;
+    ChangeCameraView2D toRadio;
+
+    // The 2D camera rig on the main camera, starting in the given view.
+    static void Views2D(Camera cam, Camera2DView start)
+    {
+        var cameras = cam.gameObject.AddComponent<CameraManager2D>();
+        Set(cameras, "startView", start);
+        Set(cameras, "curve", new AnimationCurve());
+        Set(cameras, "curveBack", new AnimationCurve());
+        Set(cameras, "fadeImage", new GameObject("Fade", typeof(Image)).GetComponent<Image>());
+        foreach (string arrow in new[] { "rightArrow", "leftArrow", "UpArrow", "DownArrow" })
+            Set(cameras, arrow, new GameObject(arrow, typeof(Image)));
+    }
 
     void BuildRadio(int variant)
     {
@@ -19,15 +37,14 @@ public class RadioDoorsTest : EngineTest
         {
             Camera cam = Rooms.Camera3D();
             new GameObject("Token").AddComponent<GameTokenManager>().id = variant;
+            new GameObject("Serializer").AddComponent<Serializer>().TurnOffSerialiser = false;
             var view = new GameObject("Radio View").AddComponent<Camera2DView>();
-            view.transform.position = cam.transform.position;
-            var cameras = cam.gameObject.AddComponent<CameraManager2D>();
-            Set(cameras, "startView", view);
-            Set(cameras, "curve", new AnimationCurve());
-            Set(cameras, "curveBack", new AnimationCurve());
-            Set(cameras, "fadeImage", new GameObject("Fade", typeof(Image)).GetComponent<Image>());
-            foreach (string arrow in new[] { "rightArrow", "leftArrow", "UpArrow", "DownArrow" })
-                Set(cameras, arrow, new GameObject(arrow, typeof(Image)));
+            var hall = new GameObject("Hall View").AddComponent<Camera2DView>();
+            view.transform.position = hall.transform.position = cam.transform.position;
+            view.backView = hall;
+            toRadio = Rooms.Box("Radio Corner", new Vector3(0, -3, 0)).AddComponent<ChangeCameraView2D>();
+            toRadio.view = view;
+            Views2D(cam, view);
 
             var rose = new GameObject("Rose Old").AddComponent<RoseOldPuzzle>();
             harvey = new GameObject("Harvey");
@@ -49,6 +66,7 @@ public class RadioDoorsTest : EngineTest
             Set(dial, "smallRadio", new GameObject("Small Radio").transform);
             Set(dial, "letterPrefab", letter);
             Set(dial, "myView", view);
+            Set(dial, "music", music = new AudioMixer());
             Set(dial, "myInteractAudio", Rooms.Sound());
             houseTrack = Host.MakeAudioClip("house", 30f);
             Set(dial, "Housetrack", houseTrack);
@@ -101,5 +119,145 @@ public class RadioDoorsTest : EngineTest
         Assert.True(harvey.activeSelf);
         Turn(0.1f);
         Assert.False(harvey.activeSelf);
+    }
+
+    [Fact]
+    public void TheLevelMusicIsTurnedDownInTheRadiosView()
+    {
+        BuildRadio(0);
+        Serializer.instance.ChangeSetting("MusicVolume", "0.5");
+        Turn(0.5f);
+        AudioSource tune = dial.GetComponent<AudioSource>();
+
+        Host.Scroll(-1);
+        Host.Frame();
+        Host.Scroll(0);
+        Host.Run(1.5f);
+        Assert.True(music.GetFloat("MusicVolume", out float away));
+        Assert.Equal(20 * Mathf.Log10(0.5f), away, 3);
+        Assert.Equal(0f, tune.volume, 3);
+
+        Rooms.Click(toRadio.transform.position);
+        Host.Run(1f);
+        music.GetFloat("MusicVolume", out float near);
+        Assert.Equal(20 * Mathf.Log10(0.0001f * 0.5f), near, 3);
+        Assert.Equal(0.35f, tune.volume, 3);
+    }
+
+    OpenRightDoorPuzzle door;
+    PlaceInteractable keyhole, farKeyhole;
+    RotateInteractable lockTurn;
+    PickUpInteractable key;
+    UIInteractable slot;
+    GameObject oldDoor, newDoor;
+
+    void BuildDoor(int savedStep = 0)
+    {
+        Host.Build(() =>
+        {
+            Camera cam = Rooms.Camera3D();
+            var view = new GameObject("Door View").AddComponent<Camera2DView>();
+            var hall = new GameObject("Hall View").AddComponent<Camera2DView>();
+            view.transform.position = hall.transform.position = cam.transform.position;
+            Views2D(cam, view);
+            var hud = new GameObject("HUD", typeof(Canvas), typeof(GraphicRaycaster), typeof(UIRaycast), typeof(SelectionManager), typeof(InventorySystem));
+            new GameObject("Interactables").AddComponent<InteractablesManager>().interactables = new List<InteractableBase>();
+            var frame = new GameObject("Slot", typeof(Image));
+            frame.transform.SetParent(hud.transform, false);
+            frame.transform.position = new Vector3(100, 100, 0);
+            slot = new GameObject("Item", typeof(Image)).AddComponent<UIInteractable>();
+            slot.transform.SetParent(frame.transform, false);
+            new GameObject("Picture", typeof(Image)).transform.SetParent(slot.transform, false);
+            hud.AddComponent<InventoryVisualiser2D>().inventoryRenderers = new List<UIInteractable> { slot };
+
+            key = Rooms.Box("Key", new Vector3(-3, 2, 0)).AddComponent<PickUpInteractable>();
+            key.Name = "Key";
+            Set(key, "demoMode", true);
+            PlaceInteractable Lock(string name, Vector3 at)
+            {
+                var spot = new GameObject(name, typeof(BoxCollider), typeof(SpriteRenderer)).AddComponent<PlaceInteractable>();
+                spot.transform.position = at;
+                spot.ObjectName = "Key";
+                spot.InteractablesToEnable = new List<InteractableBase>();
+                spot.RenderersToEnable = new List<Renderer>();
+                return spot;
+            }
+            keyhole = Lock("Keyhole", new Vector3(2, 0, 0));
+            farKeyhole = Lock("Keyhole Far", new Vector3(-2, 0, 0));
+            lockTurn = Rooms.Box("Key Turn", new Vector3(2, -2, 0), 1f).AddComponent<RotateInteractable>();
+            lockTurn.enabled = false;
+            Set(lockTurn, "rotationAxis", Vector3.forward);
+            Set(lockTurn, "targetRotation", new Vector3(0, 0, 90));
+            Set(lockTurn, "maximumRotation", new Vector3(0, 0, 90));
+            oldDoor = Rooms.Box("Old Door", new Vector3(0, 3, 0));
+            oldDoor.AddComponent<SpriteRenderer>();
+            oldDoor.AddComponent<ChangeCameraView2D>();
+            newDoor = new GameObject("New Door");
+            newDoor.SetActive(false);
+
+            door = new GameObject("Right Door").AddComponent<OpenRightDoorPuzzle>();
+            new GameObject("Lock Sound", typeof(AudioSource)).transform.SetParent(door.transform, false);
+            door.interactables = new List<InteractableBase> { keyhole, lockTurn };
+            door.Id = "right-door";
+            Set(door, "cameraNodes", new List<CameraNode>());
+            foreach (var (field, value) in new (string, object)[] { ("thisView", view), ("backView", hall), ("oldDoor", oldDoor),
+                ("keyoldDoor", new GameObject("Key Door").AddComponent<SpriteRenderer>().gameObject), ("newDoor", newDoor),
+                ("zoomedOutInteractable", farKeyhole), ("openEvent", Rooms.Sound()), ("lastKeySound", Rooms.Sound()) })
+                Set(door, field, value);
+        });
+        Host.Frame();
+        if (savedStep > 0)
+        {
+            door.CurrentPuzzleStep = savedStep;
+            door.Initialize();
+        }
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void TheKeyPlacedAndTurnedOpensTheRightDoor(bool fromAfar)
+    {
+        BuildDoor();
+        Rooms.Click(key.transform.position);
+        Host.Run(0.5f);
+        Assert.Same(key, slot.myInteractable);
+
+        Vector3 to = Camera.main.WorldToScreenPoint((fromAfar ? farKeyhole : keyhole).transform.position);
+        Host.Pointer(100, 100);
+        Host.Press();
+        Host.Frame();
+        Host.Pointer(to.x, to.y);
+        Host.Run(0.3f);
+        Host.Release();
+        Host.Run(0.5f);
+        Assert.Equal(1, door.CurrentPuzzleStep);
+        Assert.True(lockTurn.enabled);
+        Assert.Null(slot.myInteractable);
+
+        // A quarter turn of the key, gripped at its right edge.
+        Vector3 centre = Camera.main.WorldToScreenPoint(lockTurn.transform.position);
+        float radius = Camera.main.WorldToScreenPoint(lockTurn.transform.position + Vector3.right * 0.4f).x - centre.x;
+        Host.Pointer(centre.x + radius, centre.y);
+        Host.Press();
+        for (int a = 0; a <= 90; a += 3)
+        {
+            Host.Pointer(centre.x + radius * Mathf.Cos(a * Mathf.Deg2Rad), centre.y + radius * Mathf.Sin(a * Mathf.Deg2Rad));
+            Host.Frame();
+        }
+        Host.Run(0.5f);
+        Host.Release();
+        Host.Run(1f);
+        Assert.Equal(2, door.CurrentPuzzleStep);
+        Assert.False(oldDoor.GetComponent<SpriteRenderer>().enabled);
+        Assert.False(oldDoor.GetComponent<ChangeCameraView2D>().enabled);
+        Assert.True(newDoor.activeSelf);
+
+        Assert.Empty(Host.Errors);
+        Host.Reset();
+        BuildDoor(savedStep: 2);
+        Assert.False(keyhole.enabled);
+        Assert.False(oldDoor.GetComponent<SpriteRenderer>().enabled);
+        Assert.True(newDoor.activeSelf);
     }
 }

@@ -1,5 +1,6 @@
 // Job: interactable controls, the rotations family: a dial turned by the pointer past its target
-// angle completes once and one turned short does not; a crank adds up its turn over several grabs.
+// angle completes once and one turned short does not; a crank adds up its turn over several grabs,
+// a snapping dial rests on its stops, a key must be turned twice round in one grab.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -49,12 +50,20 @@ public class RotateControlsTest : EngineTest
     {
         RotateInteractable past = null, shortOne = null;
         RotateReleaseInteractable crank = null;
+        KeyRotateInteractable key = null;
+        RotateSnapInteractable snap = null;
         Host.Build(() =>
         {
             Rooms.Camera3D();
             past = Rotate("Past", new Vector3(-2, 0, 0));
             shortOne = Rotate("Short", new Vector3(0, 0, 0));
             crank = Dial<RotateReleaseInteractable>("Crank", new Vector3(2, 0, 0));
+            key = Dial<KeyRotateInteractable>("Key", new Vector3(0, -2, 0));
+            Set(key, "hinge", new GameObject("Hinge").transform);
+            snap = Dial<RotateSnapInteractable>("Snap", new Vector3(-2, -2, 0));
+            Set(snap, "maximumRotation", new Vector3(0, 0, 180));
+            Set(snap, "amountOptions", 5);
+            snap.targetIndex = 2;
         });
         Host.Frame();
 
@@ -64,7 +73,25 @@ public class RotateControlsTest : EngineTest
         Assert.Equal(90f, past.transform.localEulerAngles.z, 1);
         Assert.InRange(shortOne.GetCurrentRotation(), 40f, 50f);
 
+        // A snapping dial rests on the nearest of its five stops and is right only on its target stop.
+        Turn(snap.transform, 30);
+        Host.Run(0.5f);
+        Assert.False(snap.isCorrect);
+        Assert.Equal(45f, snap.transform.localEulerAngles.z, 0);
+        Turn(snap.transform, 50);
+        Host.Run(0.5f);
+        Assert.True(snap.isCorrect);
+        Assert.Equal(90f, snap.transform.localEulerAngles.z, 0);
+
+        // A crank turned in short grabs adds them up to its two full turns.
         for (int grab = 0; grab < 8; grab++) Turn(crank.transform, 100);
         Assert.Equal(new[] { "Past:True", "Crank:True" }, reports);
+
+        // A key turned one and a half times springs back; turned twice round in one grab, it opens.
+        Turn(key.transform, 540);
+        Host.Run(1f);
+        Assert.Equal(0f, key.transform.localEulerAngles.z, 1);
+        Turn(key.transform, 760);
+        Assert.Equal(new[] { "Past:True", "Crank:True", "Key:True" }, reports);
     }
 }

@@ -20,10 +20,9 @@ public class SerializerTest : EngineTest
         swab = Rooms.Box("Swab", new Vector3(-1, 0, 0)).AddComponent<ToggleActive>();
         nose = Rooms.Box("Nose", new Vector3(0, 0, 0)).AddComponent<ButtonInteractable>();
         blood = Rooms.Box("Blood", new Vector3(1, 0, 0)).AddComponent<ButtonInteractable>();
-        foreach (var (i, id) in new[] { (0, "swab"), (1, "nose"), (2, "blood") })
+        foreach (InteractableBase it in new InteractableBase[] { swab, nose, blood })
         {
-            InteractableBase it = new InteractableBase[] { swab, nose, blood }[i];
-            it.Id = id;
+            it.Id = it.name;
             Set(it, "myInteractAudio", Rooms.Sound());
             it.gameObject.AddComponent<SpriteRenderer>().enabled = false;
         }
@@ -80,7 +79,7 @@ public class SerializerTest : EngineTest
         Rooms.Click(nose.transform.position);
         Host.Run(1.2f);
         Assert.Equal(2, puzzle.CurrentPuzzleStep);
-        Assert.True(System.IO.File.Exists(dataFolder + "/Serialization/SaveFiles/Room/AutoSave/Puzzles.json"));
+        Assert.Contains("\"Id\":\"Blood\"", System.IO.File.ReadAllText(dataFolder + "/Serialization/SaveFiles/Room/AutoSave/Interactables.json"));
 
         Serializer.instance.ChangeSetting("MusicVolume", 0.25);
         LoadThroughChapterLoader();
@@ -88,6 +87,7 @@ public class SerializerTest : EngineTest
         Assert.Equal(2, puzzle.CurrentPuzzleStep);
         Assert.False(swab.enabled);
         Assert.True(nose.enabled && blood.enabled);
+        Assert.Equal(-1.5f, blood.transform.localPosition.y, 2);
         Assert.Equal(0.25, Serializer.instance.GetSetting("MusicVolume"));
     }
 

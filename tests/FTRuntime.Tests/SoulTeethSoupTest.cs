@@ -1,6 +1,8 @@
-// Job: soul, teeth and soup (SpoonPuzzle): once the mask puzzle activates it, pressing the corner
-// frees the scroll, sliding the scroll aside frees the spoon, taking it ends the puzzle; the saved step is restored.
+// Job: soul, teeth and soup. SpoonPuzzle: once the mask puzzle activates it, pressing the corner frees
+// the scroll, sliding the scroll aside frees the spoon, taking it ends the puzzle. Tooth2DPuzzle: the six
+// sliders set to the variant's code open the shutter and free the chalk. Saved steps are restored.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -109,5 +111,83 @@ public class SoulTeethSoupTest : EngineTest
         Assert.Equal(new Vector3(1.582f, -1.1f, 0), scroll.transform.localPosition);
         Assert.False(spoon.enabled);
         Assert.False(spoon.GetComponent<SpriteRenderer>().enabled);
+    }
+
+    Tooth2DPuzzle tooth;
+    List<IndexSliderInteractable> sliders;
+    Transform shutter;
+    PickUp2DInteractable chalk;
+
+    void BuildToothRoom(int variant, int savedStep = 0)
+    {
+        Host.Build(() =>
+        {
+            Rooms.Camera3D();
+            new GameObject("Token").AddComponent<GameTokenManager>().id = variant;
+            new GameObject("Managers", typeof(InteractablesManager), typeof(InventorySystem));
+            sliders = Enumerable.Range(0, 6).Select(i =>
+            {
+                var slider = Sprite<IndexSliderInteractable>("Slider" + i, new Vector3(i - 2.5f, 0, 0));
+                slider.moveDirection = Vector2.right;
+                slider.minimalDisplacement = slider.currentDisplacement = slider.transform.localPosition;
+                slider.maximumDisplacement = slider.transform.localPosition + new Vector3(0.15f, 0, 0);
+                Set(slider, "options", 3);
+                return slider;
+            }).ToList();
+            chalk = Sprite<PickUp2DInteractable>("Chalk", new Vector3(0, 2.5f, 0));
+            chalk.RenderersToDisable = new List<Renderer>();
+            shutter = new GameObject("Shutter").transform;
+
+            tooth = new GameObject("Tooth Puzzle", typeof(AudioSource)).AddComponent<Tooth2DPuzzle>();
+            tooth.interactables = sliders.Cast<InteractableBase>().ToList();
+            tooth.Id = "tooth";
+            Set(tooth, "cameraNodes", new List<CameraNode>());
+            Set(tooth, "door", shutter);
+            Set(tooth, "otherDoor", new GameObject("Other Shutter"));
+            Set(tooth, "chalk", chalk);
+            Set(tooth, "piecesParent", new GameObject("Pieces"));
+            Set(tooth, "otherSliders", sliders.Select(s => new GameObject("Other Slider").transform).ToList());
+            Set(tooth, "shutterOpen", Rooms.Sound());
+        });
+        Host.Frame();
+        if (savedStep > 0)
+        {
+            tooth.CurrentPuzzleStep = savedStep;
+            tooth.Initialize();
+        }
+    }
+
+    /// Slides each slider to the given notch (of three) from where it stands.
+    void SetSliders(int[] notches)
+    {
+        for (int i = 0; i < 6; i++)
+            Drag(sliders[i].transform, (notches[i] - sliders[i].CurrentIndex) * Screen.width / 16f);
+    }
+
+    [Theory]
+    [InlineData(0, new[] { 1, 0, 2, 0, 1, 1 }, new[] { 2, 0, 1, 1, 0, 2 })]
+    [InlineData(1, new[] { 2, 0, 1, 1, 0, 2 }, new[] { 1, 0, 2, 0, 1, 1 })]
+    public void TheVariantsCodeOpensTheShutter(int variant, int[] code, int[] otherCode)
+    {
+        BuildToothRoom(variant);
+        SetSliders(otherCode);
+        Assert.Equal(otherCode, sliders.Select(s => s.CurrentIndex));
+        Assert.Equal(0, tooth.CurrentPuzzleStep);
+        Assert.False(chalk.enabled);
+
+        SetSliders(code);
+        Host.Run(3f);
+        Assert.Equal(1, tooth.CurrentPuzzleStep);
+        Assert.Equal(-3.158f, shutter.localPosition.y, 3);
+        Rooms.Click(chalk.transform.position);
+        Host.Run(0.5f);
+        Assert.Equal(2, tooth.CurrentPuzzleStep);
+
+        Assert.Empty(Host.Errors);
+        Host.Reset();
+        BuildToothRoom(variant, savedStep: 2);
+        Host.Run(0.5f);
+        Assert.Equal(-3.158f, shutter.localPosition.y, 3);
+        Assert.False(chalk.GetComponent<SpriteRenderer>().enabled);
     }
 }

@@ -1,5 +1,5 @@
-// Job: 2D view navigation: CameraManager2D moves between linked Camera2DView views by a press on
-// a ChangeCameraView2D hotspot and by horizontal drags past its threshold, behind its fade.
+// Job: 2D view navigation: CameraManager2D moves between linked Camera2DView views by presses on
+// ChangeCameraView2D hotspots and arrows and by horizontal drags past its threshold, behind its fade.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -21,7 +21,7 @@ public class ViewNavigation2DTest : EngineTest
     }
 
     [Fact]
-    public void AHotspotAndALongDragChangeTheViewAndAShortDragDoesNot()
+    public void HotspotsArrowsAndLongDragsChangeTheViewAndAShortDragDoesNot()
     {
         CameraManager2D cameras = null;
         Camera2DView hall = null, kitchen = null, study = null;
@@ -53,8 +53,21 @@ public class ViewNavigation2DTest : EngineTest
             Set(cameras, "curve", AnimationCurve.Linear(0, 0, 1, 1));
             Set(cameras, "curveBack", AnimationCurve.Linear(0, 0, 1, 1));
             Set(cameras, "fadeImage", new GameObject("Fade", typeof(Image)).GetComponent<Image>());
-            foreach (string arrow in new[] { "rightArrow", "leftArrow", "UpArrow", "DownArrow" })
-                Set(cameras, arrow, new GameObject(arrow, typeof(Image)));
+
+            // The HUD's arrows, each a ChangeCameraView2D toward its side.
+            var hud = new GameObject("HUD", typeof(Canvas), typeof(GraphicRaycaster));
+            hud.AddComponent<UIRaycast>();
+            var sides = new[] { E_ViewDirection.Right, E_ViewDirection.Left, E_ViewDirection.Up, E_ViewDirection.Down };
+            string[] fields = { "rightArrow", "leftArrow", "UpArrow", "DownArrow" };
+            for (int i = 0; i < 4; i++)
+            {
+                var arrow = new GameObject(fields[i], typeof(Image)).AddComponent<ChangeCameraView2D>();
+                arrow.transform.SetParent(hud.transform, false);
+                arrow.transform.position = new Vector3(100 + 120 * i, 100, 0);
+                arrow.direction = sides[i];
+                Set(arrow, "caster", hud.GetComponent<GraphicRaycaster>());
+                Set(cameras, fields[i], arrow.gameObject);
+            }
         });
         Host.Frame();
         var changes = new List<Camera2DView>();
@@ -72,8 +85,16 @@ public class ViewNavigation2DTest : EngineTest
         Assert.Same(hall, cameras.GetCurrentView());
         Assert.Equal(hall.transform.position, cameras.transform.position);
 
-        Drag(Screen.width / 8f);
-        Assert.Same(hall, cameras.GetCurrentView());
-        Assert.Equal(new[] { kitchen, hall }, changes);
+        // The left arrow leads on to the study, where a short drag stays.
+        GameObject left = Get<GameObject>(cameras, "leftArrow");
+        Host.Click(left.transform.position.x, left.transform.position.y);
+        Host.Run(0.5f);
+        Assert.Same(study, cameras.GetCurrentView());
+        Assert.False(left.activeSelf);
+
+        Drag(-Screen.width / 8f);
+        Assert.Same(study, cameras.GetCurrentView());
+        Assert.Equal(study.transform.position, cameras.transform.position);
+        Assert.Equal(new[] { kitchen, hall, study }, changes);
     }
 }

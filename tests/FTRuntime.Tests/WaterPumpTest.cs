@@ -1,5 +1,6 @@
-// Job: water and pump (EndPumpPuzzle2D): with the power on, pumping the eight valves in the order of a
-// sequence fills the soul machine's blood and opens the hatch; a wrong valve stops the pump; the saved step is restored.
+// Job: water and pump (ValvePuzzle, EndPumpPuzzle2D): the wheel placed on the valve and turned opens the
+// pump's hatch; with the power on, pumping the eight valves in the order of a sequence fills the soul
+// machine's blood; a wrong valve stops the pump; the saved steps are restored.
 using System.Collections.Generic;
 using System.Linq;
 using FTRuntime;
@@ -18,6 +19,11 @@ public class WaterPumpTest : EngineTest
     Sprite beeSprite;
     List<Sprite> hints;
     Transform topDoor;
+    ValvePuzzle valve;
+    PickUpInteractable wheel;
+    PlaceInteractable wheelSpot;
+    RotateInteractable wheelTurn;
+    UIInteractable slot;
 
     static ButtonInteractable Button(string name, Vector3 position, Transform parent = null)
     {
@@ -97,7 +103,7 @@ public class WaterPumpTest : EngineTest
             Set(pump, "bloodRenderer", bloodJug.GetComponent<SpriteRenderer>());
             Set(pump, "bloodRendererLine", new GameObject("Line", typeof(AudioSource)).AddComponent<SpriteRenderer>());
             Set(pump, "topDoor", topDoor);
-            Set(pump, "currentView", Button("Zoom", new Vector3(0, -4, 0)).gameObject.AddComponent<ChangeCameraView2D>());
+            Set(pump, "currentView", Rooms.Box("Zoom", new Vector3(0, -4, 0)).AddComponent<ChangeCameraView2D>());
             Set(pump, "pipe", pipe);
             Set(pump, "pressureAudio", new GameObject("Pressure").AddComponent<AudioSource>());
             Set(pump, "hatchSource", new GameObject("Hatch").AddComponent<AudioSource>());
@@ -106,10 +112,44 @@ public class WaterPumpTest : EngineTest
             foreach (string sound in new[] { "powerSwitch", "plungerFail", "pressureDrop", "plungerRumble", "bloodJugFill", "bloodJugEmpty", "hatchOpen" })
                 Set(pump, sound, Rooms.Sound());
             Set(pump, "plungerPress", press);
+
+            // The valve room beside it, and the inventory the wheel goes through.
+            var hud = new GameObject("HUD", typeof(Canvas), typeof(GraphicRaycaster), typeof(UIRaycast), typeof(SelectionManager), typeof(InventorySystem));
+            new GameObject("Interactables").AddComponent<InteractablesManager>().interactables = new List<InteractableBase>();
+            var frame = new GameObject("Slot", typeof(Image));
+            frame.transform.SetParent(hud.transform, false);
+            frame.transform.position = new Vector3(100, 100, 0);
+            slot = new GameObject("Item", typeof(Image)).AddComponent<UIInteractable>();
+            slot.transform.SetParent(frame.transform, false);
+            new GameObject("Picture", typeof(Image)).transform.SetParent(slot.transform, false);
+            hud.AddComponent<InventoryVisualiser2D>().inventoryRenderers = new List<UIInteractable> { slot };
+            wheel = Rooms.Box("Wheel", new Vector3(5, 3, 0)).AddComponent<PickUpInteractable>();
+            wheel.Name = "Wheel";
+            Set(wheel, "demoMode", true);
+            wheelSpot = Rooms.Box("Valve Stem", new Vector3(5, 1, 0)).AddComponent<PlaceInteractable>();
+            wheelSpot.gameObject.AddComponent<SpriteRenderer>();
+            wheelSpot.ObjectName = "Wheel";
+            wheelSpot.InteractablesToEnable = new List<InteractableBase>();
+            wheelSpot.RenderersToEnable = new List<Renderer>();
+            wheelTurn = Rooms.Box("Valve Wheel", new Vector3(5, -1.5f, 0), 1f).AddComponent<RotateInteractable>();
+            Set(wheelTurn, "rotationAxis", Vector3.forward);
+            Set(wheelTurn, "targetRotation", new Vector3(0, 0, 90));
+            Set(wheelTurn, "maximumRotation", new Vector3(0, 0, 90));
+            wheelTurn.gameObject.SetActive(false);
+            valve = new GameObject("Valve").AddComponent<ValvePuzzle>();
+            valve.interactables = new List<InteractableBase> { wheelSpot, wheelTurn };
+            valve.Id = "valve";
+            Set(valve, "cameraNodes", new List<CameraNode>());
+            Set(valve, "backView", view);
+            Set(valve, "valveSmall", new GameObject("Valve Small"));
+            Set(valve, "bloodView", Rooms.Box("Blood View", new Vector3(5, -4, 0)).AddComponent<ChangeCameraView2D>());
+            Get<ChangeCameraView2D>(valve, "bloodView").enabled = false;
         });
         Host.Frame();
         if (savedStep > 0)
         {
+            valve.CurrentPuzzleStep = 2;
+            valve.Initialize();
             pump.CurrentPuzzleStep = savedStep;
             pump.Initialize();
         }
@@ -130,8 +170,33 @@ public class WaterPumpTest : EngineTest
     public void PumpingASequenceFillsTheBlood(int variant)
     {
         BuildPumpRoom(variant);
-        pump.Activate();
+        Rooms.Click(wheel.transform.position);
+        Host.Run(0.5f);
+        Vector3 to = Camera.main.WorldToScreenPoint(wheelSpot.transform.position);
+        Host.Pointer(100, 100);
+        Host.Press();
+        Host.Frame();
+        Host.Pointer(to.x, to.y);
+        Host.Run(0.3f);
+        Host.Release();
+        Host.Run(0.5f);
+        Assert.Equal(1, valve.CurrentPuzzleStep);
+        Assert.True(wheelTurn.isActiveAndEnabled);
+
+        // A quarter turn of the wheel, gripped at its right edge.
+        Vector3 centre = Camera.main.WorldToScreenPoint(wheelTurn.transform.position);
+        float radius = Camera.main.WorldToScreenPoint(wheelTurn.transform.position + Vector3.right * 0.4f).x - centre.x;
+        Host.Pointer(centre.x + radius, centre.y);
+        Host.Press();
+        for (int a = 0; a <= 90; a += 3)
+        {
+            Host.Pointer(centre.x + radius * Mathf.Cos(a * Mathf.Deg2Rad), centre.y + radius * Mathf.Sin(a * Mathf.Deg2Rad));
+            Host.Frame();
+        }
+        Host.Release();
         Host.Run(1f);
+        Assert.Equal(2, valve.CurrentPuzzleStep);
+        Assert.True(Get<ChangeCameraView2D>(valve, "bloodView").enabled);
         Assert.Equal(1, pump.CurrentPuzzleStep);
         Assert.Equal(-0.4f, topDoor.localPosition.y, 3);
 
@@ -161,6 +226,9 @@ public class WaterPumpTest : EngineTest
         Host.Reset();
         BuildPumpRoom(variant, savedStep: 3);
         Host.Run(1f);
+        Assert.True(wheelTurn.gameObject.activeSelf);
+        Assert.False(wheelTurn.enabled);
+        Assert.True(Get<ChangeCameraView2D>(valve, "bloodView").enabled);
         Assert.False(bloodJug.enabled);
         Assert.Equal(-7.911f, bloodJug.transform.localPosition.y, 3);
         Assert.Equal(0f, topDoor.localPosition.y, 3);
