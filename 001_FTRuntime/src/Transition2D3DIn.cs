@@ -119,7 +119,7 @@ public class Transition2D3DIn : MonoBehaviour
         while (timer < 2)
         {
             timer += Time.deltaTime;
-            master.SetFloat("MasterVolume", Mathf.Log10(1- (timer/2f)) * 20);
+            master.SetFloat("MasterVolume", Mathf.Log10(Mathf.Max(1- (timer/2f), 0.0001f)) * 20);
             yield return null;
         }
     }

@@ -99,7 +99,8 @@ namespace UnityEngine.UI
                 if (cross > 0f) pos = true;
                 else if (cross < 0f) neg = true;
             }
-            return !(pos && neg);
+            // A rect scaled to nothing holds no point.
+            return (pos || neg) && !(pos && neg);
         }
     }
 
