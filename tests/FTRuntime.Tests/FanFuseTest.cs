@@ -8,42 +8,9 @@ using Xunit;
 
 public class FanFuseTest : EngineTest
 {
-    List<UIInteractable> slots = new List<UIInteractable>();
-
-    // The HUD as a room holds it: inventory slots on a screen canvas read by UIRaycast.
-    void Inventory()
-    {
-        var hud = new GameObject("HUD", typeof(Canvas), typeof(GraphicRaycaster));
-        hud.AddComponent<UIRaycast>();
-        hud.AddComponent<SelectionManager>();
-        hud.AddComponent<InventorySystem>();
-        new GameObject("Interactables").AddComponent<InteractablesManager>().interactables = new List<InteractableBase>();
-        for (int i = 0; i < 2; i++)
-        {
-            var frame = new GameObject("Slot" + i, typeof(Image));
-            frame.transform.SetParent(hud.transform, false);
-            frame.transform.position = new Vector3(100 + 120 * i, 100, 0);
-            var slot = new GameObject("Item", typeof(Image)).AddComponent<UIInteractable>();
-            slot.transform.SetParent(frame.transform, false);
-            new GameObject("Picture", typeof(Image)).transform.SetParent(slot.transform, false);
-            slots.Add(slot);
-        }
-        hud.AddComponent<InventoryVisualiser2D>().inventoryRenderers = slots.ToList();
-    }
+    List<UIInteractable> slots;
 
     // Presses an inventory slot, drags it over a world point and lets go there.
-    static void DragFromSlot(UIInteractable slot, Vector3 worldPoint)
-    {
-        Host.Pointer(slot.transform.position.x, slot.transform.position.y);
-        Host.Press();
-        Host.Frame();
-        Vector3 p = Camera.main.WorldToScreenPoint(worldPoint);
-        Host.Pointer(p.x, p.y);
-        Host.Run(0.3f);
-        Host.Release();
-        Host.Frame();
-    }
-
     [Fact]
     public void ABatteryDroppedOnTheFanOpensItsDoorAndASavedFuseStepIsRestored()
     {
@@ -52,7 +19,7 @@ public class FanFuseTest : EngineTest
         Host.Build(() =>
         {
             Rooms.Camera3D();
-            Inventory();
+            slots = Rooms.Inventory(2);
             battery = Rooms.Box("Battery", new Vector3(-2, 0, 0)).AddComponent<PickUpInteractable>();
             battery.Name = "Battery";
             Set(battery, "demoMode", true);
@@ -95,11 +62,13 @@ public class FanFuseTest : EngineTest
         Host.Run(0.5f);
         Assert.Same(battery, slots[0].myInteractable);
 
-        DragFromSlot(slots[0], wrongSocket.transform.position);
+        Rooms.DragFromSlot(slots[0], wrongSocket.transform.position);
+        Host.Frame();
         Assert.False(wrongSocket.GetIsFinished());
         Assert.Contains(battery, InventorySystem.instance.interactables);
 
-        DragFromSlot(slots[0], socket.transform.position);
+        Rooms.DragFromSlot(slots[0], socket.transform.position);
+        Host.Frame();
         Host.Run(1f);
         Assert.True(socket.GetIsFinished());
         Assert.DoesNotContain(battery, InventorySystem.instance.interactables);

@@ -9,28 +9,7 @@ using Xunit;
 
 public class HouseAltarBookTest : EngineTest
 {
-    List<UIInteractable> slots = new List<UIInteractable>();
-
-    // The HUD as a room holds it: the inventory slots on a screen canvas.
-    void Inventory()
-    {
-        var hud = new GameObject("HUD", typeof(Canvas), typeof(GraphicRaycaster));
-        hud.AddComponent<UIRaycast>();
-        hud.AddComponent<SelectionManager>();
-        hud.AddComponent<InventorySystem>();
-        new GameObject("Interactables").AddComponent<InteractablesManager>().interactables = new List<InteractableBase>();
-        for (int i = 0; i < 2; i++)
-        {
-            var frame = new GameObject("Slot" + i, typeof(Image));
-            frame.transform.SetParent(hud.transform, false);
-            frame.transform.position = new Vector3(100 + 120 * i, 100, 0);
-            var slot = new GameObject("Item", typeof(Image)).AddComponent<UIInteractable>();
-            slot.transform.SetParent(frame.transform, false);
-            new GameObject("Picture", typeof(Image)).transform.SetParent(slot.transform, false);
-            slots.Add(slot);
-        }
-        hud.AddComponent<InventoryVisualiser2D>().inventoryRenderers = slots.ToList();
-    }
+    List<UIInteractable> slots;
 
     [Fact]
     public void TheBookPlacedOnTheAltarOpensItsPages()
@@ -44,7 +23,7 @@ public class HouseAltarBookTest : EngineTest
         Host.Build(() =>
         {
             Rooms.Camera3D();
-            Inventory();
+            slots = Rooms.Inventory(2);
             var bookGo = Rooms.Box("Book", new Vector3(-2, 0, 0));
             bookGo.AddComponent<SpriteRenderer>();
             book = bookGo.AddComponent<PickUpInteractable>();
@@ -80,14 +59,7 @@ public class HouseAltarBookTest : EngineTest
         Assert.Equal(1, bookInit.CurrentPuzzleStep);
         Assert.True(stand.enabled);
 
-        Vector3 slot = slots[0].transform.position;
-        Host.Pointer(slot.x, slot.y);
-        Host.Press();
-        Host.Frame();
-        Vector3 to = Camera.main.WorldToScreenPoint(stand.transform.position);
-        Host.Pointer(to.x, to.y);
-        Host.Run(0.3f);
-        Host.Release();
+        Rooms.DragFromSlot(slots[0], stand.transform.position);
         Host.Run(0.5f);
         Assert.Equal(2, bookInit.CurrentPuzzleStep);
         Assert.Equal(1, flesh.CurrentPuzzleStep);

@@ -11,39 +11,12 @@ using Xunit;
 
 public class HouseCoffeeTest : EngineTest
 {
-    List<UIInteractable> slots = new List<UIInteractable>();
-
-    // The HUD as a room holds it: inventory slots on a screen canvas.
-    void Inventory(int count)
-    {
-        var hud = new GameObject("HUD", typeof(Canvas), typeof(GraphicRaycaster));
-        hud.AddComponent<UIRaycast>();
-        hud.AddComponent<SelectionManager>();
-        hud.AddComponent<InventorySystem>();
-        new GameObject("Interactables").AddComponent<InteractablesManager>().interactables = new List<InteractableBase>();
-        for (int i = 0; i < count; i++)
-        {
-            var frame = new GameObject("Slot" + i, typeof(Image));
-            frame.transform.SetParent(hud.transform, false);
-            frame.transform.position = new Vector3(100 + 120 * i, 100, 0);
-            var slot = new GameObject("Item", typeof(Image)).AddComponent<UIInteractable>();
-            slot.transform.SetParent(frame.transform, false);
-            new GameObject("Picture", typeof(Image)).transform.SetParent(slot.transform, false);
-            slots.Add(slot);
-        }
-        hud.AddComponent<InventoryVisualiser2D>().inventoryRenderers = slots.ToList();
-    }
+    List<UIInteractable> slots;
 
     // Drags the item in a slot onto a spot in the room.
     static void DragOnto(UIInteractable slot, Component spot)
     {
-        Vector3 from = slot.transform.position, to = Camera.main.WorldToScreenPoint(spot.transform.position);
-        Host.Pointer(from.x, from.y);
-        Host.Press();
-        Host.Frame();
-        Host.Pointer(to.x, to.y);
-        Host.Run(0.3f);
-        Host.Release();
+        Rooms.DragFromSlot(slot, spot.transform.position);
         Host.Run(0.6f);
     }
 
@@ -58,7 +31,7 @@ public class HouseCoffeeTest : EngineTest
         Host.Build(() =>
         {
             Rooms.Camera3D();
-            Inventory(1);
+            slots = Rooms.Inventory(1);
             filter = Rooms.Box("Filter", new Vector3(-3, 0, 0)).AddComponent<PickUpInteractable>();
             filter.Name = "Filter";
             Set(filter, "demoMode", true);
@@ -162,7 +135,7 @@ public class HouseCoffeeTest : EngineTest
         Host.Build(() =>
         {
             Rooms.Camera3D();
-            Inventory(3);
+            slots = Rooms.Inventory(3);
             items = new[] { "Candle", "Candle", "Match" }.Select((name, i) =>
             {
                 var item = Rooms.Box(name, new Vector3(i * 2 - 2, -3, 0)).AddComponent<PickUpInteractable>();

@@ -97,29 +97,14 @@ public class HouseCoffinTest : EngineTest
         AlbertCoinPuzzle coins = null;
         List<PickUpInteractable> pickups = null;
         List<PlaceInteractable> eyes = null;
-        List<UIInteractable> slots = new List<UIInteractable>();
+        List<UIInteractable> slots = null;
         ChangeCameraView2D preta = null;
         GameObject old = null, firstNew = null, secondNew = null, photoRose = null;
         Host.Build(() =>
         {
             Camera cam = Rooms.Camera3D();
             new GameObject("Token").AddComponent<GameTokenManager>().id = tokenId;
-            var hud = new GameObject("HUD", typeof(Canvas), typeof(GraphicRaycaster));
-            hud.AddComponent<UIRaycast>();
-            hud.AddComponent<SelectionManager>();
-            hud.AddComponent<InventorySystem>();
-            new GameObject("Interactables").AddComponent<InteractablesManager>().interactables = new List<InteractableBase>();
-            for (int i = 0; i < 2; i++)
-            {
-                var frame = new GameObject("Slot" + i, typeof(Image));
-                frame.transform.SetParent(hud.transform, false);
-                frame.transform.position = new Vector3(100 + 120 * i, 100, 0);
-                var slot = new GameObject("Item", typeof(Image)).AddComponent<UIInteractable>();
-                slot.transform.SetParent(frame.transform, false);
-                new GameObject("Picture", typeof(Image)).transform.SetParent(slot.transform, false);
-                slots.Add(slot);
-            }
-            hud.AddComponent<InventoryVisualiser2D>().inventoryRenderers = slots.ToList();
+            slots = Rooms.Inventory(2);
             var albertView = new GameObject("Albert").AddComponent<Camera2DView>();
             albertView.transform.position = new Vector3(0, 0, -10);
             var coffinView = new GameObject("Coffin").AddComponent<Camera2DView>();
@@ -216,13 +201,7 @@ public class HouseCoffinTest : EngineTest
         Assert.Equal(1, coins.CurrentPuzzleStep);
         for (int i = 0; i < 2; i++)
         {
-            Vector3 from = slots[i].transform.position, to = Camera.main.WorldToScreenPoint(eyes[i].transform.position);
-            Host.Pointer(from.x, from.y);
-            Host.Press();
-            Host.Frame();
-            Host.Pointer(to.x, to.y);
-            Host.Run(0.3f);
-            Host.Release();
+            Rooms.DragFromSlot(slots[i], eyes[i].transform.position);
             Host.Run(0.5f);
         }
         Assert.Equal(4, coins.CurrentPuzzleStep);

@@ -110,18 +110,7 @@ public class HouseMasksTest : EngineTest
         Host.Build(() =>
         {
             Camera cam = Rooms.Camera3D();
-            var hud = new GameObject("HUD", typeof(Canvas), typeof(GraphicRaycaster));
-            hud.AddComponent<UIRaycast>();
-            hud.AddComponent<SelectionManager>();
-            hud.AddComponent<InventorySystem>();
-            new GameObject("Interactables").AddComponent<InteractablesManager>().interactables = new List<InteractableBase>();
-            var frame = new GameObject("Slot", typeof(Image));
-            frame.transform.SetParent(hud.transform, false);
-            frame.transform.position = new Vector3(100, 100, 0);
-            slot = new GameObject("Item", typeof(Image)).AddComponent<UIInteractable>();
-            slot.transform.SetParent(frame.transform, false);
-            new GameObject("Picture", typeof(Image)).transform.SetParent(slot.transform, false);
-            hud.AddComponent<InventoryVisualiser2D>().inventoryRenderers = new List<UIInteractable> { slot };
+            slot = Rooms.Inventory(1)[0];
             Camera2DView View(string name, float x)
             {
                 var v = new GameObject(name).AddComponent<Camera2DView>();
@@ -190,13 +179,7 @@ public class HouseMasksTest : EngineTest
 
         Rooms.Click(musicMask.transform.position);
         Host.Run(0.5f);
-        Vector3 to = Camera.main.WorldToScreenPoint(musicPlace.transform.position);
-        Host.Pointer(slot.transform.position.x, slot.transform.position.y);
-        Host.Press();
-        Host.Frame();
-        Host.Pointer(to.x, to.y);
-        Host.Run(0.3f);
-        Host.Release();
+        Rooms.DragFromSlot(slot, musicPlace.transform.position);
         Host.Run(2.5f);
         Assert.Equal(2, masks.CurrentPuzzleStep);
 

@@ -9,32 +9,18 @@ using Xunit;
 
 public class InventoryTest : EngineTest
 {
-    List<UIInteractable> slots = new List<UIInteractable>();
+    List<UIInteractable> slots;
     TextMeshProUGUI description;
 
     // The HUD as a room holds it: inventory slots and a description line on a screen canvas.
     void Inventory()
     {
-        var hud = new GameObject("HUD", typeof(Canvas), typeof(GraphicRaycaster));
-        hud.AddComponent<UIRaycast>();
-        hud.AddComponent<SelectionManager>();
-        var inventory = hud.AddComponent<InventorySystem>();
+        slots = Rooms.Inventory(3);
+        var inventory = slots[0].GetComponentInParent<InventorySystem>();
         description = new GameObject("Description").AddComponent<TextMeshProUGUI>();
-        description.transform.SetParent(hud.transform, false);
+        description.transform.SetParent(inventory.transform, false);
         description.raycastTarget = false;
         Set(inventory, "descriptionText", description);
-        new GameObject("Interactables").AddComponent<InteractablesManager>().interactables = new List<InteractableBase>();
-        for (int i = 0; i < 3; i++)
-        {
-            var frame = new GameObject("Slot" + i, typeof(Image));
-            frame.transform.SetParent(hud.transform, false);
-            frame.transform.position = new Vector3(100 + 120 * i, 100, 0);
-            var slot = new GameObject("Item", typeof(Image)).AddComponent<UIInteractable>();
-            slot.transform.SetParent(frame.transform, false);
-            new GameObject("Picture", typeof(Image)).transform.SetParent(slot.transform, false);
-            slots.Add(slot);
-        }
-        hud.AddComponent<InventoryVisualiser2D>().inventoryRenderers = slots.ToList();
     }
 
     static PickUpInteractable Item(string name, float x, string term)

@@ -160,15 +160,7 @@ public class RadioDoorsTest : EngineTest
             var hall = new GameObject("Hall View").AddComponent<Camera2DView>();
             view.transform.position = hall.transform.position = cam.transform.position;
             Views2D(cam, view);
-            var hud = new GameObject("HUD", typeof(Canvas), typeof(GraphicRaycaster), typeof(UIRaycast), typeof(SelectionManager), typeof(InventorySystem));
-            new GameObject("Interactables").AddComponent<InteractablesManager>().interactables = new List<InteractableBase>();
-            var frame = new GameObject("Slot", typeof(Image));
-            frame.transform.SetParent(hud.transform, false);
-            frame.transform.position = new Vector3(100, 100, 0);
-            slot = new GameObject("Item", typeof(Image)).AddComponent<UIInteractable>();
-            slot.transform.SetParent(frame.transform, false);
-            new GameObject("Picture", typeof(Image)).transform.SetParent(slot.transform, false);
-            hud.AddComponent<InventoryVisualiser2D>().inventoryRenderers = new List<UIInteractable> { slot };
+            slot = Rooms.Inventory(1)[0];
 
             key = Rooms.Box("Key", new Vector3(-3, 2, 0)).AddComponent<PickUpInteractable>();
             key.Name = "Key";
@@ -223,13 +215,7 @@ public class RadioDoorsTest : EngineTest
         Host.Run(0.5f);
         Assert.Same(key, slot.myInteractable);
 
-        Vector3 to = Camera.main.WorldToScreenPoint((fromAfar ? farKeyhole : keyhole).transform.position);
-        Host.Pointer(100, 100);
-        Host.Press();
-        Host.Frame();
-        Host.Pointer(to.x, to.y);
-        Host.Run(0.3f);
-        Host.Release();
+        Rooms.DragFromSlot(slot, (fromAfar ? farKeyhole : keyhole).transform.position);
         Host.Run(0.5f);
         Assert.Equal(1, door.CurrentPuzzleStep);
         Assert.True(lockTurn.enabled);

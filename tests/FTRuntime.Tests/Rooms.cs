@@ -2,7 +2,9 @@
 // looking down +z, the input chain (InputProcessor, InteractionManager, CameraRaycast), and the
 // small assets scene data points at.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class Rooms
 {
@@ -33,6 +35,39 @@ public static class Rooms
         go.GetComponent<BoxCollider>().size = Vector3.one * size;
         go.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
         return go;
+    }
+
+    /// The HUD as a room holds it: inventory slots on a screen canvas read by UIRaycast, with the
+    /// selection and inventory systems. Gives the slots.
+    public static List<UIInteractable> Inventory(int count)
+    {
+        var hud = new GameObject("HUD", typeof(Canvas), typeof(GraphicRaycaster), typeof(UIRaycast), typeof(SelectionManager), typeof(InventorySystem));
+        new GameObject("Interactables").AddComponent<InteractablesManager>().interactables = new List<InteractableBase>();
+        var slots = new List<UIInteractable>();
+        for (int i = 0; i < count; i++)
+        {
+            var frame = new GameObject("Slot" + i, typeof(Image));
+            frame.transform.SetParent(hud.transform, false);
+            frame.transform.position = new Vector3(100 + 120 * i, 100, 0);
+            var slot = new GameObject("Item", typeof(Image)).AddComponent<UIInteractable>();
+            slot.transform.SetParent(frame.transform, false);
+            new GameObject("Picture", typeof(Image)).transform.SetParent(slot.transform, false);
+            slots.Add(slot);
+        }
+        hud.AddComponent<InventoryVisualiser2D>().inventoryRenderers = slots.ToList();
+        return slots;
+    }
+
+    /// Presses on an inventory slot, drags over a world point and lets go there.
+    public static void DragFromSlot(UIInteractable slot, Vector3 worldPoint)
+    {
+        Host.Pointer(slot.transform.position.x, slot.transform.position.y);
+        Host.Press();
+        Host.Frame();
+        Vector3 p = Camera.main.WorldToScreenPoint(worldPoint);
+        Host.Pointer(p.x, p.y);
+        Host.Run(0.3f);
+        Host.Release();
     }
 
     /// Presses and releases the pointer on a world point, as a player's click does.

@@ -12,7 +12,7 @@ public class StainedGlassTest : EngineTest
     StainedGlassPuzzle glass;
     List<GemPuzzle> doors = new List<GemPuzzle>();
     List<PickUpInteractable> gems;
-    List<UIInteractable> slots = new List<UIInteractable>();
+    List<UIInteractable> slots;
     Animator soulMove, telescope;
     List<MeshRenderer> statues;
 
@@ -20,22 +20,8 @@ public class StainedGlassTest : EngineTest
 
     void Inventory()
     {
-        var hud = new GameObject("HUD", typeof(Canvas), typeof(GraphicRaycaster));
-        hud.AddComponent<UIRaycast>();
-        hud.AddComponent<SelectionManager>();
-        Set(hud.AddComponent<InventorySystem>(), "descriptionText", new GameObject("Description").AddComponent<TMPro.TextMeshProUGUI>());
-        new GameObject("Interactables").AddComponent<InteractablesManager>().interactables = new List<InteractableBase>();
-        for (int i = 0; i < 3; i++)
-        {
-            var frame = new GameObject("Slot" + i, typeof(Image));
-            frame.transform.SetParent(hud.transform, false);
-            frame.transform.position = new Vector3(100 + 120 * i, 100, 0);
-            var slot = new GameObject("Item", typeof(Image)).AddComponent<UIInteractable>();
-            slot.transform.SetParent(frame.transform, false);
-            new GameObject("Picture", typeof(Image)).transform.SetParent(slot.transform, false);
-            slots.Add(slot);
-        }
-        hud.AddComponent<InventoryVisualiser2D>().inventoryRenderers = slots.ToList();
+        slots = Rooms.Inventory(3);
+        Set(slots[0].GetComponentInParent<InventorySystem>(), "descriptionText", new GameObject("Description").AddComponent<TMPro.TextMeshProUGUI>());
     }
 
     void BuildRoom()
@@ -118,14 +104,7 @@ public class StainedGlassTest : EngineTest
 
     void DragGem(int gem, int door)
     {
-        Vector2 from = slots.First(s => s.myInteractable == gems[gem]).transform.position;
-        Vector3 to = Camera.main.WorldToScreenPoint(doors[door].interactables[0].transform.position);
-        Host.Pointer(from.x, from.y);
-        Host.Press();
-        Host.Frame();
-        Host.Pointer(to.x, to.y);
-        Host.Run(0.3f);
-        Host.Release();
+        Rooms.DragFromSlot(slots.First(s => s.myInteractable == gems[gem]), doors[door].interactables[0].transform.position);
         Host.Run(1.5f);
     }
 

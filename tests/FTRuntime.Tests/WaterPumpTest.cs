@@ -114,15 +114,7 @@ public class WaterPumpTest : EngineTest
             Set(pump, "plungerPress", press);
 
             // The valve room beside it, and the inventory the wheel goes through.
-            var hud = new GameObject("HUD", typeof(Canvas), typeof(GraphicRaycaster), typeof(UIRaycast), typeof(SelectionManager), typeof(InventorySystem));
-            new GameObject("Interactables").AddComponent<InteractablesManager>().interactables = new List<InteractableBase>();
-            var frame = new GameObject("Slot", typeof(Image));
-            frame.transform.SetParent(hud.transform, false);
-            frame.transform.position = new Vector3(100, 100, 0);
-            slot = new GameObject("Item", typeof(Image)).AddComponent<UIInteractable>();
-            slot.transform.SetParent(frame.transform, false);
-            new GameObject("Picture", typeof(Image)).transform.SetParent(slot.transform, false);
-            hud.AddComponent<InventoryVisualiser2D>().inventoryRenderers = new List<UIInteractable> { slot };
+            slot = Rooms.Inventory(1)[0];
             wheel = Rooms.Box("Wheel", new Vector3(5, 3, 0)).AddComponent<PickUpInteractable>();
             wheel.Name = "Wheel";
             Set(wheel, "demoMode", true);
@@ -172,13 +164,7 @@ public class WaterPumpTest : EngineTest
         BuildPumpRoom(variant);
         Rooms.Click(wheel.transform.position);
         Host.Run(0.5f);
-        Vector3 to = Camera.main.WorldToScreenPoint(wheelSpot.transform.position);
-        Host.Pointer(100, 100);
-        Host.Press();
-        Host.Frame();
-        Host.Pointer(to.x, to.y);
-        Host.Run(0.3f);
-        Host.Release();
+        Rooms.DragFromSlot(slot, wheelSpot.transform.position);
         Host.Run(0.5f);
         Assert.Equal(1, valve.CurrentPuzzleStep);
         Assert.True(wheelTurn.isActiveAndEnabled);
