@@ -27,13 +27,7 @@ public class ComputerEarTest : EngineTest
             earView = new GameObject("Ear View").AddComponent<Camera2DView>();
             desk.transform.position = earView.transform.position = cam.transform.position;
             desk.backView = earView;
-            var cameras = cam.gameObject.AddComponent<CameraManager2D>();
-            Set(cameras, "startView", desk);
-            Set(cameras, "curve", new AnimationCurve());
-            Set(cameras, "curveBack", new AnimationCurve());
-            Set(cameras, "fadeImage", new GameObject("Fade", typeof(Image)).GetComponent<Image>());
-            foreach (string arrow in new[] { "rightArrow", "leftArrow", "UpArrow", "DownArrow" })
-                Set(cameras, arrow, new GameObject(arrow, typeof(Image)));
+            Rooms.Cameras2D(cam, desk);
             var texture = new Texture2D(4, 4);
             List<Sprite> masks = Enumerable.Range(0, 3).Select(i => Sprite.Create(texture, new Rect(0, 0, 4, 4), Vector2.zero)).ToList();
             GameObject Child(string name) { var go = new GameObject(name, typeof(SpriteRenderer)); return go; }

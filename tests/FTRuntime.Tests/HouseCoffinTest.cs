@@ -30,7 +30,7 @@ public class HouseCoffinTest : EngineTest
             letterView.transform.position = new Vector3(0, 0, -10);
             var coffinView = new GameObject("Coffin").AddComponent<Camera2DView>();
             coffinView.transform.position = new Vector3(0, -20, -10);
-            Cameras(cam, letterView);
+            Rooms.Cameras2D(cam, letterView);
 
             letters = Enumerable.Range(0, 16).Select(i =>
             {
@@ -109,7 +109,7 @@ public class HouseCoffinTest : EngineTest
             albertView.transform.position = new Vector3(0, 0, -10);
             var coffinView = new GameObject("Coffin").AddComponent<Camera2DView>();
             coffinView.transform.position = new Vector3(0, -20, -10);
-            Cameras(cam, albertView);
+            Rooms.Cameras2D(cam, albertView);
             new GameObject("SettingsMenu").AddComponent<SettingBaseMenu>().enabled = false;
             var music = new GameObject("Music", typeof(AudioSource), typeof(AudioSource)).AddComponent<MusicManager>();
             Set(music, "menuMusic", music.GetComponents<AudioSource>()[0]);
@@ -220,14 +220,4 @@ public class HouseCoffinTest : EngineTest
         Assert.True(secondNew.GetComponent<Animator>().enabled);
     }
 
-    static void Cameras(Camera cam, Camera2DView start)
-    {
-        var cameras = cam.gameObject.AddComponent<CameraManager2D>();
-        Set(cameras, "startView", start);
-        Set(cameras, "curve", AnimationCurve.Linear(0, 0, 1, 1));
-        Set(cameras, "curveBack", AnimationCurve.Linear(0, 0, 1, 1));
-        Set(cameras, "fadeImage", new GameObject("Fade", typeof(Image)).GetComponent<Image>());
-        foreach (string arrow in new[] { "rightArrow", "leftArrow", "UpArrow", "DownArrow" })
-            Set(cameras, arrow, new GameObject(arrow, typeof(Image)));
-    }
 }

@@ -60,7 +60,7 @@ public class HouseMasksTest : EngineTest
             new GameObject("Interactables").AddComponent<InteractablesManager>().interactables = new List<InteractableBase>();
             var view = new GameObject("AlbertView").AddComponent<Camera2DView>();
             view.transform.position = new Vector3(0, 0, -10);
-            Cameras(cam, view);
+            Rooms.Cameras2D(cam, view);
             new GameObject("SpaceText").AddComponent<UISpaceText>();
             new GameObject("Inventory").AddComponent<InventoryVisualiser>();
             SettingsButton();
@@ -120,7 +120,7 @@ public class HouseMasksTest : EngineTest
             Camera2DView albertView = View("Albert", 0), radioView = View("Radio", 20), bloodView = View("Blood", -20);
             albertView.rightView = radioView;
             radioView.leftView = albertView;
-            Cameras(cam, albertView);
+            Rooms.Cameras2D(cam, albertView);
             toRadio = Rooms.Box("ToRadio", new Vector3(2, -2, 0)).AddComponent<ChangeCameraView2D>();
             toRadio.direction = E_ViewDirection.Right;
             toRadio.view = radioView;
@@ -191,16 +191,6 @@ public class HouseMasksTest : EngineTest
 
     UIInteractable slot;
 
-    static void Cameras(Camera cam, Camera2DView start)
-    {
-        var cameras = cam.gameObject.AddComponent<CameraManager2D>();
-        Set(cameras, "startView", start);
-        Set(cameras, "curve", AnimationCurve.Linear(0, 0, 1, 1));
-        Set(cameras, "curveBack", AnimationCurve.Linear(0, 0, 1, 1));
-        Set(cameras, "fadeImage", new GameObject("Fade", typeof(Image)).GetComponent<Image>());
-        foreach (string arrow in new[] { "rightArrow", "leftArrow", "UpArrow", "DownArrow" })
-            Set(cameras, arrow, new GameObject(arrow, typeof(Image)));
-    }
 
     // The settings button the HUD holds; its menu stays closed.
     static void SettingsButton()

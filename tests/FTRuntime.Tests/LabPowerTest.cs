@@ -30,13 +30,7 @@ public class LabPowerTest : EngineTest
             new GameObject("Managers", typeof(InteractablesManager), typeof(InventorySystem));
             var view = new GameObject("Plint View").AddComponent<Camera2DView>();
             view.transform.position = cam.transform.position;
-            var cameras = cam.gameObject.AddComponent<CameraManager2D>();
-            Set(cameras, "startView", view);
-            Set(cameras, "curve", new AnimationCurve());
-            Set(cameras, "curveBack", new AnimationCurve());
-            Set(cameras, "fadeImage", new GameObject("Fade", typeof(Image)).GetComponent<Image>());
-            foreach (string arrow in new[] { "rightArrow", "leftArrow", "UpArrow", "DownArrow" })
-                Set(cameras, arrow, new GameObject(arrow, typeof(Image)));
+            Rooms.Cameras2D(cam, view);
 
             SimpleAudioEvent sound = Rooms.Sound();
             plint = Sprite("Plint", new Vector3(-1, 0, 0)).AddComponent<ButtonInteractable>();

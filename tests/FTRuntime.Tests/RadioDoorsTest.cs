@@ -20,16 +20,6 @@ public class RadioDoorsTest : EngineTest
     ChangeCameraView2D toRadio;
 
     // The 2D camera rig on the main camera, starting in the given view.
-    static void Views2D(Camera cam, Camera2DView start)
-    {
-        var cameras = cam.gameObject.AddComponent<CameraManager2D>();
-        Set(cameras, "startView", start);
-        Set(cameras, "curve", new AnimationCurve());
-        Set(cameras, "curveBack", new AnimationCurve());
-        Set(cameras, "fadeImage", new GameObject("Fade", typeof(Image)).GetComponent<Image>());
-        foreach (string arrow in new[] { "rightArrow", "leftArrow", "UpArrow", "DownArrow" })
-            Set(cameras, arrow, new GameObject(arrow, typeof(Image)));
-    }
 
     void BuildRadio(int variant)
     {
@@ -44,7 +34,7 @@ public class RadioDoorsTest : EngineTest
             view.backView = hall;
             toRadio = Rooms.Box("Radio Corner", new Vector3(0, -3, 0)).AddComponent<ChangeCameraView2D>();
             toRadio.view = view;
-            Views2D(cam, view);
+            Rooms.Cameras2D(cam, view);
 
             var rose = new GameObject("Rose Old").AddComponent<RoseOldPuzzle>();
             harvey = new GameObject("Harvey");
@@ -159,7 +149,7 @@ public class RadioDoorsTest : EngineTest
             var view = new GameObject("Door View").AddComponent<Camera2DView>();
             var hall = new GameObject("Hall View").AddComponent<Camera2DView>();
             view.transform.position = hall.transform.position = cam.transform.position;
-            Views2D(cam, view);
+            Rooms.Cameras2D(cam, view);
             slot = Rooms.Inventory(1)[0];
 
             key = Rooms.Box("Key", new Vector3(-3, 2, 0)).AddComponent<PickUpInteractable>();

@@ -58,6 +58,19 @@ public static class Rooms
         return slots;
     }
 
+    /// The 2D rooms' camera manager on the main camera, starting at a view, with its fade and arrows.
+    public static CameraManager2D Cameras2D(Camera cam, Camera2DView start)
+    {
+        var cameras = cam.gameObject.AddComponent<CameraManager2D>();
+        EngineTest.Set(cameras, "startView", start);
+        EngineTest.Set(cameras, "curve", AnimationCurve.Linear(0, 0, 1, 1));
+        EngineTest.Set(cameras, "curveBack", AnimationCurve.Linear(0, 0, 1, 1));
+        EngineTest.Set(cameras, "fadeImage", new GameObject("Fade", typeof(Image)).GetComponent<Image>());
+        foreach (string arrow in new[] { "rightArrow", "leftArrow", "UpArrow", "DownArrow" })
+            EngineTest.Set(cameras, arrow, new GameObject(arrow, typeof(Image)));
+        return cameras;
+    }
+
     /// Presses on an inventory slot, drags over a world point and lets go there.
     public static void DragFromSlot(UIInteractable slot, Vector3 worldPoint)
     {

@@ -42,13 +42,7 @@ public class WaterPumpTest : EngineTest
             new GameObject("Token").AddComponent<GameTokenManager>().id = variant;
             var view = new GameObject("Pump View").AddComponent<Camera2DView>();
             view.transform.position = cam.transform.position;
-            var cameras = cam.gameObject.AddComponent<CameraManager2D>();
-            Set(cameras, "startView", view);
-            Set(cameras, "curve", new AnimationCurve());
-            Set(cameras, "curveBack", new AnimationCurve());
-            Set(cameras, "fadeImage", new GameObject("Fade", typeof(Image)).GetComponent<Image>());
-            foreach (string arrow in new[] { "rightArrow", "leftArrow", "UpArrow", "DownArrow" })
-                Set(cameras, arrow, new GameObject(arrow, typeof(Image)));
+            Rooms.Cameras2D(cam, view);
             Set(new GameObject("Drip", typeof(AudioSource)).AddComponent<BloodDripSound>(), "bloodDrip", Rooms.Sound());
 
             soulMachine = new GameObject("Soul Machine").AddComponent<SoulMachinePuzzle>();

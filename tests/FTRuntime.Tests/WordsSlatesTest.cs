@@ -25,13 +25,7 @@ public class WordsSlatesTest : EngineTest
             Set(tutorial, "textBackground", new GameObject("Hint Background", typeof(Image)).GetComponent<Image>());
             var view = new GameObject("Box View").AddComponent<Camera2DView>();
             view.transform.position = cam.transform.position;
-            var cameras = cam.gameObject.AddComponent<CameraManager2D>();
-            Set(cameras, "startView", view);
-            Set(cameras, "curve", new AnimationCurve());
-            Set(cameras, "curveBack", new AnimationCurve());
-            Set(cameras, "fadeImage", new GameObject("Fade", typeof(Image)).GetComponent<Image>());
-            foreach (string arrow in new[] { "rightArrow", "leftArrow", "UpArrow", "DownArrow" })
-                Set(cameras, arrow, new GameObject(arrow, typeof(Image)));
+            Rooms.Cameras2D(cam, view);
 
             crow = new GameObject("Crow", typeof(AudioSource)).AddComponent<CrowPuzzle>();
             crow.interactables = new List<InteractableBase>();
