@@ -6,11 +6,15 @@ namespace Steamworks
     public static class SteamUserStats
     {
         static readonly HashSet<string> achieved = new HashSet<string>();
+        static readonly HashSet<string> stored = new HashSet<string>();
 
         static SteamUserStats()
         {
-            global::Host.Resetting += () => achieved.Clear();
+            global::Host.Resetting += () => { achieved.Clear(); stored.Clear(); };
         }
+
+        // Host side, not Steam's: the achievements as the last StoreStats sent them.
+        public static IReadOnlyCollection<string> Stored { get { return stored; } }
 
         public static bool SetAchievement(string pchName)
         {
@@ -38,10 +42,12 @@ namespace Steamworks
             return true;
         }
 
-        // Nothing to send: the achievements already live here.
         public static bool StoreStats()
         {
-            return SteamManager.Initialized;
+            if (!SteamManager.Initialized) return false;
+            stored.Clear();
+            stored.UnionWith(achieved);
+            return true;
         }
     }
 }

@@ -91,6 +91,7 @@ public class AchievementsTest : EngineTest
         Rooms.Click(bee.transform.position);
         Assert.Equal("true", Serializer.instance.GetSetting("Level12DAch4"));
         Assert.True(Steamworks.SteamUserStats.GetAchievement("Level12DAch4", out bool achieved) && achieved);
+        Assert.Contains("Level12DAch4", Steamworks.SteamUserStats.Stored);
         Assert.True(popup.enabled);
         Host.Run(4f);
         Assert.False(popup.enabled);
