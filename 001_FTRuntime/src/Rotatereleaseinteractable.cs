@@ -154,7 +154,7 @@ public class RotateReleaseInteractable : DragInteractable
        
         if (!rotationIsInverted)
         {
-            // The goal in Update becomes currentAngle plus the pointer's turn since the grab.
+            // The goal in Update becomes CurrentAngle plus the pointer's turn since the grab.
             rotationOnStartInteraction = Mathf.Atan2(dir.y, dir.x) * 57.29578f - CurrentAngle;
         }
         else
