@@ -14,10 +14,6 @@ namespace FTRuntime
 
         // Raised when playing stops: at the end of a clip played once, or by Stop.
         public event Action<SwfClipController> OnStopPlayingEvent;
-        // Raised when a stopped clip starts playing.
-        public event Action<SwfClipController> OnPlayStoppedEvent;
-        // Raised when a looping clip wraps round to its first frame.
-        public event Action<SwfClipController> OnRewindPlayingEvent;
 
         public bool autoPlay = true;
         public float rateScale = 1f;
@@ -50,11 +46,9 @@ namespace FTRuntime
 
         public void Play(bool rewind)
         {
-            bool wasPlaying = _isPlaying;
             _isPlaying = true;
             _tickTimer = 0f;
             if (rewind) Rewind();
-            if (!wasPlaying && OnPlayStoppedEvent != null) OnPlayStoppedEvent(this);
         }
 
         public void Stop(bool rewind)
@@ -107,15 +101,8 @@ namespace FTRuntime
         {
             bool moved = playMode == PlayModes.Forward ? clip.ToNextFrame() : clip.ToPrevFrame();
             if (moved) return;
-            if (loopMode == LoopModes.Loop)
-            {
-                Rewind();
-                if (OnRewindPlayingEvent != null) OnRewindPlayingEvent(this);
-            }
-            else
-            {
-                Stop(false);
-            }
+            if (loopMode == LoopModes.Loop) Rewind();
+            else Stop(false);
         }
     }
 }
