@@ -47,20 +47,7 @@ namespace DG.Tweening
         internal void AppendTween(Tween t) { InsertTween(duration, t); }
         internal void JoinTween(Tween t) { InsertTween(lastStart, t); }
 
-        internal void InsertCallbackAt(float at, TweenCallback callback)
-        {
-            AddItem(new Item { at = at, callback = callback });
-            lastStart = at;
-            duration = Math.Max(duration, at);
-        }
-
         internal void AddInterval(float interval) { duration += interval; }
-
-        internal void PrependIntervalOf(float interval)
-        {
-            foreach (Item item in items) item.at += interval;
-            duration += interval;
-        }
 
         internal override void Startup() { }
 
@@ -76,11 +63,6 @@ namespace DG.Tweening
         {
             if (loopType == LoopType.Yoyo) return;
             MoveTimeline(0f, false);
-            foreach (Item item in items) item.passed = false;
-        }
-
-        internal override void OnRewind()
-        {
             foreach (Item item in items) item.passed = false;
         }
 

@@ -134,11 +134,6 @@ namespace DG.Tweening
 
         // Material
 
-        public static Tweener DOColor(this Material target, Color endValue, float duration)
-        {
-            return TweenManager.Spawn(new ColorTweener(() => target.color, x => target.color = x, endValue), target, duration);
-        }
-
         public static Tweener DOColor(this Material target, Color endValue, string property, float duration)
         {
             return TweenManager.Spawn(new ColorTweener(() => target.GetColor(property), x => target.SetColor(property, x), endValue), target, duration);

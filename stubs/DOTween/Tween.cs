@@ -31,7 +31,6 @@ namespace DG.Tweening
         internal abstract void Render(int loop, float position, bool innerCallbacks);
         // Called before a new loop begins (a sequence rewinds its children).
         internal virtual void BeginLoop(int loop) { }
-        internal virtual void OnRewind() { }
         internal virtual void OnKilled() { }
 
         internal int LoopCount { get { return loops < 0 && duration <= 0f ? 1 : loops; } }
@@ -141,21 +140,6 @@ namespace DG.Tweening
             if (active && autoKill && !isSequenced) DoKill();
         }
 
-        internal void DoRewind(bool includeDelay)
-        {
-            if (started) Goto(0f, false, false);
-            fullPosition = 0f;
-            isComplete = false;
-            isPlaying = false;
-            if (includeDelay)
-            {
-                elapsedDelay = 0f;
-                delayComplete = delay <= 0f;
-            }
-            playedOnce = false;
-            OnRewind();
-        }
-
         internal void DoKill()
         {
             if (!active) return;
@@ -178,8 +162,6 @@ namespace DG.Tweening
 
         // Sets the target's value for a whole number of completed increments plus an eased ratio.
         internal abstract void Apply(int increments, float eased);
-
-        internal virtual void SetFrom(bool relative) { }
 
         // Changes the end value and rewinds the tween without pausing it.
         public virtual Tweener ChangeEndValue(object newEndValue, bool snapStartValue = false)

@@ -40,16 +40,6 @@ namespace DG.Tweening
             setter(snapping ? Snap(v) : v);
         }
 
-        internal override void SetFrom(bool relative)
-        {
-            T current = getter();
-            startValue = relative ? Add(current, endValue) : endValue;
-            endValue = current;
-            changeValue = Sub(endValue, startValue);
-            fromSet = true;
-            setter(snapping ? Snap(startValue) : startValue);
-        }
-
         public override Tweener ChangeEndValue(object newEndValue, bool snapStartValue = false)
         {
             if (!(newEndValue is T))

@@ -30,11 +30,6 @@ namespace echo17.EndlessBook
 
         Turn running;
 
-        public StateEnum CurrentState { get { return currentState; } }
-        public int CurrentPageNumber { get { return currentPageNumber; } }
-        public int CurrentLeftPageNumber { get { return currentPageNumber; } }
-        public int CurrentRightPageNumber { get { return currentPageNumber + 1; } }
-        public int LastPageNumber { get { return lastPageNumber; } }
         public bool IsTurningPages { get { return running != null && running.isPageTurn; } }
 
         // Ignored while another state change or page turn is running.

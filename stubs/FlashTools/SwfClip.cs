@@ -22,13 +22,6 @@ namespace FTRuntime
             set { _clip = value; _currentFrame = 0; UpdateFrame(); }
         }
 
-        // The sequence's name; an unknown or empty name plays the clip's first sequence.
-        public string sequence
-        {
-            get { return _sequence; }
-            set { _sequence = value ?? string.Empty; _currentFrame = 0; UpdateFrame(); }
-        }
-
         public int currentFrame
         {
             get { return _currentFrame; }

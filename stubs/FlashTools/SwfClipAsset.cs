@@ -11,7 +11,6 @@ namespace FTRuntime
         [Serializable]
         public class Frame
         {
-            public string[] Labels = new string[0];
             public Material[] Materials = new Material[0];
             [SerializeField] Mesh _cachedMesh;
 
@@ -29,7 +28,6 @@ namespace FTRuntime
             public List<Frame> Frames = new List<Frame>();
         }
 
-        public string Name = string.Empty;
         public Sprite Sprite;
         public float FrameRate = 24f;
         public List<Sequence> Sequences = new List<Sequence>();

@@ -9,7 +9,7 @@ namespace FTRuntime
     [RequireComponent(typeof(SwfClip))]
     public class SwfClipController : MonoBehaviour
     {
-        public enum PlayModes { Forward, Backward }
+        public enum PlayModes { Forward }
         public enum LoopModes { Once, Loop }
 
         // Raised when playing stops: at the end of a clip played once, or by Stop.
@@ -65,18 +65,6 @@ namespace FTRuntime
             if (!clip) return;
             if (playMode == PlayModes.Forward) clip.ToBeginFrame();
             else clip.ToEndFrame();
-        }
-
-        public void GotoAndStop(int frame)
-        {
-            if (clip) clip.currentFrame = frame;
-            Stop(false);
-        }
-
-        public void GotoAndPlay(int frame)
-        {
-            if (clip) clip.currentFrame = frame;
-            Play(false);
         }
 
         void OnEnable()

@@ -12,8 +12,7 @@ namespace TMPro
     [System.Flags]
     public enum FontStyles
     {
-        Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32,
-        Strikethrough = 64, Superscript = 128, Subscript = 256, Highlight = 512
+        Normal = 0, Bold = 1, Underline = 4
     }
 
     public struct TMP_CharacterInfo
@@ -77,8 +76,6 @@ namespace TMPro
             get { return m_fontSize; }
             set { m_fontSize = value; dirty = true; }
         }
-        public float fontSizeMin { get { return m_fontSizeMin; } set { m_fontSizeMin = value; dirty = true; } }
-        public float fontSizeMax { get { return m_fontSizeMax; } set { m_fontSizeMax = value; dirty = true; } }
         public bool enableAutoSizing { get { return m_enableAutoSizing; } set { m_enableAutoSizing = value; dirty = true; } }
         public FontStyles fontStyle { get { return m_fontStyle; } set { m_fontStyle = value; } }
         public int maxVisibleCharacters { get { return m_maxVisibleCharacters; } set { m_maxVisibleCharacters = value; } }
@@ -240,8 +237,6 @@ namespace TMPro
     {
         [SerializeField] protected TMP_Text m_TextComponent;
         [SerializeField] protected string m_Text = "";
-
-        public TMP_Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
 
         public string text
         {

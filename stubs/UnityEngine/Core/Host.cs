@@ -63,9 +63,7 @@ public static partial class Host
     /// Loads build scene 0 at once, as the player does at launch.
     public static void Boot() { SceneManager.Load(0, LoadSceneMode.Single); }
     public static string PersistentDataPath { get { return Application.persistentDataPath; } set { Application.persistentDataPath = value; } }
-    public static RuntimePlatform Platform { get { return Application.platform; } set { Application.platform = value; } }
     public static IReadOnlyList<string> OpenedUrls { get { return Application.openedUrls; } }
-    public static bool QuitRequested { get { return Application.quitRequested; } }
 
     /// Objects made inside the returned scope get Awake/OnEnable when it ends, as a scene's objects
     /// do once the scene is read; fields can be set on them first.
@@ -301,8 +299,6 @@ public static partial class Host
     {
         invokes.Add(new Invocation { target = target, method = method, due = Time.time + time, repeat = repeat });
     }
-    internal static void CancelInvoke(MonoBehaviour target, string method) { invokes.RemoveAll(i => i.target == target && (method == null || i.method == method)); }
-    internal static bool IsInvoking(MonoBehaviour target, string method) { return invokes.Any(i => i.target == target && (method == null || i.method == method)); }
 
     // ---- coroutines ----
     internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)

@@ -25,11 +25,9 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { this.data = data; }
         public string name { get { return data?.name; } }
         public int buildIndex { get { return data != null ? data.buildIndex : -1; } }
-        public string path { get { return data == null ? "" : SceneUtility.PathOf(data.name); } }
         public bool isLoaded { get { return data != null && data.isLoaded; } }
         public int handle { get { return data != null ? data.handle : 0; } }
         public bool IsValid() { return data != null; }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
         public GameObject[] GetRootGameObjects()
         {
             SceneData d = data;
@@ -38,8 +36,6 @@ namespace UnityEngine.SceneManagement
         public bool Equals(Scene other) { return data == other.data; }
         public override bool Equals(object obj) { return obj is Scene s && Equals(s); }
         public override int GetHashCode() { return handle; }
-        public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
-        public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
     }
 
     public static class SceneManager
@@ -71,7 +67,6 @@ namespace UnityEngine.SceneManagement
             loaded.Add(active);
         }
 
-        public static int sceneCount { get { return loaded.Count; } }
         public static int sceneCountInBuildSettings { get { return buildScenes.Count; } }
         public static Scene GetActiveScene() { return new Scene(active); }
         public static bool SetActiveScene(Scene scene)
@@ -82,7 +77,6 @@ namespace UnityEngine.SceneManagement
             activeSceneChanged?.Invoke(old, scene);
             return true;
         }
-        public static Scene GetSceneAt(int index) { return new Scene(loaded[index]); }
         public static Scene GetSceneByName(string name) { return new Scene(loaded.FirstOrDefault(s => s.name == name)); }
         public static Scene GetSceneByBuildIndex(int buildIndex) { return new Scene(loaded.FirstOrDefault(s => s.buildIndex == buildIndex)); }
 
@@ -101,7 +95,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { CheckIndex(sceneBuildIndex); Queue(sceneBuildIndex, mode, false); }
         public static void LoadScene(string sceneName) { LoadScene(IndexOf(sceneName), LoadSceneMode.Single); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadScene(IndexOf(sceneName), mode); }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { CheckIndex(sceneBuildIndex); return Queue(sceneBuildIndex, mode, true); }
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(IndexOf(sceneName), LoadSceneMode.Single); }
@@ -114,8 +107,6 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex)); }
-        public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {
             var op = new AsyncOperation { startFrame = Time.frameCount, progress = 0.9f };
@@ -179,10 +170,6 @@ namespace UnityEngine.SceneManagement
         public static string GetScenePathByBuildIndex(int buildIndex)
         {
             return buildIndex >= 0 && buildIndex < SceneManager.buildScenes.Count ? PathOf(SceneManager.buildScenes[buildIndex]) : "";
-        }
-        public static int GetBuildIndexByScenePath(string scenePath)
-        {
-            return SceneManager.buildScenes.FindIndex(s => PathOf(s) == scenePath || s == scenePath);
         }
     }
 }

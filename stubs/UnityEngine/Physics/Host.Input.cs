@@ -40,12 +40,6 @@ public static partial class Host
         Input.AddScroll(delta);
     }
 
-    // The touches now on the screen; after a frame they stand still, and those that ended go.
-    public static void Touches(params Touch[] touches)
-    {
-        Input.SetTouches(touches);
-    }
-
     // A display of this size, the window filling it.
     public static void SetScreen(int width, int height, float dpi = 96f)
     {

@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
         Escape = 27,
         Space = 32,
         Alpha0 = 48,
@@ -20,8 +19,6 @@ namespace UnityEngine
 
     public enum TouchPhase
     {
-        Began = 0,
-        Moved = 1,
         Stationary = 2,
         Ended = 3,
         Canceled = 4
@@ -31,10 +28,7 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -59,11 +53,8 @@ namespace UnityEngine
         }
 
         public static Vector3 mousePosition { get { return s_MousePosition; } }
-        public static Vector2 mouseScrollDelta { get { return s_ScrollDelta; } }
-        public static bool touchSupported { get { return s_TouchSupported; } }
         public static bool multiTouchEnabled { get; set; } = true;
         public static int touchCount { get { return s_Touches.Count; } }
-        public static Touch[] touches { get { return s_Touches.ToArray(); } }
 
         public static Touch GetTouch(int index)
         {
@@ -75,12 +66,7 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return s_ButtonsDown[ButtonIndex(button)]; }
         public static bool GetMouseButtonUp(int button) { return s_ButtonsUp[ButtonIndex(button)]; }
 
-        public static bool GetKey(KeyCode key) { return s_Keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return s_KeysUp.Contains(key); }
-
-        public static bool anyKey { get { return s_Keys.Count > 0 || Array.IndexOf(s_Buttons, true) >= 0; } }
-        public static bool anyKeyDown { get { return s_KeysDown.Count > 0 || Array.IndexOf(s_ButtonsDown, true) >= 0; } }
 
         // The mouse axes of Unity's default input settings: this frame's movement and wheel, scaled by their sensitivity.
         public static float GetAxis(string axisName)
@@ -122,13 +108,6 @@ namespace UnityEngine
         }
 
         internal static void AddScroll(float delta) { s_ScrollDelta += new Vector2(0f, delta); }
-
-        internal static void SetTouches(Touch[] current)
-        {
-            s_Touches.Clear();
-            if (current != null) s_Touches.AddRange(current);
-            s_TouchSupported = true;
-        }
 
         // Before the frame's scripts, as Unity does: OnMouseDown to the scripts on the collider under the pointer, OnMouseUp to the same ones on release.
         private static void SendMouseEvents()

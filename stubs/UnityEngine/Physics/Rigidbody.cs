@@ -5,8 +5,7 @@ namespace UnityEngine
     {
         Force = 0,
         Acceleration = 5,
-        Impulse = 1,
-        VelocityChange = 2
+        Impulse = 1
     }
 
     public class Rigidbody : Component
@@ -28,12 +27,6 @@ namespace UnityEngine
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
             Add(force, mode, ref pendingAcceleration, ref pendingVelocity);
-        }
-
-        // The inertia is taken as the mass about every axis.
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-        {
-            Add(torque, mode, ref pendingAngularAcceleration, ref pendingAngularVelocity);
         }
 
         // Pushes away from the explosion (moved down by upwardsModifier), fading linearly to nothing at the radius.

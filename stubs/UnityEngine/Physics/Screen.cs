@@ -3,9 +3,7 @@ namespace UnityEngine
 {
     public enum FullScreenMode
     {
-        ExclusiveFullScreen = 0,
         FullScreenWindow = 1,
-        MaximizedWindow = 2,
         Windowed = 3
     }
 
@@ -39,7 +37,6 @@ namespace UnityEngine
 
         // The display's own resolution, not the window's.
         public static Resolution currentResolution { get { return s_Display; } }
-        public static Resolution[] resolutions { get { return new[] { s_Display }; } }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {

@@ -18,8 +18,6 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         [SerializeField] internal AnimationClip[] m_Clips = new AnimationClip[0];
-
-        public AnimationClip[] animationClips { get { return (AnimationClip[])m_Clips.Clone(); } }
     }
 
     public struct AnimatorStateInfo
@@ -29,7 +27,6 @@ namespace UnityEngine
         internal float m_Length;
 
         public float normalizedTime { get { return m_NormalizedTime; } }
-        public float length { get { return m_Length; } }
 
         // The short name or the "Layer.State" path.
         public bool IsName(string name)
@@ -41,8 +38,6 @@ namespace UnityEngine
 
     public abstract class StateMachineBehaviour : ScriptableObject
     {
-        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
@@ -54,7 +49,6 @@ namespace UnityEngine
         [SerializeField] float m_Speed = 1f;
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly Dictionary<string, int> ints = new Dictionary<string, int>();
         string stateName = "";
         float stateTime;
 
@@ -71,13 +65,10 @@ namespace UnityEngine
 
         // Triggers are bools that stay set until reset.
         public void SetTrigger(string name) { bools[name] = true; }
-        public void ResetTrigger(string name) { bools[name] = false; }
         public void SetBool(string name, bool value) { bools[name] = value; }
         public bool GetBool(string name) { return bools.TryGetValue(name, out bool v) && v; }
         public void SetFloat(string name, float value) { floats[name] = value; }
         public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0f; }
-        public void SetInteger(string name, int value) { ints[name] = value; }
-        public int GetInteger(string name) { return ints.TryGetValue(name, out int v) ? v : 0; }
 
         // Without a time, a state already playing keeps its time and another starts at 0.
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AudioVelocityUpdateMode { Auto = 0, Fixed = 1, Dynamic = 2 }
+    public enum AudioVelocityUpdateMode { Auto = 0 }
 
     public sealed class AudioClip : Object
     {
@@ -136,15 +136,11 @@ namespace UnityEngine.Audio
             value = 0f;
             return false;
         }
-
-        public bool ClearFloat(string name) { return name != null && values.Remove(name); }
     }
 
     public class AudioMixerSnapshot : Object
     {
         [SerializeField] internal AudioMixer m_Mixer;
-
-        public AudioMixer audioMixer { get { return m_Mixer; } }
 
         public void TransitionTo(float timeToReach)
         {

@@ -15,31 +15,12 @@ namespace UnityEngine
         [SerializeField] float m_StartSize = 1f;
         [SerializeField] float m_StartLifetime = 5f;
 
-        public bool isPlaying { get { return playing; } }
-        public bool isStopped { get { return !playing; } }
-
         public float emissionRate { get { return m_EmissionRate; } set { m_EmissionRate = value; } }
         public Color startColor { get { return m_StartColor; } set { m_StartColor = value; } }
         public float startSize { get { return m_StartSize; } set { m_StartSize = value; } }
-        public float startLifetime { get { return m_StartLifetime; } set { m_StartLifetime = value; } }
 
-        // The particles given out by Emit that are still within their lifetime.
-        public int particleCount
-        {
-            get
-            {
-                int n = 0;
-                foreach (var e in emitted) if (Time.time < e.time + m_StartLifetime) n += e.count;
-                return n;
-            }
-        }
-
-        public void Play() { Play(true); }
-        public void Play(bool withChildren) { playing = true; ForChildren(withChildren, p => p.playing = true); }
         public void Stop() { Stop(true); }
         public void Stop(bool withChildren) { playing = false; ForChildren(withChildren, p => p.playing = false); }
-        public void Clear() { Clear(true); }
-        public void Clear(bool withChildren) { emitted.Clear(); ForChildren(withChildren, p => p.emitted.Clear()); }
 
         public void Emit(int count)
         {
@@ -59,11 +40,9 @@ namespace UnityEngine
     {
         [SerializeField] float m_Intensity = 1f;
         [SerializeField] Color m_Color = Color.white;
-        [SerializeField] float m_Range = 10f;
 
         public float intensity { get { return m_Intensity; } set { m_Intensity = value; } }
         public Color color { get { return m_Color; } set { m_Color = value; } }
-        public float range { get { return m_Range; } set { m_Range = value; } }
     }
 
     public sealed class RenderSettings : Object
@@ -80,12 +59,11 @@ namespace UnityEngine
 
         static QualitySettings() { global::Host.Resetting += () => level = 0; }
 
-        public static int GetQualityLevel() { return level; }
         public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
     }
 
-    public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
+    public enum DeviceType { Handheld = 1, Desktop = 3 }
 
     // What the host says the device is (Host.SetDevice); a desktop by default.
     public sealed class SystemInfo

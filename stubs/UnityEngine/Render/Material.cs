@@ -48,8 +48,6 @@ namespace UnityEngine
         }
 
         internal void Clear() { floats.Clear(); colors.Clear(); vectors.Clear(); textures.Clear(); }
-        internal bool isEmpty { get { return floats.Count + colors.Count + vectors.Count + textures.Count == 0; } }
-        internal bool Has(int id) { return floats.ContainsKey(id) || colors.ContainsKey(id) || vectors.ContainsKey(id) || textures.ContainsKey(id); }
 
         internal float GetFloat(int id) { return floats.TryGetValue(id, out float v) ? v : 0f; }
         internal Color GetColor(int id) { return colors.TryGetValue(id, out Color v) ? v : default(Color); }
@@ -84,8 +82,6 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
 
-        public int renderQueue { get { return queue; } set { queue = value; } }
-
         // The main color; built-in shaders start it white.
         public Color color
         {
@@ -106,12 +102,8 @@ namespace UnityEngine
             queue = mat.queue;
         }
 
-        public bool HasProperty(string name) { return HasProperty(Shader.PropertyToID(name)); }
-        public bool HasProperty(int nameID) { return sheet.Has(nameID) || offsets.ContainsKey(nameID) || scales.ContainsKey(nameID); }
-
         public void EnableKeyword(string keyword) { keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
 
         public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
         public void SetColor(int nameID, Color value) { sheet.colors[nameID] = value; }
@@ -125,28 +117,20 @@ namespace UnityEngine
 
         // Unity keeps integers as floats.
         public void SetInt(string name, int value) { SetFloat(name, value); }
-        public void SetInt(int nameID, int value) { SetFloat(nameID, value); }
-        public int GetInt(string name) { return (int)GetFloat(name); }
-        public int GetInt(int nameID) { return (int)GetFloat(nameID); }
 
         public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
         public void SetVector(int nameID, Vector4 value) { sheet.vectors[nameID] = value; }
         public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
         public Vector4 GetVector(int nameID) { return sheet.GetVector(nameID); }
 
-        public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
         public void SetTexture(int nameID, Texture value) { sheet.textures[nameID] = value; }
-        public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
         public Texture GetTexture(int nameID) { return sheet.GetTexture(nameID); }
 
         public void SetTextureOffset(string name, Vector2 value) { SetTextureOffset(Shader.PropertyToID(name), value); }
         public void SetTextureOffset(int nameID, Vector2 value) { offsets[nameID] = value; }
-        public Vector2 GetTextureOffset(string name) { return GetTextureOffset(Shader.PropertyToID(name)); }
         public Vector2 GetTextureOffset(int nameID) { return offsets.TryGetValue(nameID, out Vector2 v) ? v : Vector2.zero; }
 
-        public void SetTextureScale(string name, Vector2 value) { SetTextureScale(Shader.PropertyToID(name), value); }
         public void SetTextureScale(int nameID, Vector2 value) { scales[nameID] = value; }
-        public Vector2 GetTextureScale(string name) { return GetTextureScale(Shader.PropertyToID(name)); }
         public Vector2 GetTextureScale(int nameID) { return scales.TryGetValue(nameID, out Vector2 v) ? v : Vector2.one; }
 
         protected internal override Object CloneAsset() { return new Material(this); }
@@ -156,27 +140,11 @@ namespace UnityEngine
     {
         internal readonly PropertySheet sheet = new PropertySheet();
 
-        public bool isEmpty { get { return sheet.isEmpty; } }
-        public void Clear() { sheet.Clear(); }
-
-        public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
         public void SetFloat(int nameID, float value) { sheet.floats[nameID] = value; }
-        public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
-        public float GetFloat(int nameID) { return sheet.GetFloat(nameID); }
 
-        public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
         public void SetColor(int nameID, Color value) { sheet.colors[nameID] = value; }
-        public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
         public Color GetColor(int nameID) { return sheet.GetColor(nameID); }
 
-        public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
-        public void SetVector(int nameID, Vector4 value) { sheet.vectors[nameID] = value; }
-        public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
-        public Vector4 GetVector(int nameID) { return sheet.GetVector(nameID); }
-
-        public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
         public void SetTexture(int nameID, Texture value) { sheet.textures[nameID] = value; }
-        public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
-        public Texture GetTexture(int nameID) { return sheet.GetTexture(nameID); }
     }
 }

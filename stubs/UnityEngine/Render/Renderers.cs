@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1, VisibleOutsideMask = 2 }
+    public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1 }
 
     public class Renderer : Component
     {

@@ -73,8 +73,6 @@ namespace UnityEngine.Rendering
 
     public class VolumeComponent : ScriptableObject
     {
-        public bool active = true;
-
         // A copy whose parameters are its own.
         protected internal override Object CloneAsset()
         {

@@ -44,22 +44,6 @@ namespace UnityEngine
             }
         }
 
-        // Pixel (0, 0) is the bottom-left one, as in Unity.
-        public Color GetPixel(int x, int y)
-        {
-            x = Math.Clamp(x, 0, m_Width - 1);
-            y = Math.Clamp(y, 0, m_Height - 1);
-            return pixels[y * m_Width + x];
-        }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
-            pixels[y * m_Width + x] = color;
-        }
-
-        public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
             if (x < 0 || y < 0 || blockWidth < 0 || blockHeight < 0 || x + blockWidth > m_Width || y + blockHeight > m_Height)
@@ -76,8 +60,6 @@ namespace UnityEngine
                 throw new ArgumentException("Array size must be at least width*height");
             Array.Copy(colors, pixels, pixels.Length);
         }
-
-        public void Apply() { }
 
         public byte[] EncodeToPNG() { return Png.Encode(pixels, m_Width, m_Height); }
 
@@ -177,16 +159,6 @@ namespace UnityEngine
         // The pivot in pixels from the rect's bottom-left corner.
         public Vector2 pivot { get; private set; }
 
-        public Bounds bounds
-        {
-            get
-            {
-                Vector2 size = new Vector2(rect.width, rect.height) / pixelsPerUnit;
-                Vector2 center = (new Vector2(rect.width, rect.height) * 0.5f - pivot) / pixelsPerUnit;
-                return new Bounds(center, size);
-            }
-        }
-
         // pivot is given relative to the rect (0..1), as in Unity.
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
@@ -227,17 +199,5 @@ namespace UnityEngine
         }
 
         static T[] Copy<T>(T[] a) { return a != null ? (T[])a.Clone() : new T[0]; }
-    }
-
-    // A text asset, as Resources.Load hands back for a .txt or .json file.
-    public class TextAsset : Object
-    {
-        readonly string content;
-
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { content = text ?? ""; }
-
-        public string text { get { return content; } }
-        public override string ToString() { return text; }
     }
 }

@@ -31,17 +31,15 @@ namespace UnityEngine.EventSystems
     {
         public BaseEventData(EventSystem eventSystem) { }
         public bool used { get; private set; }
-        public void Use() { used = true; }
         public void Reset() { used = false; }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0 }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-        public int pointerId { get; set; } = -1;
         public InputButton button { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
@@ -68,7 +66,6 @@ namespace UnityEngine.EventSystems
         public float distance;
         public float index;
         public int depth;
-        public int sortingLayer;
         public int sortingOrder;
         public Vector3 worldPosition;
         public Vector3 worldNormal;
@@ -110,7 +107,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public GameObject currentSelectedGameObject { get { return selected; } }
         public bool alreadySelecting { get; private set; }
 
         protected override void OnEnable()
@@ -160,12 +156,6 @@ namespace UnityEngine.EventSystems
             if (a.module == b.module && a.depth != b.depth) return b.depth.CompareTo(a.depth);
             if (a.distance != b.distance) return a.distance.CompareTo(b.distance);
             return a.index.CompareTo(b.index);
-        }
-
-        public bool IsPointerOverGameObject() { return IsPointerOverGameObject(-1); }
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return mouse != null && (pointerId == -1 || pointerId == mouse.pointerId) && mouse.pointerEnter != null;
         }
 
         protected virtual void Update()

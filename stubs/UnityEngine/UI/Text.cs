@@ -92,10 +92,6 @@ namespace UnityEngine.UI
         TextGenerator generator;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-        public Font font { get { return m_Font; } set { m_Font = value; } }
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
-        public bool resizeTextForBestFit { get { return m_BestFit; } set { m_BestFit = value; } }
-        public int resizeTextMinSize { get { return m_MinSize; } set { m_MinSize = value; } }
         public int resizeTextMaxSize { get { return m_MaxSize; } set { m_MaxSize = value; } }
 
         public TextGenerator cachedTextGenerator { get { return generator ?? (generator = new TextGenerator()); } }
