@@ -26,16 +26,10 @@ public class ChapterLoadTest : EngineTest
 
     static void BuildChapterLoader()
     {
-        var canvas = new GameObject("Canvas", typeof(CanvasGroup));
-        var loader = new GameObject("ChapterLoad").AddComponent<ChapterLoad>();
-        Set(loader, "canvasGrp", canvas.GetComponent<CanvasGroup>());
-        foreach (string label in new[] { "titleLbl", "subLbl", "continueLbl" })
-            Set(loader, label, new GameObject(label, typeof(TextMeshProUGUI)).AddComponent<Localize>());
+        ChapterLoad loader = Rooms.ChapterLoader();
         foreach (string term in new[] { "OverlayChapter2TitlePast", "OverlayChapter2", "OverlayChapter2TitleFuture", "OverlayChapter1" })
             Set(loader, term, (LocalizedString)("Overlay/" + term.Substring(7)));
         Set(loader, "clickToContinue", (LocalizedString)"Overlay/ClickToContinue");
-        Set(loader, "anim", canvas.AddComponent<Animator>());
-        Set(loader, "loadIcon", new GameObject("LoadIcon").AddComponent<Image>());
     }
 
     // The first chapter's room: its overlay, a lamp to press, the settings, and the way to the next chapter.

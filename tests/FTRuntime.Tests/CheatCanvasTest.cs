@@ -74,18 +74,6 @@ public class CheatCanvasTest : EngineTest
             Set(cheat, f, v);
     }
 
-    // The loader scene: ChapterLoad loads the level the helper names.
-    void BuildChapterLoader()
-    {
-        var canvas = new GameObject("Canvas", typeof(CanvasGroup));
-        var loader = new GameObject("ChapterLoad").AddComponent<ChapterLoad>();
-        Set(loader, "canvasGrp", canvas.GetComponent<CanvasGroup>());
-        foreach (string label in new[] { "titleLbl", "subLbl", "continueLbl" })
-            Set(loader, label, new GameObject(label, typeof(TextMeshProUGUI)).AddComponent<I2.Loc.Localize>());
-        Set(loader, "anim", canvas.AddComponent<Animator>());
-        Set(loader, "loadIcon", new GameObject("LoadIcon").AddComponent<Image>());
-    }
-
     static void Press(Transform button, float seconds)
     {
         Vector3 p = button.position;
@@ -114,7 +102,7 @@ public class CheatCanvasTest : EngineTest
     {
         Host.SetBuildScenes("Intro", "Menu", "Room", "ChapterLoader");
         Host.OnSceneLoad("Room", BuildRoom);
-        Host.OnSceneLoad("ChapterLoader", BuildChapterLoader);
+        Host.OnSceneLoad("ChapterLoader", () => Rooms.ChapterLoader());
         Host.Build(() => new GameObject("ChapterLoadHelper").AddComponent<ChapterLoadHelper>());
         SceneManager.LoadScene("Room");
         Host.Frame();

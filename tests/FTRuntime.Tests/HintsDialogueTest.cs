@@ -55,17 +55,6 @@ public class HintsDialogueTest : EngineTest
         }
     }
 
-    void BuildChapterLoader()
-    {
-        var canvas = new GameObject("Canvas", typeof(CanvasGroup));
-        var loader = new GameObject("ChapterLoad").AddComponent<ChapterLoad>();
-        Set(loader, "canvasGrp", canvas.GetComponent<CanvasGroup>());
-        foreach (string label in new[] { "titleLbl", "subLbl", "continueLbl" })
-            Set(loader, label, new GameObject(label, typeof(TextMeshProUGUI)).AddComponent<Localize>());
-        Set(loader, "anim", canvas.AddComponent<Animator>());
-        Set(loader, "loadIcon", new GameObject("LoadIcon").AddComponent<Image>());
-    }
-
     // The game saves (as on a puzzle step) and the room is entered again from its save.
     void SaveAndReenter()
     {
@@ -91,7 +80,7 @@ public class HintsDialogueTest : EngineTest
     {
         Host.SetBuildScenes("Intro", "Menu", "Room", "ChapterLoader");
         Host.OnSceneLoad("Room", BuildRoom);
-        Host.OnSceneLoad("ChapterLoader", BuildChapterLoader);
+        Host.OnSceneLoad("ChapterLoader", () => Rooms.ChapterLoader());
         Host.Build(() => new GameObject("ChapterLoadHelper").AddComponent<ChapterLoadHelper>());
         UnityEngine.SceneManagement.SceneManager.LoadScene("Room");
         Host.Frame();

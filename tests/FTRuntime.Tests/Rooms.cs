@@ -3,6 +3,7 @@
 // small assets scene data points at.
 using System.Collections.Generic;
 using System.Linq;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -69,6 +70,19 @@ public static class Rooms
         foreach (string arrow in new[] { "rightArrow", "leftArrow", "UpArrow", "DownArrow" })
             EngineTest.Set(cameras, arrow, new GameObject(arrow, typeof(Image)));
         return cameras;
+    }
+
+    /// The "ChapterLoader" scene: ChapterLoad with its canvas, labels, animator and load icon.
+    public static ChapterLoad ChapterLoader()
+    {
+        var canvas = new GameObject("Canvas", typeof(CanvasGroup));
+        var loader = new GameObject("ChapterLoad").AddComponent<ChapterLoad>();
+        EngineTest.Set(loader, "canvasGrp", canvas.GetComponent<CanvasGroup>());
+        foreach (string label in new[] { "titleLbl", "subLbl", "continueLbl" })
+            EngineTest.Set(loader, label, new GameObject(label, typeof(TextMeshProUGUI)).AddComponent<I2.Loc.Localize>());
+        EngineTest.Set(loader, "anim", canvas.AddComponent<Animator>());
+        EngineTest.Set(loader, "loadIcon", new GameObject("LoadIcon").AddComponent<Image>());
+        return loader;
     }
 
     /// Presses on an inventory slot, drags over a world point and lets go there.

@@ -40,18 +40,6 @@ public class SerializerTest : EngineTest
         Set(puzzle, "bloodSmall", new GameObject("BloodSmall").AddComponent<SpriteRenderer>());
     }
 
-    // The loader scene as the menu reaches it: ChapterLoad loads the chapter named in the helper.
-    void BuildChapterLoader()
-    {
-        var canvas = new GameObject("Canvas", typeof(CanvasGroup));
-        var loader = new GameObject("ChapterLoad").AddComponent<ChapterLoad>();
-        Set(loader, "canvasGrp", canvas.GetComponent<CanvasGroup>());
-        foreach (string label in new[] { "titleLbl", "subLbl", "continueLbl" })
-            Set(loader, label, new GameObject(label, typeof(TextMeshProUGUI)).AddComponent<Localize>());
-        Set(loader, "anim", canvas.AddComponent<Animator>());
-        Set(loader, "loadIcon", new GameObject("LoadIcon").AddComponent<Image>());
-    }
-
     void LoadThroughChapterLoader()
     {
         ChapterLoadHelper.instance.levelToLoad = "Room";
@@ -65,7 +53,7 @@ public class SerializerTest : EngineTest
     {
         Host.SetBuildScenes("Intro", "Menu", "Room", "ChapterLoader");
         Host.OnSceneLoad("Room", BuildRoom);
-        Host.OnSceneLoad("ChapterLoader", BuildChapterLoader);
+        Host.OnSceneLoad("ChapterLoader", () => Rooms.ChapterLoader());
         Host.Build(() => new GameObject("ChapterLoadHelper").AddComponent<ChapterLoadHelper>());
     }
 
