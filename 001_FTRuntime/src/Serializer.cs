@@ -276,6 +276,10 @@ public class Serializer : MonoBehaviour
 
                             finalResult.Initialize();
                         }
+                        else if (finalResult.MyCurrentState == InteractableBase.CurrentState.Completed)
+                        {
+                            finalResult.Initialize();
+                        }
                     }
                 }
             }

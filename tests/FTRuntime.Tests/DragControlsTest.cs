@@ -20,19 +20,6 @@ public class DragControlsTest : EngineTest
         return d;
     }
 
-    /// Presses on the object, moves the pointer by dx pixels over some frames, and lets go.
-    static void Drag(Transform t, float dx)
-    {
-        Vector3 p = Camera.main.WorldToScreenPoint(t.position);
-        Host.Pointer(p.x, p.y);
-        Host.Press();
-        Host.Frame();
-        for (int i = 1; i <= 10; i++) { Host.Pointer(p.x + dx * i / 10, p.y); Host.Frame(); }
-        Host.Run(0.5f);
-        Host.Release();
-        Host.Frame();
-    }
-
     [Fact]
     public void DragsMoveInsideTheirLimitsAndCompleteAtTheGoal()
     {
@@ -56,19 +43,19 @@ public class DragControlsTest : EngineTest
         });
         Host.Frame();
 
-        Drag(full.transform, Screen.width * 0.3f);
+        Rooms.Drag(full.transform, Screen.width * 0.3f);
         Assert.Equal(new[] { "Full:True" }, reports);
         Assert.Equal(-1f, full.transform.localPosition.x, 3);
 
-        Drag(shortOne.transform, Screen.width * 0.05f);
+        Rooms.Drag(shortOne.transform, Screen.width * 0.05f);
         Assert.InRange(shortOne.transform.localPosition.x, -1.8f, -1.4f);
-        Drag(shortOne.transform, -Screen.width * 0.3f);
+        Rooms.Drag(shortOne.transform, -Screen.width * 0.3f);
         Assert.Equal(-2f, shortOne.transform.localPosition.x, 3);
         Assert.Equal(new[] { "Full:True" }, reports);
 
         // A slider rests on the nearest of its six notches, and a tap moves it one notch on.
         reports.Clear();
-        Drag(slider.transform, Screen.width * 0.045f);
+        Rooms.Drag(slider.transform, Screen.width * 0.045f);
         Host.Run(0.5f);
         Assert.Equal(2, slider.CurrentIndex);
         Assert.Equal(0.4f, slider.transform.localPosition.x, 2);

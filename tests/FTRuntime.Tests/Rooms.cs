@@ -97,6 +97,19 @@ public static class Rooms
         Host.Release();
     }
 
+    /// Presses on the object, moves the pointer by dx pixels over some frames, and lets go.
+    public static void Drag(Transform t, float dx)
+    {
+        Vector3 p = Camera.main.WorldToScreenPoint(t.position);
+        Host.Pointer(p.x, p.y);
+        Host.Press();
+        Host.Frame();
+        for (int i = 1; i <= 10; i++) { Host.Pointer(p.x + dx * i / 10, p.y); Host.Frame(); }
+        Host.Run(0.5f);
+        Host.Release();
+        Host.Frame();
+    }
+
     /// Presses and releases the pointer on a world point, as a player's click does.
     public static void Click(Vector3 worldPoint)
     {

@@ -1,5 +1,6 @@
-// Job: save and load progress and the settings file (Serializer): a puzzle taken two steps is
-// autosaved, and loading its room again through the chapter loader restores it; settings persist.
+// Job: save and load progress and the settings file (Serializer): a drawer dragged open is autosaved
+// after ten seconds, a puzzle taken two steps at once, and loading the room again through the chapter
+// loader restores both; settings persist.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,6 +13,7 @@ public class SerializerTest : EngineTest
     AlbertNosePuzzle puzzle;
     ToggleActive swab;
     ButtonInteractable nose, blood;
+    DisplaceInteractable drawer;
 
     void BuildRoom()
     {
@@ -27,6 +29,12 @@ public class SerializerTest : EngineTest
             it.gameObject.AddComponent<SpriteRenderer>().enabled = false;
         }
         nose.enabled = blood.enabled = false;
+        drawer = Rooms.Box("Drawer", new Vector3(-2, 1.5f, 0)).AddComponent<DisplaceInteractable>();
+        drawer.Id = "Drawer";
+        drawer.minimalDisplacement = drawer.currentDisplacement = new Vector3(-2, 1.5f, 0);
+        drawer.maximumDisplacement = new Vector3(-1, 1.5f, 0);
+        drawer.moveDirection = Vector2.right;
+        Set(drawer, "goalValue", 1f);
         foreach (string list in new[] { "initialStateRenderers", "newStateRenderers" }) Set(swab, list, new List<SpriteRenderer>());
         foreach (string list in new[] { "initialStateColliders", "newStateColliders" }) Set(swab, list, new List<Collider>());
         foreach (string list in new[] { "initialStateObjects", "newStateObjects" }) Set(swab, list, new List<GameObject>());
@@ -63,11 +71,20 @@ public class SerializerTest : EngineTest
         Setup();
         UnityEngine.SceneManagement.SceneManager.LoadScene("Room");
         Host.Frame();
+        Rooms.Drag(drawer.transform, Screen.width * 0.3f);
+        Assert.True(drawer.GetIsFinished());
+        string saveFolder = dataFolder + "/Serialization/SaveFiles/Room/AutoSave";
+        Host.Run(8f);
+        Assert.False(System.IO.Directory.Exists(saveFolder));
+        Host.Run(2.5f);
+        Assert.Equal(0, puzzle.CurrentPuzzleStep);
+        Assert.Contains("\"Id\":\"Drawer\",\"MyCurrentState\":2", System.IO.File.ReadAllText(saveFolder + "/Interactables.json"));
+
         Rooms.Click(swab.transform.position);
         Rooms.Click(nose.transform.position);
         Host.Run(1.2f);
         Assert.Equal(2, puzzle.CurrentPuzzleStep);
-        Assert.Contains("\"Id\":\"Blood\"", System.IO.File.ReadAllText(dataFolder + "/Serialization/SaveFiles/Room/AutoSave/Interactables.json"));
+        Assert.Contains("\"Id\":\"Blood\"", System.IO.File.ReadAllText(saveFolder + "/Interactables.json"));
 
         Serializer.instance.ChangeSetting("MusicVolume", 0.25);
         LoadThroughChapterLoader();
@@ -76,6 +93,8 @@ public class SerializerTest : EngineTest
         Assert.False(swab.enabled);
         Assert.True(nose.enabled && blood.enabled);
         Assert.Equal(-1.5f, blood.transform.localPosition.y, 2);
+        Assert.True(drawer.GetIsFinished());
+        Assert.Equal(-1f, drawer.transform.localPosition.x, 3);
         Assert.Equal(0.25, Serializer.instance.GetSetting("MusicVolume"));
     }
 
