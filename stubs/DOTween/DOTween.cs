@@ -92,7 +92,9 @@ namespace DG.Tweening
                 }
                 catch (Exception e)
                 {
-                    Debug.LogException(e);
+                    // As in the library's safe mode, a tween on a missing target is killed with a warning.
+                    if (t is Tweener && (t.target == null || t.TargetDestroyed)) Debug.LogWarning("DOTween: the tween's target is missing; the tween is killed.");
+                    else Debug.LogException(e);
                     t.DoKill();
                 }
                 if (t.active && t.isComplete && t.autoKill) t.DoKill();

@@ -54,7 +54,7 @@ namespace I2.Loc
         public static implicit operator string(LocalizedString s) { return s.ToString(); }
         public static implicit operator LocalizedString(string term) { return new LocalizedString { mTerm = term }; }
 
-        /// The translation of the term in the current language; empty for an unknown term.
-        public override string ToString() { return LocalizationManager.GetTranslation(mTerm) ?? string.Empty; }
+        /// The translation of the term in the current language; null for an unknown term.
+        public override string ToString() { return LocalizationManager.GetTranslation(mTerm); }
     }
 }

@@ -78,6 +78,8 @@ public class ComputerTerminalTest : EngineTest
             terminal.interactables = keys.Cast<InteractableBase>().Append(power.GetComponent<FlickSwitchInteractable>()).ToList();
             Set(terminal, "cameraNodes", new List<CameraNode>());
             terminal.localisedMessages = Many(36, i => (I2.Loc.LocalizedString)"Menu/Continue");
+            foreach (var f in typeof(ComputerPuzzle).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                if (f.FieldType == typeof(I2.Loc.LocalizedString)) f.SetValue(terminal, (I2.Loc.LocalizedString)"Menu/Continue");
             foreach (string f in new[] { "computerNode", "powerButtonNode", "paintingNode", "ventCameraNode" })
                 Set(terminal, f, new GameObject(f).AddComponent<CameraNode>());
             Set(terminal, "lettersPerSecond", 1000f);

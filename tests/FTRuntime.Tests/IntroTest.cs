@@ -1,5 +1,6 @@
 // Job: the main menu's Play, the instructions and the intro (InstructionMenu, IntroBehaviour): the
-// player picks future and butterfly, and the chapter loader is loaded with the chosen variant.
+// player picks future and butterfly, and the chapter loader is loaded with the chosen variant. Play
+// puts away the bee flying across the menu.
 using System.Collections.Generic;
 using System.Linq;
 using I2.Loc;
@@ -98,6 +99,19 @@ public class IntroTest : EngineTest
             Set(steps, f, v);
         foreach (string r in new[] { "device1", "device2", "loading1", "loading2", "logo1", "logo2", "cloud1", "cloud2", "cloud3", "cloud4", "innerCloud1", "innerCloud2" })
             Set(steps, r, Rect(r));
+
+        // The bee flies across the menu; the butterfly, not flying, is inactive.
+        var animals = Part<BeeButterflyMainMenu>("Animals");
+        GameObject Animal(string name, bool flying)
+        {
+            var animal = Part<RectTransform>(name, animals.transform).gameObject;
+            Part<Image>(name + "Image", animal.transform).gameObject.AddComponent<AudioSource>();
+            animal.SetActive(flying);
+            return animal;
+        }
+        Set(animals, "bee", Animal("FlyingBee", true));
+        Set(animals, "butterfly", Animal("FlyingButterfly", false));
+        Set(steps, "beeButterflyAnim", animals);
     }
 
     // The player waits until the button can be pressed, then presses it.
@@ -126,7 +140,9 @@ public class IntroTest : EngineTest
         Tap("Instagram");
         Assert.Contains("https://www.instagram.com/examplestudio/", Host.OpenedUrls);
 
+        GameObject bee = GameObject.Find("FlyingBee");
         Tap("Play");
+        Assert.True(Host.RunUntil(() => !bee.activeSelf, 1f));
         for (int i = 0; i < 5; i++) Tap("Next");
         foreach (string step in new[] { "Begin", "Future", "Right", "Yes", "Butterfly", "Sure", "NotYet" }) Tap(step);
         Host.Run(2f);

@@ -104,5 +104,9 @@ public class InventoryTest : EngineTest
         // Dragged onto an empty slot, the gem moves to that slot.
         Drag(slots[1].transform.position, slots[2].transform.position);
         Assert.Equal(new[] { null, null, gem }, slots.Select(s => s.myInteractable));
+
+        // The gem has no description term: its slot shows its name.
+        Host.Click(slots[2].transform.position.x, slots[2].transform.position.y);
+        Assert.Equal("Gem", description.text);
     }
 }
