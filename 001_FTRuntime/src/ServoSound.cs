@@ -31,6 +31,17 @@ public class ServoSound : MonoBehaviour
 
     public void StartServoSound(float time)
     {
+        // A call while the sound plays only extends the time it keeps playing.
+        if (timeLeft > 0)
+        {
+            timeLeft += time;
+            return;
+        }
+        timeLeft = time;
+        servoSound.Play(myAudio);
+        myAudio.loop = true;
+        targetVolume = myAudio.volume;
+        StartCoroutine(startServo());
     }
 
     public void StartScreenCutscene()
@@ -52,6 +63,18 @@ public class ServoSound : MonoBehaviour
 
     IEnumerator startServo()
     {
-        yield return null;
+        while (timeLeft > 0)
+        {
+            timeLeft -= Time.deltaTime;
+            yield return null;
+        }
+        // Fades out over a fifth of a second; a call during the fade starts the sound again.
+        while (myAudio.volume > 0)
+        {
+            if (timeLeft > 0) yield break;
+            myAudio.volume = Mathf.MoveTowards(myAudio.volume, 0, targetVolume * 5 * Time.deltaTime);
+            yield return null;
+        }
+        myAudio.Stop();
     }
 }

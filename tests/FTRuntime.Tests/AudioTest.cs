@@ -1,5 +1,6 @@
 // Job: audio events, music and sound hooks: a pressed object's sound event plays one of its clips
-// within its ranges, AudioManager fades a sound in, and MusicManager changes and restores the track.
+// within its ranges, AudioManager fades a sound in, MusicManager changes and restores the track, and
+// the servo and wood-creak hooks sound for the time asked, then stop.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -91,5 +92,32 @@ public class AudioTest : EngineTest
         music.SetMusic(0);
         settings.Initialize();
         Assert.Same(tracks[1], levelMusic.clip);
+    }
+
+    [Fact]
+    public void ServoAndCreakSoundForTheTimeAskedAndACallWhileSoundingExtendsIt()
+    {
+        AudioClip servoClip = Host.MakeAudioClip("servo", 0.2f), creakClip = Host.MakeAudioClip("creak", 0.2f);
+        AudioSource servo = null, creak = null;
+        Host.Build(() =>
+        {
+            servo = new GameObject("Servo").AddComponent<AudioSource>();
+            Set(servo.gameObject.AddComponent<ServoSound>(), "servoSound", Event(0.5f, servoClip));
+            creak = new GameObject("Creak").AddComponent<AudioSource>();
+            Set(creak.gameObject.AddComponent<WoodCreakSound>(), "woodCreakSound", Event(0.5f, creakClip));
+        });
+        Host.Frame();
+
+        ServoSound.instance.StartServoSound(0.5f);
+        WoodCreakSound.instance.StartWoodSound(0.5f);
+        Host.Run(0.3f);
+        Assert.Same(servoClip, servo.clip);
+        Assert.Same(creakClip, creak.clip);
+        ServoSound.instance.StartServoSound(0.5f);
+        Host.Run(0.5f);
+        Assert.True(servo.isPlaying);
+        Assert.False(creak.isPlaying);
+        Host.Run(0.6f);
+        Assert.False(servo.isPlaying);
     }
 }

@@ -33,7 +33,7 @@ public class ChessTest : EngineTest
             CameraNode baseNode = Node("BaseNode", new Vector3(0, 0, -10));
             cameras.baseNode = cameras.currentNode = baseNode;
             new GameObject("Token").AddComponent<GameTokenManager>().id = variant;
-            new GameObject("Servo", typeof(AudioSource)).AddComponent<ServoSound>();
+            Set(new GameObject("Servo", typeof(AudioSource)).AddComponent<ServoSound>(), "servoSound", Rooms.Sound());
             SimpleAudioEvent click = Rooms.Sound(0.1f);
 
             var mouse = new GameObject("Mouse").AddComponent<MouseAnimations>();

@@ -67,7 +67,7 @@ public class EarLensTest : EngineTest
             Rooms.Camera3D();
             new GameObject("Interactables").AddComponent<InteractablesManager>().interactables = new List<InteractableBase>();
             new GameObject("Inventory").AddComponent<InventorySystem>();
-            new GameObject("WoodCreak", typeof(AudioSource)).AddComponent<WoodCreakSound>();
+            Set(new GameObject("WoodCreak", typeof(AudioSource)).AddComponent<WoodCreakSound>(), "woodCreakSound", Rooms.Sound());
             live = Carousel(-3, out liveCarousel);
             saved = Carousel(3, out savedCarousel);
         });
