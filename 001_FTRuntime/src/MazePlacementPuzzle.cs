@@ -18,6 +18,7 @@ public class MazePlacementPuzzle : PuzzleBase
             {
                 placementInteractable.enabled = true;
                 placementInteractable.GetComponent<Collider>().enabled = true;
+                placementInteractable.onInteractableComplete += InteractableCompleted;
             }
         }
     }

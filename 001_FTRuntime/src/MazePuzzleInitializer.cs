@@ -45,6 +45,7 @@ public class MazePuzzleInitializer : MonoBehaviour
         if (isComplete)
         {
             Debug.Log("Initial slide puzzle is complete");
+            StartCoroutine(StartPuzzleSecondStageCoRoutine());
         }
     }
 

@@ -17,7 +17,7 @@ public class MeshToSprite : MonoBehaviour
         bool hor = true;
         float lastMag = 0;
         //gets the largest magnitude
-        for (int i = 0; i < bigMesh.vertices.Length / 4; i += 4)
+        for (int i = 0; i < bigMesh.vertices.Length; i += 4)
         {
             if (System.Math.Abs(bigMesh.vertices[i].x - bigMesh.vertices[i + 1].x) > lastMag)
             {
@@ -29,7 +29,7 @@ public class MeshToSprite : MonoBehaviour
             {
                 bestIndex = i;
                 hor = false;
-                lastMag = System.Math.Abs(bigMesh.vertices[i].x - bigMesh.vertices[i + 2].x);
+                lastMag = System.Math.Abs(bigMesh.vertices[i].y - bigMesh.vertices[i + 2].y);
             }
         }
 

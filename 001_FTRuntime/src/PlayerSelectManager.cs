@@ -357,10 +357,10 @@ public class PlayerSelectManager : MonoBehaviour
             continueButton.GetComponentInChildren<TMP_Text>().StopAllCoroutines();
             continueButton.GetComponentInChildren<TMP_Text>().canvasRenderer.SetAlpha(0.0f);
             
-            yesButton.GetComponentInChildren<TMP_Text>().StopAllCoroutines();
-            noButton.GetComponentInChildren<TMP_Text>().StopAllCoroutines();
-            yesButton.GetComponentInChildren<TMP_Text>().canvasRenderer.SetAlpha(0.0f);
-            noButton.GetComponentInChildren<TMP_Text>().canvasRenderer.SetAlpha(0.0f);
+            yesButton.GetComponentInChildren<TMP_Text>(true).StopAllCoroutines();
+            noButton.GetComponentInChildren<TMP_Text>(true).StopAllCoroutines();
+            yesButton.GetComponentInChildren<TMP_Text>(true).canvasRenderer.SetAlpha(0.0f);
+            noButton.GetComponentInChildren<TMP_Text>(true).canvasRenderer.SetAlpha(0.0f);
             
             continueButton.GetComponentInChildren<TMP_Text>().canvasRenderer.SetAlpha(0.0f);
             continueButton.onClick.RemoveAllListeners();
@@ -424,10 +424,10 @@ public class PlayerSelectManager : MonoBehaviour
             continueButton.GetComponentInChildren<TMP_Text>().StopAllCoroutines();
             continueButton.GetComponentInChildren<TMP_Text>().canvasRenderer.SetAlpha(0.0f);
             continueButton.onClick.RemoveAllListeners();
-            yesButton.GetComponentInChildren<TMP_Text>().StopAllCoroutines();
-            noButton.GetComponentInChildren<TMP_Text>().StopAllCoroutines();
-            yesButton.GetComponentInChildren<TMP_Text>().canvasRenderer.SetAlpha(0.0f);
-            noButton.GetComponentInChildren<TMP_Text>().canvasRenderer.SetAlpha(0.0f);
+            yesButton.GetComponentInChildren<TMP_Text>(true).StopAllCoroutines();
+            noButton.GetComponentInChildren<TMP_Text>(true).StopAllCoroutines();
+            yesButton.GetComponentInChildren<TMP_Text>(true).canvasRenderer.SetAlpha(0.0f);
+            noButton.GetComponentInChildren<TMP_Text>(true).canvasRenderer.SetAlpha(0.0f);
             yesButton.gameObject.SetActive(false);
             noButton.gameObject.SetActive(false);
             currentProgress = 8;
@@ -455,10 +455,10 @@ public class PlayerSelectManager : MonoBehaviour
         if (canContinue)
         {
             GameTokenManager.instance.SetTokenID(itemIndex);
-            yesButton.GetComponentInChildren<TMP_Text>().StopAllCoroutines();
-            noButton.GetComponentInChildren<TMP_Text>().StopAllCoroutines();
-            yesButton.GetComponentInChildren<TMP_Text>().canvasRenderer.SetAlpha(0.0f);
-            noButton.GetComponentInChildren<TMP_Text>().canvasRenderer.SetAlpha(0.0f);
+            yesButton.GetComponentInChildren<TMP_Text>(true).StopAllCoroutines();
+            noButton.GetComponentInChildren<TMP_Text>(true).StopAllCoroutines();
+            yesButton.GetComponentInChildren<TMP_Text>(true).canvasRenderer.SetAlpha(0.0f);
+            noButton.GetComponentInChildren<TMP_Text>(true).canvasRenderer.SetAlpha(0.0f);
         
             continueButton.GetComponentInChildren<TMP_Text>().StopAllCoroutines();
             continueButton.GetComponentInChildren<TMP_Text>().canvasRenderer.SetAlpha(0.0f);

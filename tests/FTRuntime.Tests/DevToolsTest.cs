@@ -1,5 +1,6 @@
 // Job: developer tools that write or record: ScreenshotMaker's capture keys, SavePosRots'
-// recording of a moving transform, and MeshToSprite cutting a mesh's quads into a PNG sprite.
+// recording of a moving transform, and MeshToSprite cutting a mesh's quads into a PNG sprite at the
+// scale of its largest quad.
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -79,6 +80,21 @@ public class DevToolsTest : EngineTest
             Assert.Equal(new[] { "DevToolsTest 1.png", "DevToolsTest 2.png" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(n => n));
             byte[] png = File.ReadAllBytes(Path.Combine(folder, "DevToolsTest 1.png"));
             // The image spans both quads: two units at the texture's two pixels a unit.
+            Assert.Equal(4, png[19]);
+            Assert.Equal(2, png[23]);
+
+            // Of three quads, the tall middle one has the longest side and sets the pixels a unit:
+            // one, so the 3.5 x 2 mesh gives a 4 x 2 image.
+            mesh.vertices = new[] { new Vector3(0, 1), new Vector3(1, 1), new Vector3(0, 0), new Vector3(1, 0),
+                                    new Vector3(1, 2), new Vector3(2, 2), new Vector3(1, 0), new Vector3(2, 0),
+                                    new Vector3(2, 1), new Vector3(3.5f, 1), new Vector3(2, 0), new Vector3(3.5f, 0) };
+            mesh.uv = new[] { new Vector2(0, 0), new Vector2(0.75f, 0), new Vector2(0, 0.75f), new Vector2(0.75f, 0.75f),
+                              new Vector2(0, 0), new Vector2(0.25f, 0), new Vector2(0, 0.5f), new Vector2(0.25f, 0.5f),
+                              new Vector2(0, 0), new Vector2(0.75f, 0), new Vector2(0, 0.5f), new Vector2(0.75f, 0.5f) };
+            mesh.uv2 = new Vector2[12];
+            mesh.colors = Enumerable.Repeat(Color.white, 12).ToArray();
+            cutter.CreateSprite("DevToolsTest");
+            png = File.ReadAllBytes(Path.Combine(folder, "DevToolsTest 3.png"));
             Assert.Equal(4, png[19]);
             Assert.Equal(2, png[23]);
         }

@@ -1,5 +1,6 @@
 // Job: 3D room puzzles, rails and masks: turning the handle frees the maze's pawns; a pawn cannot
-// slide onto a node another pawn holds, and all four at their ends open the doors and the pickup.
+// slide onto a node another pawn holds, and all four at their ends open the doors and the pickup; that
+// end starts the second stage, whose placement spots take both pawns.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,11 +27,13 @@ public class MaskRailTest : EngineTest
 
     static Vector3 Right(Vector3 start, int frame) => start + new Vector3(20 * frame, 0, 0);
 
-    [Fact]
-    public void APawnWaitsForAHeldNodeAndAllFourAtTheirEndsOpenTheMaze()
+    MazeMovementPuzzle maze; RotateInteractable handle; GameObject pickup;
+    Transform leftDoor; readonly Dictionary<string, RailSlideInteractable> pawns = new Dictionary<string, RailSlideInteractable>();
+    static readonly Type settingsType = typeof(MazeMovementPuzzle).GetNestedType("RailSlideInteractableSettings", System.Reflection.BindingFlags.NonPublic);
+
+    // The maze seen from above: four pawns on rails, the handle that frees them, the doors and the pickup behind them.
+    void BuildMaze(Action more = null)
     {
-        MazeMovementPuzzle maze = null; RotateInteractable handle = null; GameObject pickup = null;
-        Transform leftDoor = null; var pawns = new Dictionary<string, RailSlideInteractable>();
         Host.Build(() =>
         {
             Camera cam = Rooms.Camera3D();
@@ -46,7 +49,6 @@ public class MaskRailTest : EngineTest
 
             RailNode a = Node(-2, 2), x = Node(0, 2), bEnd = Node(2, 2), c = Node(-2, 0), cEnd = Node(0, 0), d = Node(-2, -2), dEnd = Node(0, -2);
             Link(a, x, bEnd); Link(c, cEnd); Link(d, dEnd);
-            Type settingsType = typeof(MazeMovementPuzzle).GetNestedType("RailSlideInteractableSettings", System.Reflection.BindingFlags.NonPublic);
             var rails = Array.CreateInstance(settingsType, 4);
             var starts = new[] { ("A", a, x), ("B", x, bEnd), ("C", c, cEnd), ("D", d, dEnd) };
             for (int i = 0; i < 4; i++)
@@ -73,14 +75,26 @@ public class MaskRailTest : EngineTest
             Set(maze, "platform", new GameObject("Platform").transform);
             Set(maze, "pikcup", pickup = new GameObject("Pickup"));
             pickup.SetActive(false);
+            more?.Invoke();
         });
         Host.Frame();
+    }
+
+    void TurnTheHandle()
+    {
+        Drag(handle.transform.position + new Vector3(0.4f, 0, 0), (start, i) => Camera.main.WorldToScreenPoint(
+            handle.transform.position + 0.4f * new Vector3(Mathf.Cos(i * 4 * Mathf.Deg2Rad), 0, Mathf.Sin(i * 4 * Mathf.Deg2Rad))));
+    }
+
+    [Fact]
+    public void APawnWaitsForAHeldNodeAndAllFourAtTheirEndsOpenTheMaze()
+    {
+        BuildMaze();
 
         // The pawns stay put until the handle is turned a quarter.
         Drag(pawns["A"].transform.position, Right);
         Assert.Equal(-2f, pawns["A"].transform.position.x, 2);
-        Drag(handle.transform.position + new Vector3(0.4f, 0, 0), (start, i) => Camera.main.WorldToScreenPoint(
-            handle.transform.position + 0.4f * new Vector3(Mathf.Cos(i * 4 * Mathf.Deg2Rad), 0, Mathf.Sin(i * 4 * Mathf.Deg2Rad))));
+        TurnTheHandle();
         Assert.True(handle.GetIsFinished());
 
         // A cannot move onto the node B stands on; once B has moved on, it can.
@@ -93,5 +107,64 @@ public class MaskRailTest : EngineTest
         Assert.Equal(new[] { 0f, 2f, 0f, 0f }, pawns.Values.Select(p => (float)Math.Round(p.transform.position.x, 2)));
         Assert.True(pickup.activeSelf);
         Assert.True(leftDoor.localPosition.z > 0.02f);
+    }
+
+    static CameraNode Node(string name)
+    {
+        var node = new GameObject(name).AddComponent<CameraNode>();
+        new GameObject("Pivot").transform.SetParent(node.transform, false);
+        return node;
+    }
+
+    [Fact]
+    public void TheFirstStagesEndStartsTheSecondWhoseSpotsTakeBothPawns()
+    {
+        CameraNode secondNode = null; MazePlacementPuzzle placement = null; List<UIInteractable> slots = null;
+        var spots = new List<RailPlaceInteractable>(); var pieces = new List<PickUpInteractable>();
+        BuildMaze(() =>
+        {
+            slots = Rooms.Inventory(2);
+            var cameras = new GameObject("CameraManager").AddComponent<CameraManager3D>();
+            cameras.baseNode = cameras.currentNode = Node("Base");
+            cameras.CameraMovement = cameras.CameraMovementWhileTransitioning = cameras.RotationAcceleratonCurve = AnimationCurve.Linear(0, 0, 1, 1);
+            var second = new GameObject("SecondMaze", typeof(Animator)).AddComponent<MazeMovementPuzzle>();
+            second.interactables = new List<InteractableBase>();
+            Set(second, "_interactableSettings", Array.CreateInstance(settingsType, 0));
+            placement = new GameObject("SecondPlacement").AddComponent<MazePlacementPuzzle>();
+            placement.mazeMovementPuzzle = second;
+            for (int i = 0; i < 2; i++)
+            {
+                var piece = Rooms.Box("MazePawn" + i, new Vector3(5, 0, 2 * i), 0.5f, pickup.transform).AddComponent<PickUpInteractable>();
+                piece.Name = piece.name;
+                Set(piece, "demoMode", true);
+                pieces.Add(piece);
+                var spot = Rooms.Box("Spot" + i, new Vector3(-5, 0, 2 * i)).AddComponent<RailPlaceInteractable>();
+                spot.ObjectName = piece.name;
+                spot.InteractablesToEnable = new List<InteractableBase>();
+                spot.RenderersToEnable = new List<Renderer>();
+                spot.enabled = spot.GetComponent<Collider>().enabled = false;
+                spots.Add(spot);
+            }
+            placement.interactables = spots.Cast<InteractableBase>().ToList();
+            var start = new GameObject("MazeStart", typeof(Animator)).AddComponent<MazePuzzleInitializer>();
+            Set(start, "handle", Rooms.Box("HandleSocket", new Vector3(8, 0, 8)).AddComponent<PlaceInteractable>());
+            start.PuzzleAnimator = start.GetComponent<Animator>();
+            start.WaiverAnimatorTriggerName = "Waiver";
+            start.CameraSecondGlobalNode = Node("SecondGlobal");
+            start.CameraSecondNode = secondNode = Node("Second");
+            start.InitialMazeMovementPuzzle = maze;
+            start.SecondStagePawnPlacementPuzzle = placement;
+        });
+
+        Host.Run(2f);
+        TurnTheHandle();
+        foreach (string p in new[] { "B", "A", "C", "D" }) Drag(pawns[p].transform.position, Right);
+        Assert.True(Host.RunUntil(() => CameraManager3D.instance.currentNode == secondNode && !CameraManager3D.instance.isTransitioning, 15f));
+        foreach (PickUpInteractable piece in pieces) Rooms.Click(piece.transform.position);
+        Host.Run(0.5f);
+        Assert.True(spots.All(s => s.enabled));
+
+        for (int i = 0; i < 2; i++) { Rooms.DragFromSlot(slots[i], spots[i].transform.position); Host.Run(0.5f); }
+        Assert.True(placement.GetIsFinished());
     }
 }
