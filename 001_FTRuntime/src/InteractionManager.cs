@@ -4,9 +4,10 @@
  * over a UI interactable with SetInteractable) the press is resolved: the handed interactable, or
  * else the first enabled interactable on the collider CameraRaycast finds under the pointer, is
  * started with Interact and lastAction becomes Interact. It stays held until the release, which
- * stops it and hands it to the Serializer (where a scene has one) to keep its end state. A press on no interactable stays Undetermined until it is dragged past dragThreshold
- * (a fraction of the screen height), which makes it a camera Rotate, or released, which makes it
- * a tap (Interact); a tap on a CameraNode's collider asks CameraManager3D for that node.
+ * stops it and hands it to the Serializer (where a scene has one) to keep its end state. A press
+ * on no interactable stays Undetermined until it is dragged past dragThreshold (a fraction of the
+ * screen height), which makes it a camera Rotate, or released, which makes it a tap (Interact); a
+ * tap on a CameraNode's collider asks CameraManager3D for that node.
  * onActionDetermined reports each decision. Between presses lastAction keeps the last decision
  * (Interact at first and after ResetAction), since CameraManager3D refuses unforced node changes
  * while it is Undetermined. Presses start interactables only in the Interacting and

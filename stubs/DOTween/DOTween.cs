@@ -93,7 +93,7 @@ namespace DG.Tweening
                 catch (Exception e)
                 {
                     // As in the library's safe mode, a tween on a missing target is killed with a warning.
-                    if (t is Tweener && (t.target == null || t.TargetDestroyed)) Debug.LogWarning("DOTween: the tween's target is missing; the tween is killed.");
+                    if (t is Tweener && t.target == null) Debug.LogWarning("DOTween: the tween's target is missing; the tween is killed.");
                     else Debug.LogException(e);
                     t.DoKill();
                 }
