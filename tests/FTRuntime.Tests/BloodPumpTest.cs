@@ -109,13 +109,7 @@ public class BloodPumpTest : EngineTest
     {
         BuildRoom(1, 0);
         Vector3 centre = Camera.main.WorldToScreenPoint(crank.transform.position);
-        Host.Pointer(centre.x + 50, centre.y);
-        Host.Press();
-        for (float a = 0; a <= 90; a += 3f)
-        {
-            Host.Pointer(centre.x + 50 * Mathf.Cos(a * Mathf.Deg2Rad), centre.y + 50 * Mathf.Sin(a * Mathf.Deg2Rad));
-            Host.Frame();
-        }
+        Rooms.Turn(centre, 50, 90, 3);
         Host.Release();
         Host.Run(3f);
         Assert.True(crank.GetIsFinished());

@@ -16,21 +16,13 @@ public class ChessTest : EngineTest
 
     static MeshRenderer Mesh(string name, Transform parent = null) => Rooms.Box(name, new Vector3(0, 20, 0), 0.1f, parent).GetComponent<MeshRenderer>();
 
-    static CameraNode Node(string name, Vector3 position)
-    {
-        var node = new GameObject(name).AddComponent<CameraNode>();
-        node.transform.position = position;
-        new GameObject(name + "View").transform.SetParent(node.transform, false);
-        return node;
-    }
-
     void BuildBoard(int variant, int savedStep = 1)
     {
         Host.Build(() =>
         {
             Rooms.Camera3D();
             var cameras = new GameObject("CameraManager").AddComponent<CameraManager3D>();
-            CameraNode baseNode = Node("BaseNode", new Vector3(0, 0, -10));
+            CameraNode baseNode = Rooms.Node("BaseNode", new Vector3(0, 0, -10));
             cameras.baseNode = cameras.currentNode = baseNode;
             new GameObject("Token").AddComponent<GameTokenManager>().id = variant;
             Set(new GameObject("Servo", typeof(AudioSource)).AddComponent<ServoSound>(), "servoSound", Rooms.Sound());
@@ -101,7 +93,7 @@ public class ChessTest : EngineTest
             Set(chess, "curve", AnimationCurve.Linear(0, 0, 1, 1));
             Set(chess, "redLight", Mesh("RedLight"));
             Set(chess, "blueFloppy", blueFloppy);
-            Set(chess, "watchNodeZoomedOut", Node("WatchNode", new Vector3(0, 0, -8)));
+            Set(chess, "watchNodeZoomedOut", Rooms.Node("WatchNode", new Vector3(0, 0, -8)));
             foreach (string f in new[] { "FloppyEject", "move", "moveStartEnd", "moveMech", "correct", "inCorrect" }) Set(chess, f, click);
         });
         Host.Frame();
@@ -182,13 +174,7 @@ public class ChessTest : EngineTest
         Vector3 centre = Camera.main.WorldToScreenPoint(crank.transform.position);
         void Turn(float degrees)
         {
-            Host.Pointer(centre.x + 80, centre.y);
-            Host.Press();
-            for (float a = 0; a <= degrees; a += 5f)
-            {
-                Host.Pointer(centre.x + 80 * Mathf.Cos(a * Mathf.Deg2Rad), centre.y + 80 * Mathf.Sin(a * Mathf.Deg2Rad));
-                Host.Frame();
-            }
+            Rooms.Turn(centre, 80, degrees, 5);
             Host.Release();
             Host.Run(2f);
         }

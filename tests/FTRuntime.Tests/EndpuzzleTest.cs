@@ -8,14 +8,6 @@ using Xunit;
 
 public class EndpuzzleTest : EngineTest
 {
-    static CameraNode Node(string name, Vector3 position)
-    {
-        var node = new GameObject(name).AddComponent<CameraNode>();
-        node.transform.position = position;
-        new GameObject("Pivot").transform.SetParent(node.transform, false);
-        return node;
-    }
-
     [Fact]
     public void TheRightOrderLightsEveryMarkAndZoomingOutFades()
     {
@@ -25,12 +17,10 @@ public class EndpuzzleTest : EngineTest
         Host.Build(() =>
         {
             Rooms.Camera3D();
-            baseNode = Node("Base", new Vector3(0, 0, -5));
-            CameraNode panelNode = Node("PanelNode", new Vector3(0, 0, -2));
-            rig = new GameObject("CameraRig").AddComponent<CameraManager3D>();
-            rig.baseNode = baseNode;
+            baseNode = Rooms.Node("Base", new Vector3(0, 0, -5));
+            CameraNode panelNode = Rooms.Node("PanelNode", new Vector3(0, 0, -2));
+            rig = Rooms.Cameras3D(baseNode);
             rig.currentNode = panelNode;
-            rig.CameraMovement = rig.CameraMovementWhileTransitioning = rig.RotationAcceleratonCurve = AnimationCurve.Linear(0, 0, 1, 1);
             fade = new GameObject("Fade", typeof(Image)).GetComponent<Image>();
             fade.gameObject.AddComponent<FadeImage>();
 

@@ -29,9 +29,7 @@ public class GearVoodooTest : EngineTest
             hangNode = Node("HangNode", new Vector3(2, 0, 0), true);
             floorNode = Node("FloorNode", new Vector3(0, -3, 0), false);
             floorNode.gameObject.SetActive(false);
-            rig = new GameObject("CameraRig").AddComponent<CameraManager3D>();
-            rig.baseNode = rig.currentNode = baseNode;
-            rig.CameraMovement = rig.CameraMovementWhileTransitioning = rig.RotationAcceleratonCurve = AnimationCurve.Linear(0, 0, 1, 1);
+            rig = Rooms.Cameras3D(baseNode);
 
             var rope = new GameObject("RopeJoint").transform;
             doll = new GameObject("Doll", typeof(SphereCollider), typeof(AudioSource)).AddComponent<VoodooImpulse>();

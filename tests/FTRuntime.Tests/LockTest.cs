@@ -75,11 +75,7 @@ public class LockTest : EngineTest
         {
             Rooms.Camera3D();
             new GameObject("Token").AddComponent<GameTokenManager>().id = 1;
-            CameraNode Node(string name) { var n = new GameObject(name).AddComponent<CameraNode>(); new GameObject("Pivot").transform.SetParent(n.transform, false); return n; }
-            var rig = new GameObject("CameraRig").AddComponent<CameraManager3D>();
-            rig.baseNode = Node("Base");
-            rig.currentNode = Node("ToothView");
-            rig.CameraMovement = rig.CameraMovementWhileTransitioning = rig.RotationAcceleratonCurve = AnimationCurve.Linear(0, 0, 1, 1);
+            Rooms.Cameras3D(Rooms.Node("Base")).currentNode = Rooms.Node("ToothView");
             List<PressButtonInteractable> Row(float y) => Enumerable.Range(0, 5).Select(i =>
             {
                 var b = Rooms.Box("Tooth", new Vector3(i * 2 - 4, y, 0)).AddComponent<PressButtonInteractable>();

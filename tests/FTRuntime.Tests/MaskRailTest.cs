@@ -109,13 +109,6 @@ public class MaskRailTest : EngineTest
         Assert.True(leftDoor.localPosition.z > 0.02f);
     }
 
-    static CameraNode Node(string name)
-    {
-        var node = new GameObject(name).AddComponent<CameraNode>();
-        new GameObject("Pivot").transform.SetParent(node.transform, false);
-        return node;
-    }
-
     [Fact]
     public void TheFirstStagesEndStartsTheSecondWhoseSpotsTakeBothPawns()
     {
@@ -124,9 +117,7 @@ public class MaskRailTest : EngineTest
         BuildMaze(() =>
         {
             slots = Rooms.Inventory(2);
-            var cameras = new GameObject("CameraManager").AddComponent<CameraManager3D>();
-            cameras.baseNode = cameras.currentNode = Node("Base");
-            cameras.CameraMovement = cameras.CameraMovementWhileTransitioning = cameras.RotationAcceleratonCurve = AnimationCurve.Linear(0, 0, 1, 1);
+            Rooms.Cameras3D(Rooms.Node("Base"));
             var second = new GameObject("SecondMaze", typeof(Animator)).AddComponent<MazeMovementPuzzle>();
             second.interactables = new List<InteractableBase>();
             Set(second, "_interactableSettings", Array.CreateInstance(settingsType, 0));
@@ -150,8 +141,8 @@ public class MaskRailTest : EngineTest
             Set(start, "handle", Rooms.Box("HandleSocket", new Vector3(8, 0, 8)).AddComponent<PlaceInteractable>());
             start.PuzzleAnimator = start.GetComponent<Animator>();
             start.WaiverAnimatorTriggerName = "Waiver";
-            start.CameraSecondGlobalNode = Node("SecondGlobal");
-            start.CameraSecondNode = secondNode = Node("Second");
+            start.CameraSecondGlobalNode = Rooms.Node("SecondGlobal");
+            start.CameraSecondNode = secondNode = Rooms.Node("Second");
             start.InitialMazeMovementPuzzle = maze;
             start.SecondStagePawnPlacementPuzzle = placement;
         });

@@ -7,19 +7,11 @@ using Xunit;
 
 public class MechanismsTest : EngineTest
 {
-    static CameraNode Node(string name, Vector3 position)
-    {
-        var node = new GameObject(name).AddComponent<CameraNode>();
-        node.transform.position = position;
-        new GameObject("ViewPoint").transform.SetParent(node.transform, false);
-        return node;
-    }
-
     static void Room()
     {
         Rooms.Camera3D();
         var cameras = new GameObject("CameraManager").AddComponent<CameraManager3D>();
-        cameras.baseNode = cameras.currentNode = Node("BaseNode", new Vector3(0, 0, -10));
+        cameras.baseNode = cameras.currentNode = Rooms.Node("BaseNode", new Vector3(0, 0, -10));
         cameras.transform.position = cameras.baseNode.transform.position;
         cameras.CameraMovement = cameras.RotationAcceleratonCurve = AnimationCurve.Linear(0, 0, 1, 1);
     }
@@ -103,7 +95,7 @@ public class MechanismsTest : EngineTest
                 c.gameObject.AddComponent<Animator>().enabled = false;
                 c.enabled = false;
                 c.GetComponent<BoxCollider>().enabled = i == 0;
-                CameraNode zoom = Node("DecorationNode" + i, new Vector3(2 * i - 3, 1, -3));
+                CameraNode zoom = Rooms.Node("DecorationNode" + i, new Vector3(2 * i - 3, 1, -3));
                 zoom.gameObject.SetActive(false);
                 Set(c, "zoomNode", zoom);
                 Set(c, "firstOne", i == 0);
@@ -119,7 +111,7 @@ public class MechanismsTest : EngineTest
             corner.interactables = compartments.Cast<InteractableBase>().Concat(buttons).ToList();
             Set(corner, "cameraNodes", new List<CameraNode>());
             Set(corner, "door", door = new GameObject("Door").transform);
-            var cutscene = Enumerable.Range(0, 5).Select(i => Node("Cutscene" + i, new Vector3(0, 0, -9))).ToList();
+            var cutscene = Enumerable.Range(0, 5).Select(i => Rooms.Node("Cutscene" + i, new Vector3(0, 0, -9))).ToList();
             cutscene[0].gameObject.SetActive(false);
             Set(corner, "cutsceneNodes", cutscene);
         });

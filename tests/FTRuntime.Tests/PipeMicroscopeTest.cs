@@ -27,11 +27,7 @@ public class PipeMicroscopeTest : EngineTest
 
     static void CameraRig()
     {
-        var node = new GameObject("BaseNode").AddComponent<CameraNode>();
-        new GameObject("Pivot").transform.SetParent(node.transform, false);
-        var rig = new GameObject("CameraRig").AddComponent<CameraManager3D>();
-        rig.baseNode = rig.currentNode = node;
-        rig.CameraMovement = rig.CameraMovementWhileTransitioning = rig.RotationAcceleratonCurve = AnimationCurve.Linear(0, 0, 1, 1);
+        Rooms.Cameras3D(Rooms.Node("BaseNode"));
     }
 
     [Fact]

@@ -17,15 +17,7 @@ public class PlayerSelectTest : EngineTest
         Rooms.Camera3D();
         new GameObject("Token").AddComponent<GameTokenManager>();
         new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
-        var cameras = new GameObject("CameraManager").AddComponent<CameraManager3D>();
-        CameraNode Node(string name)
-        {
-            var node = new GameObject(name).AddComponent<CameraNode>();
-            new GameObject("Pivot").transform.SetParent(node.transform, false);
-            return node;
-        }
-        cameras.baseNode = cameras.currentNode = Node("Base");
-        cameras.CameraMovement = cameras.CameraMovementWhileTransitioning = cameras.RotationAcceleratonCurve = AnimationCurve.Linear(0, 0, 1, 1);
+        Rooms.Cameras3D(Rooms.Node("Base"));
         var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster)).transform;
         new GameObject("Fade", typeof(RectTransform), typeof(Image), typeof(FadeImage)).GetComponent<Image>().raycastTarget = false;
 
@@ -51,8 +43,8 @@ public class PlayerSelectTest : EngineTest
         Set(dialogue, "startText", Text("Start"));
         Set(dialogue, "playerSelectImage", new GameObject("PlayerImage", typeof(RectTransform)).AddComponent<Image>());
         Set(dialogue, "localisedStrings", Enumerable.Repeat((I2.Loc.LocalizedString)"Menu/Continue", 15).ToList());
-        Set(dialogue, "cameraPositions", Enumerable.Range(0, 6).Select(i => Node("Position" + i)).ToList());
-        Set(dialogue, "ComputerNode", Node("Computer"));
+        Set(dialogue, "cameraPositions", Enumerable.Range(0, 6).Select(i => Rooms.Node("Position" + i)).ToList());
+        Set(dialogue, "ComputerNode", Rooms.Node("Computer"));
         Set(dialogue, "thingsToDisable", new List<GameObject>());
     }
 

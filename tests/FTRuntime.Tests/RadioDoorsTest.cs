@@ -214,13 +214,7 @@ public class RadioDoorsTest : EngineTest
         // A quarter turn of the key, gripped at its right edge.
         Vector3 centre = Camera.main.WorldToScreenPoint(lockTurn.transform.position);
         float radius = Camera.main.WorldToScreenPoint(lockTurn.transform.position + Vector3.right * 0.4f).x - centre.x;
-        Host.Pointer(centre.x + radius, centre.y);
-        Host.Press();
-        for (int a = 0; a <= 90; a += 3)
-        {
-            Host.Pointer(centre.x + radius * Mathf.Cos(a * Mathf.Deg2Rad), centre.y + radius * Mathf.Sin(a * Mathf.Deg2Rad));
-            Host.Frame();
-        }
+        Rooms.Turn(centre, radius, 90, 3);
         Host.Run(0.5f);
         Host.Release();
         Host.Run(1f);

@@ -59,6 +59,24 @@ public static class Rooms
         return slots;
     }
 
+    /// A camera node at a position, with the child the 3D camera manager settles on.
+    public static CameraNode Node(string name, Vector3 position = default)
+    {
+        var node = new GameObject(name).AddComponent<CameraNode>();
+        node.transform.position = position;
+        new GameObject("Pivot").transform.SetParent(node.transform, false);
+        return node;
+    }
+
+    /// The 3D rooms' camera manager, resting at a base node and moving on linear curves.
+    public static CameraManager3D Cameras3D(CameraNode baseNode)
+    {
+        var rig = new GameObject("CameraRig").AddComponent<CameraManager3D>();
+        rig.baseNode = rig.currentNode = baseNode;
+        rig.CameraMovement = rig.CameraMovementWhileTransitioning = rig.RotationAcceleratonCurve = AnimationCurve.Linear(0, 0, 1, 1);
+        return rig;
+    }
+
     /// The 2D rooms' camera manager on the main camera, starting at a view, with its fade and arrows.
     public static CameraManager2D Cameras2D(Camera cam, Camera2DView start)
     {
@@ -108,6 +126,19 @@ public static class Rooms
         Host.Run(0.5f);
         Host.Release();
         Host.Frame();
+    }
+
+    /// Presses radius pixels right of a screen point and turns the pointer anticlockwise around it by
+    /// degrees, a frame each step, without letting go.
+    public static void Turn(Vector3 centre, float radius, float degrees, float step)
+    {
+        Host.Pointer(centre.x + radius, centre.y);
+        Host.Press();
+        for (float a = 0; a <= degrees; a += step)
+        {
+            Host.Pointer(centre.x + radius * Mathf.Cos(a * Mathf.Deg2Rad), centre.y + radius * Mathf.Sin(a * Mathf.Deg2Rad));
+            Host.Frame();
+        }
     }
 
     /// Presses and releases the pointer on a world point, as a player's click does.

@@ -166,13 +166,7 @@ public class WaterPumpTest : EngineTest
         // A quarter turn of the wheel, gripped at its right edge.
         Vector3 centre = Camera.main.WorldToScreenPoint(wheelTurn.transform.position);
         float radius = Camera.main.WorldToScreenPoint(wheelTurn.transform.position + Vector3.right * 0.4f).x - centre.x;
-        Host.Pointer(centre.x + radius, centre.y);
-        Host.Press();
-        for (int a = 0; a <= 90; a += 3)
-        {
-            Host.Pointer(centre.x + radius * Mathf.Cos(a * Mathf.Deg2Rad), centre.y + radius * Mathf.Sin(a * Mathf.Deg2Rad));
-            Host.Frame();
-        }
+        Rooms.Turn(centre, radius, 90, 3);
         Host.Release();
         Host.Run(1f);
         Assert.Equal(2, valve.CurrentPuzzleStep);
