@@ -48,6 +48,7 @@ public class AchievementManager : MonoBehaviour
 	[SerializeField] SimpleAudioEvent achievementSound;
 
     Canvas myCanvas;
+    Coroutine popupRoutine;
 
     private void Awake()
     {
@@ -888,7 +889,11 @@ public class AchievementManager : MonoBehaviour
             FindObjectOfType<AchievementVisualiser>().UpdateAchievements();
         }
 
-        StartCoroutine(AnimatePopup(scroll));
+        if(popupRoutine != null)
+        {
+            StopCoroutine(popupRoutine);
+        }
+        popupRoutine = StartCoroutine(AnimatePopup(scroll));
     }
 
     IEnumerator AnimatePopup(bool scroll = false)
@@ -901,7 +906,12 @@ public class AchievementManager : MonoBehaviour
         {
             achievementImage.transform.GetChild(0).GetComponent<Image>().sprite = scrollSprite;
         }
+        else
+        {
+            achievementImage.transform.GetChild(0).GetComponent<Image>().sprite = achievementSprite;
+        }
 
+        achievementImage.transform.GetChild(0).GetComponent<Image>().DOKill();
         achievementImage.transform.GetChild(0).GetComponent<Image>().DOFade(1, 0.5f).SetEase(Ease.OutElastic);
         yield return new WaitForSeconds(2.5f);
         achievementImage.transform.GetChild(0).GetComponent<Image>().DOFade(0, 1f);
