@@ -20,6 +20,7 @@ public class AlbertBoxPuzzle : PuzzleBase
         {
             puzzleStepMethods[i].Invoke();
         }
+        maskCount = CurrentPuzzleStep >= 10 ? 3 : CurrentPuzzleStep >= 7 ? 2 : CurrentPuzzleStep >= 4 ? 1 : 0;
     }
 
     void LoadStep1()
