@@ -176,6 +176,7 @@ public class AlbertCoinPuzzle : PuzzleBase
             item.SetActive(false);
         }
 
+        preta1[0].transform.GetChild(0).GetComponent<ButtonInteractable>().onInteractableComplete -= InteractableCompleted;
         preta1[0].transform.GetChild(0).GetComponent<ButtonInteractable>().onInteractableComplete += InteractableCompleted;
 
         foreach (GameObject item in oldHeaterStuff)
@@ -271,6 +272,7 @@ public class AlbertCoinPuzzle : PuzzleBase
         puzzleStepMethods.Add(LoadStep9);
 
         base.Start();
+        preta1[0].transform.GetChild(0).GetComponent<ButtonInteractable>().onInteractableComplete -= InteractableCompleted;
         preta1[0].transform.GetChild(0).GetComponent<ButtonInteractable>().onInteractableComplete += InteractableCompleted;
         myAudio = GetComponent<AudioSource>();
     }
@@ -415,6 +417,7 @@ public class AlbertCoinPuzzle : PuzzleBase
                     item.SetActive(false);
                 }
 
+                preta1[0].transform.GetChild(0).GetComponent<ButtonInteractable>().onInteractableComplete -= InteractableCompleted;
                 preta1[0].transform.GetChild(0).GetComponent<ButtonInteractable>().onInteractableComplete += InteractableCompleted;
 
                 foreach (GameObject item in oldHeaterStuff)
