@@ -144,7 +144,7 @@ public class AlbertLetterPuzzle : PuzzleBase
             }
         }
 
-        if (correctCount == 16)
+        if (correctCount == 16 && CurrentPuzzleStep < 2)
         {
             StartCoroutine(OpenCoffin());
         }

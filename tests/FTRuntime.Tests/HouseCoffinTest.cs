@@ -81,6 +81,12 @@ public class HouseCoffinTest : EngineTest
         Host.Run(4f);
         Assert.True(coffinNew.activeSelf);
         Assert.False(lid.activeSelf);
+
+        // A letter toggled off and on again after the coffin is open does not open it twice.
+        Press(letters[own[0]]);
+        Press(letters[own[0]]);
+        Host.Run(1f);
+        Assert.False(lid.GetComponent<ButtonInteractable>().enabled);
     }
 
     static void Press(Component c)
