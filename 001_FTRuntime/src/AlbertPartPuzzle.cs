@@ -238,7 +238,7 @@ public class AlbertPartPuzzle : PuzzleBase
 
             shakeTimer -= Time.deltaTime;
         }
-        else
+        else if (shakeTimer < 0)
         {
             myAudio.DOFade(0f, .2f);
             shakeTimer = 0;
