@@ -127,10 +127,11 @@ public class AltarPuzzle : PuzzleBase
             obj.SetActive(true);
         }
 
-        while (leftDoor.transform.localPosition.x > -4.45f)
+        if (leftDoor.transform.localPosition.x > -4.45f)
         {
-            leftDoor.transform.localPosition -= Vector3.right * Time.deltaTime / 2f;
-            rightDoor.transform.localPosition += Vector3.right * Time.deltaTime / 2f;
+            float shift = leftDoor.transform.localPosition.x + 4.45f;
+            leftDoor.transform.localPosition -= Vector3.right * shift;
+            rightDoor.transform.localPosition += Vector3.right * shift;
         }
     }
 
