@@ -12,6 +12,7 @@ public class BeeButterflyMainMenu : MonoBehaviour
     Coroutine beeFlySequence;
     Coroutine butterflySequence;
     Coroutine beeButterflyAnim;
+    Coroutine beeBounce;
 
     bool active;
 
@@ -53,7 +54,10 @@ public class BeeButterflyMainMenu : MonoBehaviour
                 {
                     butterfly.SetActive(false);
                     bee.SetActive(true);
-                    StartCoroutine(BounceBee());
+                    if (beeBounce == null)
+                    {
+                        beeBounce = StartCoroutine(BounceBee());
+                    }
 
                     beeFlySequence = StartCoroutine(MoveBee());
                     yield return beeFlySequence;
