@@ -84,7 +84,8 @@ public class BoltRotateInteractable : DragInteractable
         if (currentAngle > 719) 
         {
             CompleteInteractable(true, this);
-            myView.ReactivateCollider = false;
+            if (myView != null)
+                myView.ReactivateCollider = false;
         }
         if (IsInteracting && myAudio)
             myAudio.volume += Mathf.Abs(lastCurrentAngle - currentAngle) / 10 - myAudio.volume;
