@@ -72,10 +72,11 @@ public class BookPuzzle : PuzzleBase
         if (!completed)
         {
             answers[index] = answer;
-            // Returns true on the call that makes all six flags true; completed is only set later,
-            // when DelayComplete runs Complete.
+            // Returns true on the call that makes all six flags true; completed is set here so
+            // later calls are ignored, and Complete runs after DelayComplete's wait.
             if (answers.Count(a => a) == 6)
             {
+                completed = true;
                 FindObjectOfType<AltarPuzzleFlesh>().BookDone();
                 StartCoroutine(DelayComplete());
                 return true;
