@@ -152,9 +152,10 @@ public class ButterflyManager : PuzzleBase
         // as done.
         if(CurrentPuzzleStep < 4)
         {
-            locker.enabled = false;
+            locker.canBeInteractedWith = false;
             blinkAnim.enabled = true;
             blinkAnim.GetComponent<SpriteRenderer>().enabled = true;
+            key.onInteractableComplete += TurnOffBlink;
         }
     }
 
@@ -350,6 +351,7 @@ public class ButterflyManager : PuzzleBase
                         butterflies[val].SetActive(true);
                         mouseClick1.gameObject.SetActive(true);
                         mouseClick1.enabled = true;
+                        mouseClick1.onInteractableComplete -= MoveForwards1;
                         mouseClick1.onInteractableComplete += MoveForwards1;
                         
                         // tableDestroyed keeps the table from breaking twice. LoadStep3 also sets
