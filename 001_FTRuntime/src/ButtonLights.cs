@@ -58,6 +58,10 @@ public class ButtonLights : MonoBehaviour
         }
         else
         {
+           if (flickerLights != null)
+           {
+               StopCoroutine(flickerLights);
+           }
            flickerLights = StartCoroutine(FlickerLights());
         }
 
