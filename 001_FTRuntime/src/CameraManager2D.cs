@@ -114,10 +114,10 @@ public class CameraManager2D : CameraManager
             leftArrow.GetComponent<Image>().color = Color.white;
             UpArrow.GetComponent<Image>().color = Color.white;
             DownArrow.GetComponent<Image>().color = Color.white;
-            rightArrow.GetComponent<Image>().canvasRenderer.SetAlpha(1);
-            leftArrow.GetComponent<Image>().canvasRenderer.SetAlpha(1);
-            UpArrow.GetComponent<Image>().canvasRenderer.SetAlpha(1);
-            DownArrow.GetComponent<Image>().canvasRenderer.SetAlpha(1);
+            rightArrow.GetComponent<Image>().CrossFadeAlpha(1f, 0f, true);
+            leftArrow.GetComponent<Image>().CrossFadeAlpha(1f, 0f, true);
+            UpArrow.GetComponent<Image>().CrossFadeAlpha(1f, 0f, true);
+            DownArrow.GetComponent<Image>().CrossFadeAlpha(1f, 0f, true);
         }
 
 
