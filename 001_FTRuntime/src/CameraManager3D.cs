@@ -223,7 +223,7 @@ public class CameraManager3D : CameraManager {
                                    if (distance > 0) {
                                         transform.position = Vector3.Lerp(startZoomPosition, zoomNode.transform.position, currentCurve.Evaluate(Mathf.Clamp(distance / 2400, 0, currentNode.Offset / 5f)));
                                    }
-                                   else {
+                                   else if (distance < 0) {
                                         // Outward zoom: progress is re-measured from the current
                                         // position and advanced by deltaTime/12. The camera then
                                         // drifts along the offset axis toward 0.6 times the
@@ -291,7 +291,7 @@ public class CameraManager3D : CameraManager {
                cameraNode.GetComponent<BoxCollider>().enabled = false;
           }
 
-          if (currentNode.enabled && currentNode.GetComponent<BoxCollider>() && currentNode.ReactivateCollider) {
+          if (currentNode && currentNode.enabled && currentNode.GetComponent<BoxCollider>() && currentNode.ReactivateCollider) {
                currentNode.GetComponent<BoxCollider>().enabled = true;
           }
 
@@ -326,6 +326,8 @@ public class CameraManager3D : CameraManager {
 
           if (instant) {
                isTransitioning = false;
+               zoomRotating = false;
+               zoomMoving = false;
                transform.SetParent(currentNode.transform.GetChild(0));
                // The instant placement offsets along world right, not the node's rotated right
                // axis used by timed moves.
