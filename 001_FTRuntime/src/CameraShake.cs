@@ -121,5 +121,6 @@ public class CameraShake : MonoBehaviour
     trauma = 0;
     constantValue = false;
     transform.localPosition = cameraOffset;
+    transform.localEulerAngles = Vector3.zero;
   }
 }
