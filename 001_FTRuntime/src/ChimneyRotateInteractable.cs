@@ -41,9 +41,9 @@ public class ChimneyRotateInteractable : DragInteractable {
         currentAngle = goalAngle = Vector3.Dot(transform.localRotation.eulerAngles, rotationAxis);
         transform.localRotation = Quaternion.AngleAxis(currentAngle, rotationAxis);
 
-        currentIndex = Mathf.RoundToInt(((currentAngle % 360 + 360) % 360) / (360 / amountOptions));
+        currentIndex = Mathf.RoundToInt(((currentAngle % 360 + 360) % 360) / (360f / amountOptions));
         currentIndex = currentIndex % (amountOptions);
-        goalAngle = currentIndex * (360 / amountOptions);
+        goalAngle = currentIndex * (360f / amountOptions);
         isCorrect = currentIndex == targetIndex;
     }
 
@@ -74,9 +74,9 @@ public class ChimneyRotateInteractable : DragInteractable {
 
     protected override void StopInteraction(Vector2 position) {
         base.StopInteraction(position);
-        currentIndex = Mathf.RoundToInt(((currentAngle%360 + 360) % 360) / (360 / amountOptions));
+        currentIndex = Mathf.RoundToInt(((currentAngle%360 + 360) % 360) / (360f / amountOptions));
         currentIndex = currentIndex % (amountOptions);
-        goalAngle = currentIndex * (360 / amountOptions);
+        goalAngle = currentIndex * (360f / amountOptions);
         isCorrect = currentIndex == targetIndex;
        
         if(onInteractableScrolled != null)  onInteractableScrolled.Invoke(true, this);
