@@ -57,8 +57,7 @@ public class ClickToProceedText : MonoBehaviour {
             imageCount++;
             image2.GetComponent<Image>().CrossFadeAlpha(0, 0.5f, true);
             yield return new WaitForSeconds(0.55f);
-            switchRoutine = null;
-            StartCoroutine(EndEffect());
+            switchRoutine = StartCoroutine(EndEffect());
             yield return new WaitForSeconds(0.55f);
             yield break;
         }
