@@ -88,8 +88,7 @@ public class ClockInteractable : DragInteractable {
        transform.localRotation = Quaternion.AngleAxis(currentAngle, rotationAxis);
         smallHandle.localRotation = Quaternion.AngleAxis(currentAngle/12, rotationAxis);
 
-        if (!freeRotation && ((currentAngle + 360) % 360) - ((Vector3.Dot(targetRotation, rotationAxis) + 360) % 360) < 4
-            && ((currentAngle + 360) % 360) - ((Vector3.Dot(targetRotation, rotationAxis) + 360) % 360) > -4)
+        if (!freeRotation && Mathf.Abs(Mathf.DeltaAngle(currentAngle, Vector3.Dot(targetRotation, rotationAxis))) < 4)
         {
             transform.localRotation = Quaternion.AngleAxis(Vector3.Dot(targetRotation, rotationAxis), rotationAxis);
             CompleteInteractable(true, this);
