@@ -117,7 +117,7 @@ public class ClockRotateInteractable : DragInteractable
 
         minuteAmount = Mathf.RoundToInt((-currentAngle + 36000) % 360 / 30);
         hourAmount = (Mathf.FloorToInt((-currentAngle / 360)%12) +1200)%12;
-        goalAngle = -(currentIndex - startIndex) * 30;
+        goalAngle = Mathf.Round(currentAngle / 30) * 30;
         this.CompleteInteractable( false, this);
     }
 
