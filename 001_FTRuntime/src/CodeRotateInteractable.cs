@@ -98,7 +98,7 @@ public class CodeRotateInteractable : DragInteractable
         this.transform.localRotation = Quaternion.AngleAxis(currentAngle, rotationAxis);
         codePanel.localPosition = startPosDoor + Vector3.up * currentAngle / -180f * 0.31160408f;
 
-        if(currentAngle / -180f * 0.31160408f > 0.775f && !firstPartGone)
+        if(currentAngle / -180f > 0.775f && !firstPartGone)
         {
             firstPartGone = true;
             codePanel.GetChild(0).gameObject.SetActive(false);
@@ -142,7 +142,9 @@ public class CodeRotateInteractable : DragInteractable
 
         currentAngle = 180f;
         this.transform.localRotation = Quaternion.AngleAxis(currentAngle, rotationAxis);
-        codePanel.localPosition = startPosDoor - 0.1f * Vector3.up * currentAngle / 360f;
+        codePanel.localPosition = startPosDoor + Vector3.up * 0.31160408f;
+        firstPartGone = true;
+        codePanel.GetChild(0).gameObject.SetActive(false);
         IsFinished = true;
     }
 }
