@@ -16,7 +16,7 @@ public class CompartmentOpenInteractable : InteractableBase {
         if(firstOne && !opened) {
             StartCoroutine(SwitchCamera());
         }
-        if (opened) {
+        else if (opened) {
             CameraManager3D.instance.SetCameraNode(zoomNode);
         }
     }
