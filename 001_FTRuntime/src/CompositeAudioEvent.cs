@@ -26,7 +26,7 @@ public class CompositeAudioEvent : AudioEvent
                 roll -= Entries[i].Weight;
             else
             {
-                Entries[i].Event.Play(source);
+                Entries[i].Event.Play(source, fadeDuration);
                 return;
             }
         }
