@@ -179,7 +179,7 @@ public class ComputerEarPuzzle : PuzzleBase
                 }
             }
         }
-        else if (!mazeDone)
+        else if (loggedin && !mazeDone)
         {
             if (interactables.IndexOf(interactable) == 0)
             {
