@@ -404,6 +404,8 @@ public class ComputerPrinterBehaviour : PuzzleBase
 
 	IEnumerator ClearCode()
 	{
+		// Lets the rest of this frame's code check run, so a line started in it sets isPrinting first.
+		yield return null;
 		while (isPrinting)
 		{
 			//Wait until it is done
