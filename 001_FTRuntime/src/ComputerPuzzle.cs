@@ -830,6 +830,7 @@ public class ComputerPuzzle : PuzzleBase
     {
         if (CurrentPuzzleStep == 23)
         {
+            thirdFuseDone = true;
             StartCoroutine(ShowText(ComposeFuseText(false, false, true), false));
         }
     }
@@ -838,6 +839,7 @@ public class ComputerPuzzle : PuzzleBase
     {
         if (CurrentPuzzleStep == 24)
         {
+            secondFuseDone = true;
             StartCoroutine(ShowText(ComposeFuseText(false, true, false), false));
         }
     }
@@ -846,6 +848,7 @@ public class ComputerPuzzle : PuzzleBase
     {
         if (CurrentPuzzleStep == 25)
         {
+            firstFuseDone = true;
             StartCoroutine(ShowText(ComposeFuseText(true, false, false), false));
         }
     }
@@ -854,6 +857,8 @@ public class ComputerPuzzle : PuzzleBase
     {
         if (CurrentPuzzleStep == 26)
         {
+            secondFuseDone = true;
+            thirdFuseDone = true;
             StartCoroutine(ShowText(ComposeFuseText(false, true, true), false));
         }
     }
@@ -862,6 +867,8 @@ public class ComputerPuzzle : PuzzleBase
     {
         if (CurrentPuzzleStep == 27)
         {
+            firstFuseDone = true;
+            thirdFuseDone = true;
             StartCoroutine(ShowText(ComposeFuseText(true, false, true), false));
         }
     }
@@ -870,6 +877,8 @@ public class ComputerPuzzle : PuzzleBase
     {
         if (CurrentPuzzleStep == 28)
         {
+            firstFuseDone = true;
+            secondFuseDone = true;
             StartCoroutine(ShowText(ComposeFuseText(true, true, false), false));
         }
     }
@@ -878,6 +887,9 @@ public class ComputerPuzzle : PuzzleBase
     {
         if (CurrentPuzzleStep == 29)
         {
+            firstFuseDone = true;
+            secondFuseDone = true;
+            thirdFuseDone = true;
             StartCoroutine(ShowText(ComposeFuseText(true, true, true), false));
         }
     }
