@@ -61,6 +61,10 @@ public class DPIScalerChapter : MonoBehaviour
     }
     public bool IsDeviceTablet() {
 
+        if (Screen.dpi <= 0f)
+        {
+            return false;
+        }
         float width = Screen.width / Screen.dpi;
         float height = Screen.height / Screen.dpi;
         float diagonalDisplayInches = Mathf.Sqrt(Mathf.Pow(width, 2) + Mathf.Pow(height, 2));
