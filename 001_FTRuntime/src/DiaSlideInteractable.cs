@@ -75,7 +75,7 @@ using UnityEngine;
 
             transform.localPosition = Vector3.Lerp(minimalDisplacement, maximumDisplacement, currentValue);
 
-            if (currentValue > goalValue - 0.2f && currentValue < goalValue + 0.2f) {
+            if (canBeInteractedWith && currentValue > goalValue - 0.2f && currentValue < goalValue + 0.2f) {
                 CompleteInteractable(false, this);
                 transform.localPosition = minimalDisplacement + (currentValue * (maximumDisplacement - minimalDisplacement));
                 clickAudio.Play(myAudio2);
@@ -117,14 +117,13 @@ using UnityEngine;
                 CompleteInteractable(false, this);
                 transform.localPosition = minimalDisplacement + (currentValue * (maximumDisplacement - minimalDisplacement));
                 clickAudio.Play(myAudio);
+
+                if (turnOffCollider) {
+                    GetComponent<Collider>().enabled = false;
+                }
             }
 
             lerpValue = 0;
             canBeInteractedWith = false;
-
-
-            if (turnOffCollider) {
-                GetComponent<Collider>().enabled = false;
-            }
         }
     }
