@@ -39,6 +39,7 @@ public class DialogueManager : MonoBehaviour
 
     private Coroutine revealing;
     private Coroutine hidingDialogue;
+    private Coroutine delayedProceed;
 
     private Vector2 initialSizeMessageParent;
     private Vector2 targetTextSize;
@@ -71,6 +72,12 @@ public class DialogueManager : MonoBehaviour
     {
         if (currentDialogue)
             return;
+
+        if (delayedProceed != null)
+        {
+            StopCoroutine(delayedProceed);
+            delayedProceed = null;
+        }
 
         currentDialogue = message;
         if (!hasBeenhidden)
@@ -207,7 +214,7 @@ public class DialogueManager : MonoBehaviour
             currentDialogue = null;
 
             //hide menu
-            StartCoroutine(ProceedAfterDelay(5f));
+            delayedProceed = StartCoroutine(ProceedAfterDelay(5f));
             Debug.Log("Message done");
         }
         else
@@ -234,7 +241,7 @@ public class DialogueManager : MonoBehaviour
 
             ProceedLine();
         }
-        else
+        else if (!hasBeenhidden && hidingDialogue == null)
         {
             revealing = StartCoroutine(RevealMessage());
         }
@@ -244,6 +251,7 @@ public class DialogueManager : MonoBehaviour
     {
         yield return new WaitForSeconds(delay);
 
+        delayedProceed = null;
         ProceedMessage();
     }
 
