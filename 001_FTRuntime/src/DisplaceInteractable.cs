@@ -34,8 +34,8 @@ public class DisplaceInteractable : DragInteractable
 
         if (MyCurrentState == CurrentState.Completed)
         {
-            lerpValue = 1;
-            currentValue = 1;
+            lerpValue = goalValue;
+            currentValue = goalValue;
 
             if (goalValue == 1)
             {
@@ -43,7 +43,7 @@ public class DisplaceInteractable : DragInteractable
             }
             else
             {
-                transform.localPosition = minimalDisplacement;
+                transform.localPosition = minimalDisplacement + goalValue * (maximumDisplacement - minimalDisplacement);
             }
             IsFinished = true;
         }
