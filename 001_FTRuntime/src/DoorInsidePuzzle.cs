@@ -147,7 +147,7 @@ public class DoorInsidePuzzle : PuzzleBase
             solutionResult4 = solutionResult4Alt;
         }
         myAudio = GetComponent<AudioSource>();
-        SetPointers(solutionResult1);    
+        StartCoroutine(SetPointers(solutionResult1, false));    
     }
 
     private void LoadStep1()
@@ -330,7 +330,7 @@ public class DoorInsidePuzzle : PuzzleBase
         }
 
         yield return new WaitForSeconds(0.3f);
-        routines.Clear();
+        StopPointerBlinks();
 
         foreach (var pointer in pointers)
         {
@@ -363,6 +363,7 @@ public class DoorInsidePuzzle : PuzzleBase
         }
 
         yield return new WaitForSeconds(0.2f);
+        StopPointerBlinks();
 
         foreach (var pointer in pointersCopy)
         {
@@ -373,6 +374,15 @@ public class DoorInsidePuzzle : PuzzleBase
         {
             routines.Add(StartCoroutine(BlinkSprite(pointer.GetChild(0).GetChild(0).GetComponent<SpriteRenderer>())));
         }
+    }
+
+    private void StopPointerBlinks()
+    {
+        foreach (var routine in routines)
+        {
+            StopCoroutine(routine);
+        }
+        routines.Clear();
     }
 
     private IEnumerator BlinkSprite(SpriteRenderer renderer)
