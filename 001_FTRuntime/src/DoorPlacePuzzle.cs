@@ -36,5 +36,7 @@ using UnityEngine;
                 timer += Time.deltaTime;
             }
 
+            transform.localEulerAngles = Vector3.up * -105 * curve.Evaluate(1);
+
         }
     }
