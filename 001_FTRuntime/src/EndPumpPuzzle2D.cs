@@ -552,6 +552,8 @@ public class EndPumpPuzzle2D : PuzzleBase
 
         readyToZoomOut = true;
 
+        started = false;
+
         StartCoroutine(WaitTillZoomOut());
 
         CameraManager2D.instance.onViewChanged += CheckDone;
@@ -559,11 +561,11 @@ public class EndPumpPuzzle2D : PuzzleBase
 
     private void CheckDone(Camera2DView view)
     {
+        CameraManager2D.instance.onViewChanged -= CheckDone;
+
         if (!zoomedOut && readyToZoomOut)
         {
             OnZoomOut();
-
-            CameraManager2D.instance.onViewChanged -= CheckDone;
         }
     }
 
