@@ -62,7 +62,7 @@ public class Endpuzzle : PuzzleBase
             }
             SetSequence(currentIndex);
         }
-        else
+        else if (!isDone)
         {
             currentIndex = 0;
             SetSequence(currentIndex);
