@@ -71,7 +71,7 @@ namespace FTRuntime
             MaterialPropertyBlock block = new MaterialPropertyBlock();
             // Reading the current block first keeps any properties already set on the renderer.
             _meshRenderer.GetPropertyBlock(block);
-            if (!Clip) throw new Exception("Clip is null");
+            if (!Clip) return;
             Sprite s = Clip.Sprite;
             Texture2D t = s && s.texture ? s.texture : Texture2D.whiteTexture;
             Texture2D alpha = s ? s.associatedAlphaSplitTexture : null;
