@@ -32,6 +32,7 @@ public class FingerBehaviour : MonoBehaviour
             progress += Time.deltaTime * 7;
             yield return new WaitForEndOfFrame();
         }
+        transform.position = targetPos;
     }
 
     public void SetActivated(bool activated)
