@@ -169,8 +169,8 @@ public class FirstGearRotateInteractable : DragInteractable
             }
         }
 
-        myAudio.volume += ((Mathf.Abs(lastCurrentAngle - currentAngle) / 10 - myAudio.volume) * Time.deltaTime) * 8;
-        myAudio.pitch = Mathf.Clamp(Mathf.Abs(lastCurrentAngle - currentAngle) / 10 - myAudio.volume, 0.8f, 1.25f);
+        myAudio.volume += ((Mathf.Abs(Mathf.DeltaAngle(lastCurrentAngle, currentAngle)) / 10 - myAudio.volume) * Time.deltaTime) * 8;
+        myAudio.pitch = Mathf.Clamp(Mathf.Abs(Mathf.DeltaAngle(lastCurrentAngle, currentAngle)) / 10 - myAudio.volume, 0.8f, 1.25f);
 
         lastCurrentAngle = currentAngle;
 
@@ -180,7 +180,7 @@ public class FirstGearRotateInteractable : DragInteractable
             current *= -1;
 
         if (lastFrameRotation != current)
-            RotateGear(new Vector3(0, 0, (lastFrameRotation - current) / Time.deltaTime), Invert? 1 : 0);
+            RotateGear(new Vector3(0, 0, Mathf.DeltaAngle(current, lastFrameRotation) / Time.deltaTime), Invert? 1 : 0);
 
         if (placed && IsInteracting)
         {
@@ -191,7 +191,7 @@ public class FirstGearRotateInteractable : DragInteractable
                 done = true;
                 keepRotating = true;
                 StartCoroutine(FindObjectOfType<GearPanelPuzzle>().FinishPuzzle());
-                direction = -Mathf.Sign(lastFrameRotation - currentAngle);
+                direction = -Mathf.Sign(Mathf.DeltaAngle(currentAngle, lastFrameRotation));
                 StartCoroutine(WaitVoodo());
             }
         }
@@ -242,6 +242,7 @@ public class FirstGearRotateInteractable : DragInteractable
         myAudio.loop = true;
 
         base.Interact(position);
+        rotateBackSpeed = 0;
         var pivot = Camera.main.WorldToScreenPoint(transform.position);
 
         Vector3 screenSpace = (Vector3)InputProcessor.instance.GetPointerPosition() - pivot;
