@@ -140,7 +140,7 @@ public class FlickSwitchPuzzle : PuzzleBase
         {
             (interactables[i] as FlickSwitchInteractable).SetState(solution2[i], true);
         }
-        currentSolution = solution2;
+        currentSolution = new List<bool>(solution2);
     }
 
     private void LoadStep2()
@@ -266,13 +266,13 @@ public class FlickSwitchPuzzle : PuzzleBase
 
     /// <summary>
     /// Moves the panel 1/12 unit per second, so covering 0.02 units takes about 0.24 s, playing the
-    /// reveal sound on every frame.
+    /// reveal sound once at the start.
     /// </summary>
     IEnumerator MoveKeyDoor()
     {
+        fuseReveal.Play(myAudio, 0f);
         while(keyDoor.transform.localPosition.x > -0.02f)
         {
-            fuseReveal.Play(myAudio, 0f);
             keyDoor.transform.localPosition += Vector3.left * Time.deltaTime / 12f;
             yield return null;
         }
