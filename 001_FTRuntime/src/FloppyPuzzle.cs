@@ -131,7 +131,7 @@ public class FloppyPuzzle : PuzzleBase
             interactables[1].GetComponent<ButtonPressBehaviour>().enabled = false;
             interactables[0].transform.GetChild(2).GetComponent<MeshRenderer>().material = floppyLight;
             // Subtracting Vector3.left times a negative number lowers x by 0.01358947.
-            interactables[0].transform.parent.GetChild(0).transform.localPosition -= Vector3.left * -0.01358947f;
+            interactables[0].transform.GetChild(0).transform.localPosition -= Vector3.left * -0.01358947f;
         
             // The loop never yields, so it finishes within this call and the disk jumps to x of at
             // least 0.151, the same end point as moveFloppy.
@@ -210,7 +210,7 @@ public class FloppyPuzzle : PuzzleBase
         
         interactables[1].GetComponent<ButtonPressBehaviour>().enabled = false;
         interactables[2].transform.GetChild(2).GetComponent<MeshRenderer>().material = floppyLight;
-        interactables[2].transform.parent.GetChild(0).transform.localPosition -= Vector3.left * -0.01358947f;
+        interactables[2].transform.GetChild(0).transform.localPosition -= Vector3.left * -0.01358947f;
     }
 
 
