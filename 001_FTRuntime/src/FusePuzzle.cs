@@ -147,6 +147,7 @@ public class FusePuzzle : PuzzleBase
         {
             lastDoor.localEulerAngles=new Vector3(95,0,0)*curve.Evaluate(i);
         }
+        lastDoor.localEulerAngles=new Vector3(95,0,0)*curve.Evaluate(1);
     }
 
     protected override void InteractableCompleted(bool isFinished, InteractableBase interactable)
@@ -222,6 +223,7 @@ public class FusePuzzle : PuzzleBase
             timer+=Time.deltaTime;
             yield return null;
         }
+        lastDoor.localEulerAngles=new Vector3(95,0,0)*curve.Evaluate(1);
 
         CameraShake.instance.AddTrauma(3f);
     }
@@ -237,11 +239,12 @@ public class FusePuzzle : PuzzleBase
         while(timer<1)
         {
         
-            lastDoor.localEulerAngles=new Vector3(0,0,0)*curve.Evaluate(timer);
+            lastDoor.localEulerAngles=new Vector3(95,0,0)*curve.Evaluate(1-timer);
 
 
             timer+=Time.deltaTime;
             yield return null;
         }
+        lastDoor.localEulerAngles=new Vector3(95,0,0)*curve.Evaluate(0);
     }
 }
