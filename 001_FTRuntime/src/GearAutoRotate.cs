@@ -19,7 +19,7 @@ public class GearAutoRotate : InteractableBase
     protected override void Update()
     {
         base.Update();
-        transform.localEulerAngles += transform.forward * 360 * Time.deltaTime;
+        transform.Rotate(Vector3.forward, 360 * Time.deltaTime, Space.Self);
 
     }
 
