@@ -94,7 +94,7 @@ public class GearDisplaceInteractable : DragInteractable
 
         currentValue += (lerpValue - currentValue) * (20 * Time.deltaTime);
         if (myAudio)
-            myAudio.volume = Mathf.Clamp01((lerpValue - currentValue) * (20 * Time.deltaTime) * 100);
+            myAudio.volume = Mathf.Clamp01(Mathf.Abs(lerpValue - currentValue) * (20 * Time.deltaTime) * 100);
 
         transform.localPosition = Vector3.Lerp(minimalDisplacement, maximumDisplacement, currentValue);
     }
