@@ -75,11 +75,11 @@ public class GearRotateInteractable : DragInteractable
         {
             if (Mathf.Abs(Mathf.DeltaAngle(currentAngle, goalAngle)) > 10)
             {
-                currentAngle += Mathf.Clamp(goalAngle - currentAngle, -5, 5);
+                currentAngle += Mathf.Clamp(Mathf.DeltaAngle(currentAngle, goalAngle), -5, 5);
             }
             else
             {
-                currentAngle += Mathf.Clamp(goalAngle - currentAngle, -5f, 5);
+                currentAngle += Mathf.Clamp(Mathf.DeltaAngle(currentAngle, goalAngle), -5f, 5);
             }
         }
         else
