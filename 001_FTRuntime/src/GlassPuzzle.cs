@@ -20,6 +20,7 @@ public class GlassPuzzle : PuzzleBase
     private SimpleAudioEvent glassBreak;
     private AudioSource myAudio;
     private bool activated;
+    private float originalCutoff;
 
     public void Activate()
     {
@@ -33,7 +34,14 @@ public class GlassPuzzle : PuzzleBase
     protected override void Start()
     {
         myAudio = GetComponent<AudioSource>();
+        originalCutoff = glassMaterial.GetFloat("_Cutoff");
         base.Start();
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        glassMaterial.SetFloat("_Cutoff", originalCutoff);
     }
 
     protected override void InteractableCompleted(bool isFinished, InteractableBase interactable)
