@@ -66,7 +66,7 @@ public class HighlightGem: MonoBehaviour
         {
             StopCoroutine(highlight);
         }
-        StartCoroutine(SolutionHighlight());
+        highlight = StartCoroutine(SolutionHighlight());
 
     }
 
