@@ -40,8 +40,8 @@ public class HighlightManagerLevel2Puzzle : PuzzleBase
     public override void Initialize()
     {
         base.Initialize();
-        // Runs steps 0 to CurrentPuzzleStep-1, so a saved step of 0 replays nothing.
-        for(int i = 0; i < CurrentPuzzleStep ; i ++)
+        // Runs steps 0 to CurrentPuzzleStep-1 that have a method, so a saved step of 0 replays nothing.
+        for(int i = 0; i < CurrentPuzzleStep && i < puzzleStepMethods.Count; i ++)
         {
             puzzleStepMethods[i].Invoke();
         }
