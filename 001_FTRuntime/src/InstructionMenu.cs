@@ -601,7 +601,7 @@ public class InstructionMenu : MonoBehaviour
         ChapterLoadHelper.instance.levelToLoad = nameInEditor;
         async.allowSceneActivation = false;
 
-        while(async.isDone)
+        while(!async.isDone)
         {
             yield return null;
         } 
