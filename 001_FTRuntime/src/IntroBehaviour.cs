@@ -533,7 +533,7 @@ public class IntroBehaviour : MonoBehaviour
         content[6].interactable = false;
         NotReady.interactable = false;
         content[7].interactable = true;
-        content[6].interactable = false;
+        content[6].blocksRaycasts = false;
         NotReady.interactable = false;
         content[7].blocksRaycasts = true;
         NotReady.blocksRaycasts = false;
@@ -625,6 +625,8 @@ public class IntroBehaviour : MonoBehaviour
         FutureButton.enabled = false;
         content[2].interactable = false;
         content[2].blocksRaycasts = false;
+        content[1].interactable = true;
+        content[1].blocksRaycasts = true;
         StartCoroutine(FadeRosesIEnumerator());
     }
 
