@@ -112,7 +112,7 @@ public class InventoryVisualiser2D : InventoryVisualiser
 		// Only slots that currently hold a paired item get their parent Image recoloured.
 		if (InteractableRendererPairs.FindIndex((KeyValuePair<PickUpInteractable, UIInteractable> pair) => pair.Value == interactable) != -1)
 		{
-			interactable.transform.parent.GetComponent<UnityEngine.UI.Image>().color = Color.white;
+			interactable.transform.parent.GetComponent<UnityEngine.UI.Image>().color = Color.yellow;
 		}
 		interactableScaleFactor = GetComponent<Canvas>().scaleFactor;
 		// OnStoppedDragging removes this handler on release.
