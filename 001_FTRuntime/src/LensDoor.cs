@@ -77,7 +77,7 @@ public class LensDoor : MonoBehaviour
             timer += Time.deltaTime;
             doorAnim.speed = Mathf.Lerp(0.3f, 1, timer);
 
-            yield return new WaitForSeconds(0.1f);
+            yield return null;
         }
     }
 
