@@ -15,9 +15,10 @@ public class LetterStartSequence : PuzzleBase
     {
         base.InteractableCompleted(isFinished, interactable);
         Debug.Log(interactable);
-        if(interactables.IndexOf(interactable) + 1 <= 3)
+        if(isFinished && interactables.IndexOf(interactable) + 1 <= 3)
         {
             interactables[interactables.IndexOf(interactable) + 1].enabled = true;
+            interactables[interactables.IndexOf(interactable) + 1].onInteractableComplete -= InteractableCompleted;
             interactables[interactables.IndexOf(interactable) + 1].onInteractableComplete += InteractableCompleted;
 
         }
