@@ -54,5 +54,6 @@ public class LeverPlacePuzzle : PuzzleBase
             timer += Time.deltaTime;
             yield return null;
         }
+        leverDoor.localEulerAngles = new Vector3(167.646f, 0, 0) * curve.Evaluate(1);
     }
 }
