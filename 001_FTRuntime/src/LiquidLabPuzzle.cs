@@ -631,7 +631,7 @@ public class LiquidLabPuzzle : PuzzleBase
         }
 
         currentSequence.Add(liquid);
-        if (liquid == 0 || liquid == 3)
+        if (liquid == 0 || liquid == 1 || liquid == 2)
         {
             acidAdded.Play(myAudio);
         }
