@@ -39,6 +39,7 @@ public class MoveWithCursor : MonoBehaviour
 
 	private void StopFollowing(Vector2 position)
 	{
+		InputProcessor.instance.onDoubleClick -= StopFollowing;
 		isFollowing = false;
 		((Graphic)((Component)(object)this).GetComponent<Image>()).CrossFadeAlpha(0f, 0.5f, ignoreTimeScale: true);
 		((Graphic)text).CrossFadeAlpha(0f, 0.5f, ignoreTimeScale: true);
