@@ -276,7 +276,7 @@ public class MusicPuzzle : PuzzleBase
             }
             else
             {
-                if (interactables.IndexOf(interactable) == sequences[currentSequenceIndex][0])
+                if (interactables.IndexOf(interactable) == sequenceScroll[0])
                 {
                     currentPositionIndexScroll = 1;
                 }
