@@ -14,11 +14,12 @@ public class OpenHyperlinks : MonoBehaviour
     {
         pTextMeshPro.ForceMeshUpdate();
 
-        if (pTextMeshPro.text.IndexOf("Discord") != -1)
+        int discordIndex = pTextMeshPro.GetParsedText().IndexOf("Discord");
+        if (discordIndex != -1)
         {
             Vector3[] verts = pTextMeshPro.mesh.vertices;
 
-            TMP_CharacterInfo charInfo = pTextMeshPro.textInfo.characterInfo[pTextMeshPro.text.IndexOf("Discord")];
+            TMP_CharacterInfo charInfo = pTextMeshPro.textInfo.characterInfo[discordIndex];
 
             int vertIndex = charInfo.vertexIndex;
 
@@ -34,11 +35,12 @@ public class OpenHyperlinks : MonoBehaviour
             }
         }
 
-        if (pTextMeshPro.text.IndexOf("</u>") != -1)
+        int serverIndex = pTextMeshPro.GetParsedText().IndexOf("server");
+        if (pTextMeshPro.text.IndexOf("</u>") != -1 && serverIndex != -1)
         {
             Vector3[] verts = pTextMeshPro.mesh.vertices;
 
-            TMP_CharacterInfo charInfo = pTextMeshPro.textInfo.characterInfo[pTextMeshPro.text.IndexOf("server")];
+            TMP_CharacterInfo charInfo = pTextMeshPro.textInfo.characterInfo[serverIndex];
 
 
             int vertIndex = charInfo.vertexIndex;
