@@ -115,6 +115,7 @@ public class PaintingFlipInteractable : InteractableBase
                     timer += 0.5f * Time.deltaTime;
 
                     item.GetComponent<Renderer>().material.SetColor("_EmissionColor", new Color(1, 1, 1, 1) * (timer * 1.4f));
+                    yield return null;
                 }
             }
             yield return new WaitForSeconds(1.5f);
@@ -206,6 +207,10 @@ public class PaintingFlipInteractable : InteractableBase
             yield return null;
         }
 
+        from[2].GetComponent<MeshRenderer>().enabled = false;
+        to[2].GetComponent<MeshRenderer>().enabled = true;
+        from[0].GetComponent<MeshRenderer>().enabled = false;
+        to[0].GetComponent<MeshRenderer>().enabled = true;
         from[1].GetComponent<MeshRenderer>().enabled = false;
         from[1].transform.localEulerAngles = new Vector3(0f, 0f, 0f);
         active = true;
@@ -220,7 +225,10 @@ public class PaintingFlipInteractable : InteractableBase
         { 
             if (flipSequence != null)
             {
-                StartCoroutine(delayFlip());
+                if (!finishQuick)
+                {
+                    StartCoroutine(delayFlip());
+                }
                 return;
             }
 
@@ -238,6 +246,10 @@ public class PaintingFlipInteractable : InteractableBase
     {
         finishQuick = true;
         yield return null;
+        if (!canBeInteractedWith)
+        {
+            yield break;
+        }
         flipSequence = StartCoroutine(FlipObject(allFlipObjects[CurrentIndex],
             allFlipObjects[(CurrentIndex + 1) % allFlipObjects.Count]));
         CurrentIndex = (CurrentIndex + 1) % allFlipObjects.Count;
