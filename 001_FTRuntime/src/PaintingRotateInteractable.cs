@@ -42,7 +42,7 @@ public class PaintingRotateInteractable : DragInteractable{
     if(!canBeInteractedWith) return;
     
     if(lastPosition != Vector2.zero && IsInteracting){
-      Vector3 centrePosition = Camera.main.WorldToScreenPoint(transform.position);
+      Vector3 centrePosition = Camera.main.WorldToScreenPoint(transform.position) + pivotOffset;
       Vector3 vectorFromCenter = (Vector3)InputProcessor.instance.GetPointerPosition() - centrePosition;
 
       lastGoalAngle = goalAngle;
@@ -131,7 +131,10 @@ public class PaintingRotateInteractable : DragInteractable{
           goalAngle = 30;
       }
 
-      myAudio.Stop();
+      if (myAudio != null)
+      {
+          myAudio.Stop();
+      }
   }
 
   protected override void Interact(Vector2 position){
