@@ -38,12 +38,14 @@ public class PanelOptimalisation : MonoBehaviour
 			{
 				if (forward.x > 0f)
 				{
+					FrontPanel.SetActive(true);
 					BackPanel.SetActive(false);
 					LeftPanel.SetActive(false);
 					RightPanel.SetActive(false);
 				}
 				else
 				{
+					BackPanel.SetActive(true);
 					FrontPanel.SetActive(false);
 					LeftPanel.SetActive(false);
 					RightPanel.SetActive(false);
@@ -51,12 +53,14 @@ public class PanelOptimalisation : MonoBehaviour
 			}
 			else if (forward.z > 0f)
 			{
+				LeftPanel.SetActive(true);
 				FrontPanel.SetActive(false);
 				BackPanel.SetActive(false);
 				RightPanel.SetActive(false);
 			}
 			else
 			{
+				RightPanel.SetActive(true);
 				FrontPanel.SetActive(false);
 				LeftPanel.SetActive(false);
 				BackPanel.SetActive(false);
