@@ -152,7 +152,7 @@ public class PeekholeComputerRotateInteractable : DragInteractable
             transform.localRotation = Quaternion.AngleAxis(currentAngle, rotationAxis);
         }
         
-        myAudio.volume +=Mathf.Abs(lastCurrentAngle - currentAngle) / 10 - myAudio.volume;
+        myAudio.volume +=Mathf.Abs(Mathf.DeltaAngle(lastCurrentAngle, currentAngle)) / 10 - myAudio.volume;
         lastCurrentAngle = currentAngle;
     }
 
@@ -174,6 +174,7 @@ public class PeekholeComputerRotateInteractable : DragInteractable
             {
                 currentIndex -= 1;
             }
+            currentIndex = (currentIndex + 12) % 12;
         }
 
         myAudio.Stop();
