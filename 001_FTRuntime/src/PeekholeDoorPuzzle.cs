@@ -169,6 +169,7 @@ public class PeekholeDoorPuzzle : PuzzleBase {
             foreach (int index in solutionResult2) {
                 StartCoroutine(transitionColor(doorRenderers[index], new Color(1, 1, 1, 0)));
             }
+            FlickSwitchPuzzle.instance.canOpenFloppy = true;
         }
     }
 
@@ -205,14 +206,8 @@ public class PeekholeDoorPuzzle : PuzzleBase {
             StartCoroutine(transitionColor(doorRenderers[index], new Color(1, 1, 1, 0)));
         }
 
-        float timer = 0;
-        Vector3 original = doorLeft.localPosition;
-        Vector3 original2 = doorRight.localPosition;
-        while(timer < 1) {
-            doorLeft.localPosition = original + Vector3.left * timer/40;
-            doorRight.localPosition = original2 + Vector3.right * timer/40;
-            timer += Time.deltaTime / 1.5f;
-        }
+        doorLeft.localPosition += Vector3.left / 40;
+        doorRight.localPosition += Vector3.right / 40;
 
         ((SpriteRenderer)rose.GetComponent(typeof(SpriteRenderer))).color = Color.white;
 
@@ -227,6 +222,7 @@ public class PeekholeDoorPuzzle : PuzzleBase {
         ((SpriteRenderer)rose.GetComponent(typeof(SpriteRenderer))).sprite = originalRose;
         preta1.SetActive(true);
         pretaMode = true;
+        background.sprite = backgroundNew;
     }
 
     private void LoadStep6() {
@@ -234,11 +230,8 @@ public class PeekholeDoorPuzzle : PuzzleBase {
         lensRenderer.color = Color.black;
         bigRoomTank.GetComponent<Renderer>().material.EnableKeyword("_EMISSION");
         pretaMode = false;
-        float timer = 0;
-        while (timer > -150) {
-            timer -= 300f * Time.deltaTime;
-            fuseDoor.localEulerAngles = new Vector3(timer, 0, 0);
-        }
+        preta1.SetActive(false);
+        fuseDoor.localEulerAngles = new Vector3(-150, 0, 0);
         fuse.enabled = true;
         fuse.onInteractableComplete += InteractableCompleted;
     }
@@ -408,11 +401,8 @@ public class PeekholeDoorPuzzle : PuzzleBase {
         Vector3 original2 = doorRight.localPosition;
         zoomedNode.GetComponent<BoxCollider>().enabled = false;
         zoomedNode.enabled = false;
-        while(timer < 1) {
-            doorLeft.localPosition = original - Vector3.left * timer * -.0326f;
-            doorRight.localPosition = original2 + Vector3.right * timer * .0326f;
-            timer += Time.deltaTime / 4.5f;
-        }
+        doorLeft.DOLocalMove(original - Vector3.left * -.0326f, 4.5f).SetEase(Ease.Linear);
+        doorRight.DOLocalMove(original2 + Vector3.right * .0326f, 4.5f).SetEase(Ease.Linear);
     }
 
     private System.Collections.IEnumerator PretaShock() {
