@@ -57,7 +57,7 @@ public class PeekholeFade : PuzzleBase
     protected override void InteractableCompleted(bool isFinished, InteractableBase interactable)
 	{
 		base.InteractableCompleted(isFinished, interactable);
-        if (blink == null)
+        if (blink == null && eyeWorking)
         {
             blink = StartCoroutine(BlinkEye());
 
