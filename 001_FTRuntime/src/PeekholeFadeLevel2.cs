@@ -21,7 +21,7 @@ public class PeekholeFadeLevel2 : PuzzleBase
 	protected override void InteractableCompleted(bool isFinished, InteractableBase interactable)
 	{
 		base.InteractableCompleted(isFinished, interactable);
-		if (blink == null)
+		if (blink == null && eyeWorking)
 		{
 			blink = StartCoroutine(BlinkEye());
 
