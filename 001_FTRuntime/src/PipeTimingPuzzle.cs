@@ -75,7 +75,7 @@ public class PipeTimingPuzzle : PuzzleBase
         doorOpen = true;
         interactables[0].enabled = true;
         interactables[0].onInteractableComplete += InteractableCompleted;
-        for (float timer = 0; timer < 1; timer += Time.deltaTime)
+        for (float timer = 1; timer <= 1; timer++)
         {
             blood.localScale = new Vector3(1, timer, 1);
             door.localEulerAngles = new Vector3(-130, 0, 0) * curve.Evaluate(timer);
