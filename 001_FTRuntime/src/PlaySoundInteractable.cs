@@ -32,6 +32,6 @@ public class PlaySoundInteractable : InteractableBase
 
     void Update()
     {
-        transform.localEulerAngles += (targetRotation - transform.localEulerAngles) * Mathf.Min(Time.deltaTime * 40, 1);
+        transform.localRotation = Quaternion.Slerp(transform.localRotation, Quaternion.Euler(targetRotation), Mathf.Min(Time.deltaTime * 40, 1));
     }
 }
