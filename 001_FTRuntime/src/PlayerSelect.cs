@@ -28,6 +28,7 @@ public class PlayerSelect : MonoBehaviour
 	{
 		if (Input.GetMouseButtonDown(0) && state == 0)
 		{
+			state = -1;
 			StartCoroutine(ClickOnCube());
 		}
 		if (state != 1)
@@ -54,6 +55,7 @@ public class PlayerSelect : MonoBehaviour
 			textExplorer.SetActive(true);
 			if (Input.GetMouseButtonDown(0))
 			{
+				state = 3;
 				StartCoroutine(CLickBigPlayer());
 			}
 		}
