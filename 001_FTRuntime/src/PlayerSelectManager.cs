@@ -200,6 +200,13 @@ public class PlayerSelectManager : MonoBehaviour
 
                     screenText.maxVisibleCharacters = visibleCount;
                 }
+                else
+                {
+                    visibleCount += 1;
+                    currentExpression += parseText.Substring(currentExpression.Length, 1);
+                    screenText.maxVisibleCharacters = visibleCount;
+                    timer += 1 / lettersPerSecond;
+                }
             }
 
 
