@@ -385,6 +385,10 @@ public class PowerCubePuzzle : PuzzleBase
         base.InteractableCompleted(isFinished, interactable);
         if (uberReactivated)
         {
+            if (CurrentPuzzleStep >= 7)
+            {
+                return;
+            }
             if (idVersion == 0 && ((SpriteToggle)interactables[1]).GetCurrentState() && !((SpriteToggle)interactables[2]).GetCurrentState() && ((SpriteToggle)interactables[3]).GetCurrentState() &&
                 ((SpriteToggle)interactables[4]).GetCurrentState() && ((SpriteToggle)interactables[5]).GetCurrentState() && ((SpriteToggle)interactables[6]).GetCurrentState() &&
                 !((SpriteToggle)interactables[7]).GetCurrentState() && ((SpriteToggle)interactables[8]).GetCurrentState() && !((SpriteToggle)interactables[9]).GetCurrentState() ||
