@@ -339,8 +339,9 @@ public class PrinterCodeBehaviour : PuzzleBase
 
                     if (codes.IndexOf(code) == 1)
                     {
+                        if (!showedBee)
+                            CameraManager3D.instance.currentNode.onNodeSelected += NodeChanged;
                         showedBee = true;
-                        CameraManager3D.instance.currentNode.onNodeSelected += NodeChanged;
                         
                         if (CurrentPuzzleStep < 3)
                         {
@@ -519,10 +520,15 @@ public class PrinterCodeBehaviour : PuzzleBase
                                 printerAudio.Play(myAudio);
                             }
 
-                            CurrentPuzzleStep = 11;
+                            if (CurrentPuzzleStep < 12)
+                                CurrentPuzzleStep = 11;
                             SearchLightPuzzle.instance.End();
 
-                            CameraManager.instance.currentNode.onNodeSelected += lastNodeChanged;
+                            if (CurrentPuzzleStep < 12)
+                            {
+                                CameraManager.instance.currentNode.onNodeSelected -= lastNodeChanged;
+                                CameraManager.instance.currentNode.onNodeSelected += lastNodeChanged;
+                            }
                             EndPumpPuzzle.instance.Reactivate();
                             FindObjectOfType<PeekholeUnlockPuzzle>().Peekhole5Unlocked();
                             FindObjectOfType<EarPanelPuzzle>().GemReady();
