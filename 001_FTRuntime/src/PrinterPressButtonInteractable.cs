@@ -38,7 +38,7 @@ public class PrinterPressButtonInteractable : InteractableBase
         }
         else
         {
-            GetComponent<Renderer>().material.color =new Color(0.8f, 0.8f, 0.8f);
+            GetComponent<Renderer>().material.color = Color.white;
         }
         if(!currentState && pressRelease!=null)
             pressRelease.Play(myAudio);
