@@ -23,6 +23,7 @@ public class PuzzleBase : MonoBehaviour
     protected bool IsFinished;
     private int currentPuzzleStep;
     private int myCurrentState;
+    private List<Component> switchedOff = new List<Component>();
 
     protected List<Action> puzzleStepMethods;
 
@@ -88,7 +89,7 @@ public class PuzzleBase : MonoBehaviour
     {
         // Counts every listed interactable, subscribed or not, so all of them must report
         // finished.
-        if (interactables.Count(interactable => !interactable.GetIsFinished()) == 0)
+        if (interactables.Count(interactable => interactable != null && !interactable.GetIsFinished()) == 0)
         {
             IsFinished = true;
             // Listeners run before MyCurrentState becomes 2, so they still read the earlier state.
@@ -106,13 +107,14 @@ public class PuzzleBase : MonoBehaviour
     {
         foreach (InteractableBase interactable in interactables)
             if (interactable)
-                if (interactable.isActiveAndEnabled)
+                if (switchedOff.Contains(interactable))
                     interactable.enabled = true;
 
         foreach (CameraNode cameraNode in cameraNodes)
             if (cameraNode)
-                if (cameraNode.isActiveAndEnabled)
+                if (switchedOff.Contains(cameraNode))
                     cameraNode.gameObject.SetActive(true);
+        switchedOff.Clear();
         MyCurrentState = 1;
     }
 
@@ -121,19 +123,24 @@ public class PuzzleBase : MonoBehaviour
         foreach (InteractableBase interactable in interactables)
             if (interactable)
                 if (interactable.isActiveAndEnabled)
+                {
                     interactable.enabled = false;
+                    switchedOff.Add(interactable);
+                }
 
         foreach (CameraNode cameraNode in cameraNodes)
             if (cameraNode)
                 if (cameraNode.isActiveAndEnabled)
+                {
                     cameraNode.gameObject.SetActive(false);
+                    switchedOff.Add(cameraNode);
+                }
     }
 
     protected virtual void OnDestroy()
     {
         foreach (InteractableBase interactable in interactables)
             if (interactable)
-                if (interactable.isActiveAndEnabled)
-                    interactable.onInteractableComplete -= InteractableCompleted;
+                interactable.onInteractableComplete -= InteractableCompleted;
     }
 }

@@ -108,4 +108,17 @@ public class SerializerTest : EngineTest
         Assert.False(nose.enabled || blood.enabled);
         Assert.False(System.IO.Directory.Exists(dataFolder + "/Serialization/SaveFiles/Room"));
     }
+
+    [Fact]
+    public void APuzzleSwitchedOffAndOnGivesBackOnlyWhatItSwitchedOff()
+    {
+        Setup();
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Room");
+        Host.Frame();
+        puzzle.enabled = false;
+        Assert.False(swab.enabled);
+        puzzle.enabled = true;
+        Assert.True(swab.enabled);
+        Assert.False(nose.enabled || blood.enabled);
+    }
 }
