@@ -194,7 +194,7 @@ public class RailSlideInteractable : InteractableBase
 		float startTime = Time.time;
 
 		// A zero distance skips the loop, so the coroutine only updates node state.
-		float journeyLength = Vector3.Distance(transform.position, targetNode.transform.position);
+		float journeyLength = Vector3.Distance(transform.position, targetNode.transform.position + targetNode.NodeSettings.NodeTargetOffset);
 		float fracJourney = 0;
 
 		Vector3 startPosition = transform.position;
@@ -255,7 +255,7 @@ public class RailSlideInteractable : InteractableBase
 	{
 		base.StopInteraction(position);
 
-		if (canMove == false)
+		if (canMove == false || isFinalizingMove)
 		{
 			return;
 		}
