@@ -57,7 +57,7 @@ public class RemoveOverlay : MonoBehaviour
             continueLbl.Term = clickToContinue.mTerm;
         }
 
-        if (Serializer.instance && Serializer.instance.GetSetting("AutoLoad") != null && Serializer.instance.GetSetting("AutoLoad").ToString() == "true" || Serializer.instance.IsLoadingFromAutoSave)
+        if (Serializer.instance && (Serializer.instance.GetSetting("AutoLoad") != null && Serializer.instance.GetSetting("AutoLoad").ToString() == "true" || Serializer.instance.IsLoadingFromAutoSave))
         {
             loadedFromAutoSave = true;
             StopAllCoroutines();
@@ -97,6 +97,7 @@ public class RemoveOverlay : MonoBehaviour
 
     IEnumerator StartUpVolume()
     {
+        if (mixer == null) yield break;
         mixer.SetFloat("MasterVolume", 1);
         yield return new WaitForSeconds(2.5f);
 
