@@ -142,9 +142,12 @@ public class RoseMaskPuzzle : PuzzleBase
 	private void LoadStep4()
 	{
 		otherCode.SetActive(true);
-		animator.enabled = true;
 		animated = true;
-		StartCoroutine(StopAnimator());
+		if (CurrentPuzzleStep < 6)
+		{
+			animator.enabled = true;
+			StartCoroutine(StopAnimator());
+		}
 	}
 
 	private void LoadStep5()
