@@ -73,6 +73,7 @@ public class RotateBackEmergency : DragInteractable
         if (lastPosition != Vector2.zero && IsInteracting)
         {
             goalAngle -= InputProcessor.instance.GetDeltaPosition().y / 2;
+            goalAngle = Mathf.Clamp(goalAngle, 0, 90);
         }
 
         if (CurrentAngle > 0 && !IsInteracting)
@@ -147,6 +148,7 @@ public class RotateBackEmergency : DragInteractable
     protected override void Interact(Vector2 position)
     {
         base.Interact(position);
+        rotateBackSpeed = 0;
         
         var screenPoint = Camera.main.WorldToScreenPoint(transform.position);
         var offset = (Vector3)InputProcessor.instance.GetPointerPosition() - screenPoint;
