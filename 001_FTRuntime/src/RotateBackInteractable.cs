@@ -79,6 +79,7 @@ public class RotateBackInteractable : DragInteractable {
     }
     protected override void Interact(Vector2 position) {
         base.Interact(position);
+        rotateBackSpeed = 0;
         Vector3 pos = Camera.main.WorldToScreenPoint(transform.position);
         Vector3 dir = (Vector3)InputProcessor.instance.GetPointerPosition() - pos;
         if (!rotationIsInverted)
