@@ -108,6 +108,7 @@ public class RotateBackKeyInteractable : DragInteractable {
     }
     protected override void Interact(Vector2 position) {
         base.Interact(position);
+        rotateBackSpeed = 0;
         if(!IsFinished) myInteractAudio.Play(myAudio);
         Vector3 pos = Camera.main.WorldToScreenPoint(transform.position);
         Vector3 dir = (Vector3)InputProcessor.instance.GetPointerPosition() - pos;
