@@ -54,7 +54,7 @@ public class RotateInteractable : DragInteractable
 
         if (lastPosition != Vector2.zero && IsInteracting)
         {
-            Vector3 screenPosition = Camera.main.WorldToScreenPoint(transform.position);
+            Vector3 screenPosition = Camera.main.WorldToScreenPoint(transform.position) + pivotOffset;
             Vector3 direction = InputProcessor.instance.GetPointerPosition() - (Vector2)screenPosition;
 
             lastGoalAngle = goalAngle;
@@ -111,7 +111,7 @@ public class RotateInteractable : DragInteractable
         }
 
         if (myAudio && !done)
-            myAudio.volume = Mathf.Clamp01(myAudio.volume +  (Mathf.Abs(lastCurrent - currentAngle) * (500 * Time.deltaTime) - myAudio.volume) * Time.deltaTime * 16);
+            myAudio.volume = Mathf.Clamp01(myAudio.volume +  (Mathf.Abs(Mathf.DeltaAngle(lastCurrent, currentAngle)) * (500 * Time.deltaTime) - myAudio.volume) * Time.deltaTime * 16);
 
 
         transform.localRotation = Quaternion.AngleAxis(currentAngle, rotationAxis);
