@@ -166,6 +166,26 @@ public class SchoolboardPuzzle : PuzzleBase
             removeCircle.Play(interactables[index].GetComponent<AudioSource>());
             coroutines[index] = StartCoroutine(FadeColor(interactables[index].GetComponentInChildren<MeshRenderer>(), index));
             activated[index] = !activated[index];
+            CheckPatterns();
+        }
+    }
+    //Check the board against the hammer, key and scroll patterns
+    private void CheckPatterns()
+    {
+        if (!keyActivated)
+        {
+            if (!hammerDone && activated.Take(correctHammer.Count).SequenceEqual(correctHammer))
+            {
+                HammerDone();
+            }
+        }
+        else if (!keyDone && activated.Take(correctKey.Count - 1).SequenceEqual(correctKey.Take(correctKey.Count - 1)))
+        {
+            KeyDone();
+        }
+        if (!scrollDone && activated.Take(correctScroll.Count - 1).SequenceEqual(correctScroll.Take(correctScroll.Count - 1)))
+        {
+            ScrollDone();
         }
     }
     protected override void InteractableCompleted(bool isFinished, InteractableBase interactable)
