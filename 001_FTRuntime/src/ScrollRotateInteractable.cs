@@ -45,11 +45,11 @@ public class ScrollRotateInteractable : DragInteractable
         currentAngle = Vector3.Dot(transform.localRotation.eulerAngles, rotationAxis);
         transform.localRotation = Quaternion.AngleAxis(currentAngle, rotationAxis);
 
-        // The step size uses integer division, so 7 options give 51° steps. Example: with 4
+        // The step size is not rounded, so 7 options give 51.43° steps. Example: with 4
         // options, 100° gives index 1, and an index of 4 wraps back to 0.
-        currentIndex = Mathf.RoundToInt(((currentAngle % 360 + 360) % 360) / (360 / amountOptions));
+        currentIndex = Mathf.RoundToInt(((currentAngle % 360 + 360) % 360) / (360f / amountOptions));
         currentIndex = currentIndex % amountOptions;
-        goalAngle = currentIndex * (360 / amountOptions);
+        goalAngle = currentIndex * (360f / amountOptions);
         isCorrect = currentIndex == targetIndex;
     }
 
@@ -95,19 +95,19 @@ public class ScrollRotateInteractable : DragInteractable
     {
         base.StopInteraction(position);
 
-        currentIndex = Mathf.RoundToInt(((currentAngle%360+360)%360)/(360/amountOptions));
+        currentIndex = Mathf.RoundToInt(((currentAngle%360+360)%360)/(360f/amountOptions));
         currentIndex = currentIndex % amountOptions;
 
         // If the goal is more than one step away at release, the object snaps only one step past
         // its current index toward the goal. Example: 90° steps, angle 100°, goal 250° gives goal
         // 180° and index 2.
-        if (Mathf.Abs(Mathf.DeltaAngle(currentAngle, goalAngle)) > 360 / amountOptions)
+        if (Mathf.Abs(Mathf.DeltaAngle(currentAngle, goalAngle)) > 360f / amountOptions)
         {
-            goalAngle = ( currentIndex + Mathf.Sign(Mathf.DeltaAngle(currentAngle, goalAngle))) * (360 / amountOptions);
-            currentIndex = Mathf.RoundToInt(((goalAngle%360+360)%360)/(360/amountOptions));
+            goalAngle = ( currentIndex + Mathf.Sign(Mathf.DeltaAngle(currentAngle, goalAngle))) * (360f / amountOptions);
+            currentIndex = Mathf.RoundToInt(((goalAngle%360+360)%360)/(360f/amountOptions)) % amountOptions;
         }
         else
-            goalAngle = currentIndex * (360 / amountOptions);
+            goalAngle = currentIndex * (360f / amountOptions);
 
         isCorrect = currentIndex == targetIndex;
 
