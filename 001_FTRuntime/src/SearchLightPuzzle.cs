@@ -160,7 +160,7 @@ public class SearchLightPuzzle : PuzzleBase
         {
             if (CameraManager3D.instance.currentNode == moreZoomedNode)
             {
-                if (end == true && pretaCount == 3)
+                if (end == true)
                     return;
                 index = ((SearchLightRotateInteractable)interactable).currentIndex;
 
