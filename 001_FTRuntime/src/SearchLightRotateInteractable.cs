@@ -116,7 +116,7 @@ public class SearchLightRotateInteractable : DragInteractable
 
         if(myAudio != null)
         {
-            myAudio.volume += (Mathf.Abs(lastCurrentAngle - currentAngle) / 10 ) - myAudio.volume;
+            myAudio.volume += (Mathf.Abs(Mathf.DeltaAngle(lastCurrentAngle, currentAngle)) / 10 ) - myAudio.volume;
         }
 
         lastCurrentAngle = currentAngle;
