@@ -179,12 +179,11 @@ public class SelectionManager : MonoBehaviour
         }
         PlaceInteractable[] hitBaxes = CameraRaycast.instance.CheckPlacable(position);
 
-        // If the item moved to an empty slot, the selection reference is cleared and only the
-        // release handler is removed here.
+        // If the item moved to an empty slot, the selection is ended and both handlers are removed.
         if (SelectedElement != null && SelectedElement is UIInteractable
             && UIRaycast.instance.CheckItemSwitch(position, (UIInteractable)SelectedElement))
         {
-            SelectedElement = null;
+            DeselectElement();
             InputProcessor.instance.onClickRelease -= OnClickRelease;
 
             return;
@@ -197,7 +196,8 @@ public class SelectionManager : MonoBehaviour
 
         foreach (PlaceInteractable placeInteractable in hitBaxes)
         {
-            if (SelectedElement is UIInteractable && placeInteractable != null &&
+            if (SelectedElement is UIInteractable && ((UIInteractable)SelectedElement).myInteractable != null &&
+                placeInteractable != null &&
                 placeInteractable.ObjectName == ((UIInteractable)SelectedElement).myInteractable.Name)
             {
                 placeInteractable.PlaceObject(((UIInteractable)SelectedElement).myInteractable);
