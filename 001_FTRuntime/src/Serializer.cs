@@ -179,6 +179,11 @@ public class Serializer : MonoBehaviour
     private void AutoSaveData()
     {
         SaveAutoSaveData();
+        if (endStateInteractables != null)
+        {
+            string path = System.IO.Path.Combine(Application.persistentDataPath, "EndStates") + SceneManager.GetActiveScene().name + ".json";
+            File.WriteAllText(path, JsonConvert.SerializeObject(endStateInteractables, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore }));
+        }
     }
 
     private string SerializeInteractables()
@@ -614,6 +619,7 @@ public class Serializer : MonoBehaviour
 
     private void OnApplicationQuit()
     {
+        if (TurnOffSerialiser == true) return;
         AutoSaveData();
     }
 

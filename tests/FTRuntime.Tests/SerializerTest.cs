@@ -79,6 +79,7 @@ public class SerializerTest : EngineTest
         Host.Run(2.5f);
         Assert.Equal(0, puzzle.CurrentPuzzleStep);
         Assert.Contains("\"Id\":\"Drawer\",\"MyCurrentState\":2", System.IO.File.ReadAllText(saveFolder + "/Interactables.json"));
+        Assert.Contains("\"Drawer\":", System.IO.File.ReadAllText(dataFolder + "/EndStatesRoom.json"));
 
         Rooms.Click(swab.transform.position);
         Rooms.Click(nose.transform.position);
