@@ -19,7 +19,7 @@ public class SliderPanelPuzzle : PuzzleBase
     public IEnumerator StartAnimation()
     {
 		float timer = 0;
-		while (timer < 0f)
+		while (timer < 1)
 		{
 			transform.localEulerAngles = new Vector3(0,0,-180) + Vector3.up * 180 * curve.Evaluate(timer);
 			yield return null;
