@@ -319,10 +319,9 @@ public class SliderPuzzle1 : PuzzleBase
     void CompletePuzzle()
     {
 
-        CurrentPuzzleStep = 2;
-        
         if (isCompleted)
             return;
+        CurrentPuzzleStep = 2;
         isCompleted = true;
         smoke.SetActive(true);
         StartCoroutine(openBatteryDoor());
@@ -332,10 +331,9 @@ public class SliderPuzzle1 : PuzzleBase
     //Method that does all the nessesary VFX, SFC and other stuff when the second puzzle has been completed
     void CompletePuzzleAgain()
     {
-        CurrentPuzzleStep = 5;
-
         if (isCompletedAgain)
             return;
+        CurrentPuzzleStep = 5;
         isCompletedAgain = true;
         ComputerPuzzle.instance.FirstFuseDone();
         ComputerPuzzle.instance.FuseSliderDone();
@@ -377,6 +375,7 @@ public class SliderPuzzle1 : PuzzleBase
             {
                 meshEnabled = true;
                 fuse.GetComponent<MeshRenderer>().enabled = true;
+                fuse.transform.GetChild(0).GetComponent<MeshRenderer>().enabled = true;
             }
             angle += 170 * Time.deltaTime;
             batteryDoor.transform.localEulerAngles = new Vector3(0, angle, 0);
