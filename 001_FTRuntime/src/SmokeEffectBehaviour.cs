@@ -84,6 +84,7 @@ public class SmokeEffectBehaviour : MonoBehaviour
     {
         activated = false;
         StopAllCoroutines();
+        GetComponent<SpriteRenderer>().enabled = false;
 
         GetComponent<AudioSource>().Stop();
         
