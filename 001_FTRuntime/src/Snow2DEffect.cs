@@ -37,11 +37,11 @@ public class Snow2DEffect : MonoBehaviour
     // scales a transform around its initial scale
     IEnumerator ScaleLittle(Transform transform)
     {
-        Vector2 StartScale = (Vector2)transform.localScale;
+        Vector3 StartScale = transform.localScale;
         while (true)
         {
             float timer = Random.Range(2.5f, 4.5f);
-            transform.DOScale(StartScale + Random.insideUnitCircle / 5.0f, timer);
+            transform.DOScale(StartScale + (Vector3)(Random.insideUnitCircle / 5.0f), timer);
             yield return new WaitForSeconds(timer);
         }
     }
