@@ -285,13 +285,13 @@ public class SoulMachinePuzzle : PuzzleBase
         interactables[0].transform.DORotate(Vector3.zero, 0.5f).SetEase(Ease.OutBounce);
 
         if (idVersion == 0) {
-            pointerBlack.transform.DORotate(new Vector3(0, 0, 1230), 2.5f, RotateMode.FastBeyond360).SetEase(Ease.OutCirc);
-            pointerWhite.transform.DORotate(new Vector3(0, 0, 1350), 2.8f, RotateMode.FastBeyond360).SetEase(Ease.OutCirc);
-            pointerRed.transform.DORotate(new Vector3(0, 0, 1290), 3.1f, RotateMode.FastBeyond360).SetEase(Ease.OutCirc);
+            pointerBlack.transform.DORotate(new Vector3(0, 0, 1260), 2.5f, RotateMode.FastBeyond360).SetEase(Ease.OutCirc);
+            pointerWhite.transform.DORotate(new Vector3(0, 0, 1320), 2.8f, RotateMode.FastBeyond360).SetEase(Ease.OutCirc);
+            pointerRed.transform.DORotate(new Vector3(0, 0, 1380), 3.1f, RotateMode.FastBeyond360).SetEase(Ease.OutCirc);
 
-            pointerCopyBlack.transform.DORotate(new Vector3(0, 0, 1230), 2.4f).SetEase(Ease.OutCirc);
-            pointerCopyWhite.transform.DORotate(new Vector3(0, 0, 1350), 2.1f).SetEase(Ease.OutCirc);
-            pointerCopyRed.transform.DORotate(new Vector3(0, 0, 1290), 1.8f).SetEase(Ease.OutCirc);
+            pointerCopyBlack.transform.DORotate(new Vector3(0, 0, 1260), 1.5f).SetEase(Ease.OutCirc);
+            pointerCopyWhite.transform.DORotate(new Vector3(0, 0, 1320), 1.8f).SetEase(Ease.OutCirc);
+            pointerCopyRed.transform.DORotate(new Vector3(0, 0, 1380), 2.1f).SetEase(Ease.OutCirc);
         }
         else {
             pointerBlack.transform.DORotate(new Vector3(0, 0, 810), 2.5f, RotateMode.FastBeyond360).SetEase(Ease.OutCirc);
