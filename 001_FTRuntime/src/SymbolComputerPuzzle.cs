@@ -29,6 +29,8 @@ public class SymbolComputerPuzzle : PuzzleBase
 
     private int possibleIndexes = 6;
 
+    private Dictionary<SpriteRenderer, Coroutine> flickers = new Dictionary<SpriteRenderer, Coroutine>();
+
     protected override void Awake()
     {
         base.Awake();
@@ -49,10 +51,11 @@ public class SymbolComputerPuzzle : PuzzleBase
         // Adding possibleIndexes keeps the sum non-negative before the modulo; index 5 gives
         // (5+6+1)%6 = 0.
         currentIndexes[i] = (currentIndexes[i] + possibleIndexes + 1) % possibleIndexes;
-        // Stops every coroutine on this component, including flickers still running on other
-        // screens.
-        StopAllCoroutines();
-        StartCoroutine(ShowStatic(paintings[currentIndexes[i]], paintingRenderers[i]));
+        // Stops only the flicker still running on this screen; other screens keep theirs.
+        Coroutine running;
+        if (flickers.TryGetValue(paintingRenderers[i], out running) && running != null)
+            StopCoroutine(running);
+        flickers[paintingRenderers[i]] = StartCoroutine(ShowStatic(paintings[currentIndexes[i]], paintingRenderers[i]));
         // Counts screens whose index matches the solution.
         int x = 0;
         for (int k = 0; k < solution.Length; k++)
