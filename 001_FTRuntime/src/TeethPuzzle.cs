@@ -127,7 +127,7 @@ public class TeethPuzzle : PuzzleBase
 
     void Update()
     {
-        if (canOpen && !opened)
+        if (canOpen && !opened && !completed)
         {
             Vector3 posDiff = Camera.main.transform.position - door.transform.position;
 
