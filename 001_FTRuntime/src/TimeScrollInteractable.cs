@@ -47,9 +47,9 @@ public class TimeScrollInteractable : DragInteractable
         base.Start();
         currentAngle = goalAngle = Vector3.Dot(transform.localRotation.eulerAngles, rotationAxis);
         transform.localRotation = Quaternion.AngleAxis(currentAngle, rotationAxis);
-        currentIndex = Mathf.RoundToInt(((currentAngle % 360f) + 360f) % 360f / (360 / amountOptions));
+        currentIndex = Mathf.RoundToInt(((currentAngle % 360f) + 360f) % 360f / (360f / amountOptions));
         currentIndex %= amountOptions;
-        goalAngle = currentIndex * (360 / amountOptions);
+        goalAngle = currentIndex * (360f / amountOptions);
 
         isCorrect = currentIndex == targetIndex;
     }
@@ -91,16 +91,17 @@ public class TimeScrollInteractable : DragInteractable
     {
         base.StopInteraction(position);
 
-        currentIndex = Mathf.RoundToInt(((currentAngle % 360f) + 360f) % 360f / (360 / amountOptions));
+        currentIndex = Mathf.RoundToInt(((currentAngle % 360f) + 360f) % 360f / (360f / amountOptions));
         currentIndex %= amountOptions;
-        if (Mathf.Abs(Mathf.DeltaAngle(currentAngle, goalAngle)) > (360 / amountOptions))
+        if (Mathf.Abs(Mathf.DeltaAngle(currentAngle, goalAngle)) > (360f / amountOptions))
         {
-            goalAngle = (currentIndex + Mathf.Sign(Mathf.DeltaAngle(currentAngle, goalAngle))) * (360 / amountOptions);
-            currentIndex = Mathf.RoundToInt(((goalAngle % 360f) + 360f) % 360f / (360 / amountOptions));
+            goalAngle = (currentIndex + Mathf.Sign(Mathf.DeltaAngle(currentAngle, goalAngle))) * (360f / amountOptions);
+            currentIndex = Mathf.RoundToInt(((goalAngle % 360f) + 360f) % 360f / (360f / amountOptions));
+            currentIndex %= amountOptions;
         }
         else
         {
-            goalAngle = currentIndex * (360 / amountOptions);
+            goalAngle = currentIndex * (360f / amountOptions);
         }
 
 
