@@ -92,7 +92,7 @@ public class ToothPuzzle : PuzzleBase
         while(timer < 1)
         {
             door.transform.localPosition = startPosition - Vector3.up * (startPosition.y- 0.285f) * curve.Evaluate(timer);
-            platform.transform.localPosition = startPositionPlatform - Vector3.down * (startPositionPlatform.y - 0.325f) * curve.Evaluate(timer);
+            platform.transform.localPosition = startPositionPlatform - Vector3.up * (startPositionPlatform.y - 0.325f) * curve.Evaluate(timer);
 
             timer += Time.deltaTime;
             yield return null;
