@@ -98,7 +98,7 @@ public class ToothSuckInteractable : DragInteractable
         base.StopInteraction(position);
         smoke.DOFade(0.5f, 0.3f);
         suckSource.Stop();
-        transform.DOLocalMove(startPos, 1f * Vector3.Distance(transform.position, startPos)/30f).SetEase(Ease.OutBounce);
+        transform.DOLocalMove(startPos, 1f * Vector3.Distance(transform.localPosition, startPos)/30f).SetEase(Ease.OutBounce);
         
         suctionStopSound.Play(suckStartStopSource);
     }
