@@ -200,7 +200,7 @@ public class TutorialManager : MonoBehaviour
 
         if (typing != null)
         {
-            StartCoroutine(ShowTextSlowly(""));
+            StopCoroutine(typing);
         }
 
         if (inFocus)
