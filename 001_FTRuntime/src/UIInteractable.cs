@@ -49,7 +49,7 @@ public class UIInteractable : InteractableBase
         if (MyImage == null)
         {
             // Prefers an Image on the first child for the item picture.
-            if (transform.GetChild(0) != null)
+            if (transform.childCount > 0)
             {
                 MyImage = transform.GetChild(0).GetComponent<Image>();
             }
