@@ -35,6 +35,7 @@ public class UISpaceText : MonoBehaviour
             talkText.DOColor(new Color(1, 1, 1, 0), 0.1f).SetEase(Ease.OutCirc);
             background.DOScaleX(0, 0.1f).SetEase(Ease.OutCirc);            
             textShowing = null;
+            interrupted = false;
            
         }
     }
