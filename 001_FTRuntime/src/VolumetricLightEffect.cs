@@ -65,6 +65,15 @@ public class VolumetricLightEffect : MonoBehaviour
         }
     }
 
+    private void OnDisable()
+    {
+        if (flickerOnEnable && flickerSequence != null)
+        {
+            StopCoroutine(flickerSequence);
+            flickerSequence = null;
+        }
+    }
+
     public IEnumerator FlickerOnce(float delay = 0.0f)
     {
         yield return new WaitForSeconds(delay);
