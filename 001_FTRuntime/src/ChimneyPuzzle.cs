@@ -52,6 +52,7 @@ public class ChimneyPuzzle : PuzzleBase
 
             yield return null;
         }
+        chimneyTop.localEulerAngles = Vector3.down * 35 + new Vector3(0, 0, 90) * curve.Evaluate(1);
         
         particleEffect.SetActive(true);
     }

@@ -266,6 +266,7 @@ public class GearPanelPuzzle : PuzzleBase
             timer += Time.deltaTime;
             yield return null;
         }
+        door.transform.localPosition = startPosition - Vector3.up * (startPosition.y + 0.129f) * curve.Evaluate(1);
     }
 
     public IEnumerator FinishPuzzle()

@@ -262,6 +262,8 @@ public class KnobPuzzle : PuzzleBase
             timer += 4 * Time.deltaTime;
             yield return new WaitForSeconds(0.01f);
         }
+        rotation = Mathf.LerpAngle(curRot, targetRot, ejectCurve.Evaluate(1));
+        cassetteHolder.transform.localEulerAngles = new Vector3(0, 0, rotation);
     }
 
     IEnumerator PlayAudio()

@@ -121,6 +121,7 @@ public class LensPuzzle : PuzzleBase
             timer += Time.deltaTime;
             yield return null;
         }
+        carousel.transform.localEulerAngles = new Vector3(0, 120 * curve.Evaluate(1), 0);
     }
 
 
@@ -133,6 +134,7 @@ public class LensPuzzle : PuzzleBase
             timer += Time.deltaTime;
             yield return null;
         }
+        carousel.transform.localEulerAngles = new Vector3(0, 120 + 120 * curve.Evaluate(1), 0);
     }
 
 }

@@ -286,6 +286,7 @@ public class MachineMainPuzzle : PuzzleBase
             yield return null;
             timer += Time.deltaTime;
         }
+        door.localPosition = (new Vector3(-0.007991218f, -0.2773351f, -0.5005342f) - (new Vector3(0, 0.7429507f, 0)) * curve.Evaluate(1));
 
         // Resetting the timer gives the machine slide its own full second.
         timer = 0;
@@ -302,6 +303,7 @@ public class MachineMainPuzzle : PuzzleBase
             yield return null;
             timer += Time.deltaTime;
         }
+        machine.localPosition = (new Vector3(-0.4571275f, -0.6469909f, -0.4999998f) - new Vector3(-0.4411455f, 0, 0) * curve.Evaluate(1));
 
         // The symbol animation starts only once the machine has slid out.
         symbolMachine.enabled = true;

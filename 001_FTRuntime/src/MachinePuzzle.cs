@@ -27,6 +27,7 @@ public class MachinePuzzle : MonoBehaviour
             timer += Time.deltaTime;
 
         }
+        door.localPosition = new Vector3(-0.007991218f, -0.9980493f, -0.5005342f) - new Vector3(0f, 0.7429507f, 0f) * curve.Evaluate(1);
 
         timer = 0;
 
@@ -39,5 +40,6 @@ public class MachinePuzzle : MonoBehaviour
             timer += Time.deltaTime;
 
         }
+        machine.localPosition = new Vector3(-0.4571275f, -0.6469909f, -0.4999998f) - new Vector3(-0.4411455f, 0f, 0f) * curve.Evaluate(1);
     }
 }

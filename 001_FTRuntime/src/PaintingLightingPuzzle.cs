@@ -66,5 +66,6 @@ public class PaintingLightingPuzzle : PuzzleBase
             timer += Time.deltaTime;
             yield return null;
         }
+        leverDoor.localPosition = new Vector3(-.01179342f, -.09388888f, 0.08374616f) + Vector3.forward * -0.14074616f * curve.Evaluate(1);
     }
 }

@@ -63,5 +63,6 @@ public class PaintingScrollPuzzle : PuzzleBase
             timer += Time.deltaTime;
             yield return null;
         }
+        keyDoor.localPosition = new Vector3(-0.1082654f, -0.147936f, -0.01040813f) + Vector3.right * -0.19573459f * curve.Evaluate(1);
     }
 }

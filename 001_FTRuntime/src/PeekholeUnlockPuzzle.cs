@@ -414,6 +414,8 @@ public class PeekholeUnlockPuzzle : PuzzleBase
             yield return null;
             timer += Time.deltaTime;
         }
+        peekholeOuter.transform.localPosition = startPosOuter - (startPosOuter.z - 0.0219f) * curve.Evaluate(1) * Vector3.forward;
+        peekholeInner.transform.localPosition = startPosInner - (startPosInner.z - 0.0127f) * curve.Evaluate(1) * Vector3.forward;
 
         yield return new WaitForSeconds(0.2f);
         
@@ -430,6 +432,9 @@ public class PeekholeUnlockPuzzle : PuzzleBase
             yield return null;
             timer += Time.deltaTime;
         }
+        interactables[0].transform.localPosition = Vector3.Lerp(startPosOuter, new Vector3(0, 0, 0.01f), curve.Evaluate(1));
+        interactables[1].transform.localPosition = Vector3.Lerp(startPosInner, new Vector3(0, 0, 0.01f), curve.Evaluate(1));
+        interactables[2].transform.localPosition = Vector3.Lerp(startPos2, new Vector3(0, 0, 0.01f), curve.Evaluate(1));
         
         yield return new WaitForSeconds(0.2f);
         

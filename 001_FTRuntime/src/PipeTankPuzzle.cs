@@ -53,6 +53,7 @@ public class PipeTankPuzzle : PuzzleBase
             yield return null;
             timer += Time.deltaTime;
         }
+        tank.localEulerAngles = new Vector3(180*curve.Evaluate(1),0,0);
     }
     IEnumerator RestAnimation()
     {
@@ -64,6 +65,7 @@ public class PipeTankPuzzle : PuzzleBase
             yield return null;
             timer += Time.deltaTime;
         }
+        flipPanel.localEulerAngles = new Vector3(180*curve.Evaluate(1),0,0);
         timer = 0;
         Vector3 basePosition = pump.localPosition;
         while (timer < 1)
@@ -72,6 +74,7 @@ public class PipeTankPuzzle : PuzzleBase
             yield return null;
             timer += Time.deltaTime;
         }
+        pump.localPosition = basePosition + Vector3.up * (0.05280535f/2) * curve.Evaluate(1);
         timer = 0;
         while (timer < 1)
         {
@@ -79,6 +82,7 @@ public class PipeTankPuzzle : PuzzleBase
             yield return null;
             timer += Time.deltaTime;
         }
+        handle.localEulerAngles = new Vector3(0,0,-90* curve.Evaluate(1));
         interactables[1].enabled = true;
         interactables[1].onInteractableComplete += InteractableCompleted;
         interactables[2].enabled = true;

@@ -243,6 +243,7 @@ public class PipeTimingPuzzle : PuzzleBase
             door.localEulerAngles = new Vector3(-130, 0, 0) * curve.Evaluate(timer);
             yield return null;
         }
+        door.localEulerAngles = new Vector3(-130, 0, 0) * curve.Evaluate(1);
     }
 
     void Reset()

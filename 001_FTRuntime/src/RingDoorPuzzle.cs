@@ -49,5 +49,6 @@ public class RingDoorPuzzle : PuzzleBase
             timer += Time.deltaTime;
             yield return null;
         }
+        door.localPosition = closedPosition + Vector3.up * 0.05923279f * curve.Evaluate(1);
     }
 }

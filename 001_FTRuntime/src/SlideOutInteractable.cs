@@ -34,6 +34,7 @@ public class SlideOutInteractable : InteractableBase
             yield return null;
             timer += Time.deltaTime;
         }
+        transform.localPosition = Vector3.Lerp(startPosition, endPosition, curve.Evaluate(1));
         GetComponent<BoxCollider>().enabled = false;
     }
 }

@@ -91,6 +91,7 @@ public class SymbolComputerPuzzle : PuzzleBase
             timer += Time.deltaTime;
             yield return null;
         }
+        plate.localEulerAngles = Vector3.left * 135.0f * curve.Evaluate(1);
     }
 
     public void Activate()
