@@ -320,7 +320,7 @@ public class EarLeverRotateInteractable : DragInteractable
         }
 
 		liftAudio.volume = Mathf.Clamp01(Mathf.Abs(liftSpeed));
-        myAudio.volume += ((Mathf.Abs(lastCurrentAngle - currentAngle) / 10) - myAudio.volume);
+        myAudio.volume += ((Mathf.Abs(Mathf.DeltaAngle(lastCurrentAngle, currentAngle)) / 10) - myAudio.volume);
         lastCurrentAngle = currentAngle;
 	}
 

@@ -156,7 +156,7 @@ public class LensRotateInteractable : DragInteractable
 
         // The volume works out to the angle change since the last frame divided by 10, so a
         // 5-degree step gives 0.5.
-        myAudio.volume = myAudio.volume + Mathf.Abs(lastCurrentAngle - currentAngle) / 10 - myAudio.volume;
+        myAudio.volume = myAudio.volume + Mathf.Abs(Mathf.DeltaAngle(lastCurrentAngle, currentAngle)) / 10 - myAudio.volume;
 
         lastCurrentAngle = currentAngle;
 

@@ -233,7 +233,7 @@ public class PeekholeRotateInteractable : DragInteractable
             hasBonked = false;
         }
 
-        myAudio.volume += (Mathf.Abs(lastCurrentAngle - currentAngle) / 10f) - myAudio.volume;
+        myAudio.volume += (Mathf.Abs(Mathf.DeltaAngle(lastCurrentAngle, currentAngle)) / 10f) - myAudio.volume;
 
         lastCurrentAngle = currentAngle;
     }

@@ -110,7 +110,7 @@ public class ToothKeyRotateInteractable : DragInteractable
             CompleteInteractable(true,this);
         }
 
-        myAudio.volume += (Mathf.Abs(lastCurrentAngle - currentAngle)/ 10f) - myAudio.volume;
+        myAudio.volume += (Mathf.Abs(Mathf.DeltaAngle(lastCurrentAngle, currentAngle))/ 10f) - myAudio.volume;
         lastCurrentAngle = currentAngle;
     }
 
