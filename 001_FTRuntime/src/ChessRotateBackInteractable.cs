@@ -165,6 +165,7 @@ public class ChessRotateBackInteractable : DragInteractable
     protected override void Interact(Vector2 position)
     {
         base.Interact(position);
+        rotateBackSpeed = 0;
         
         Vector3 screenPos = Camera.main.WorldToScreenPoint(transform.position);
         Vector3 vector = (Vector3)InputProcessor.instance.GetPointerPosition() - screenPos;

@@ -143,6 +143,7 @@ public class KeyRotateInteractable : DragInteractable
     protected override void Interact(Vector2 position)
     {
         base.Interact(position);
+        rotateBackSpeed = 0;
 
         Vector3 center = Camera.main.WorldToScreenPoint(transform.position);
         Vector3 offset = (Vector3)InputProcessor.instance.GetPointerPosition() - center;
