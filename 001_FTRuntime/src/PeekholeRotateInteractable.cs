@@ -270,6 +270,7 @@ public class PeekholeRotateInteractable : DragInteractable
             {
                 currentIndex--;
             }
+            currentIndex = (currentIndex + 12) % 12;
         }
 
         goalAngle = (currentIndex - startIndex) * 30;
