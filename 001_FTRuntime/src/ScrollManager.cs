@@ -1147,6 +1147,9 @@ public class ScrollManager : MonoBehaviour
 
     public bool IsDeviceTablet()
     {
+        if (Screen.dpi <= 0f)
+            return false;
+
         var screenWidthInch = Screen.width / Screen.dpi;
         var screenHeightInch = Screen.height / Screen.dpi;
         var screenDiagonal = Mathf.Sqrt(Mathf.Pow(screenWidthInch, 2) + Mathf.Pow(screenHeightInch, 2));
