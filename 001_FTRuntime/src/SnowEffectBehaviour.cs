@@ -47,12 +47,12 @@ public class SnowEffectBehaviour : MonoBehaviour
 
     private IEnumerator ScaleLittle(RectTransform transform)
     {
-        Vector2 StartScale = transform.localScale;
+        Vector3 StartScale = transform.localScale;
 
         while (true)
         {
             float time = Random.Range(2.5f, 4.5f);
-            transform.DOScale(StartScale + (Random.insideUnitCircle / 5f), time);
+            transform.DOScale(StartScale + (Vector3)(Random.insideUnitCircle / 5f), time);
             yield return new WaitForSeconds(time);
         }
     }
