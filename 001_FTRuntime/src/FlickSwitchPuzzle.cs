@@ -163,11 +163,10 @@ public class FlickSwitchPuzzle : PuzzleBase
             fuse.onInteractableComplete += InteractableCompleted;
         }
 
-        // This loop runs entirely within this call, putting the door at its final x with no
-        // animation.
-        while (keyDoor.transform.localPosition.x > -0.02f)
+        // The door is put at its final x within this call, with no animation.
+        if (keyDoor.transform.localPosition.x > -0.02f)
         {
-            keyDoor.transform.localPosition += Vector3.left * Time.deltaTime / 12f;
+            keyDoor.transform.localPosition += Vector3.left * (keyDoor.transform.localPosition.x + 0.02f);
         }
         // Switches are shown in the fuse pattern, overriding the floppy pattern set by LoadStep1.
         for (int i = 0; i < solution2.Count; i++)
