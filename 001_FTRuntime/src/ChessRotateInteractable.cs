@@ -99,7 +99,10 @@ public class ChessRotateInteractable : DragInteractable
         {
             GetComponent<Collider>().enabled = false;
             CompleteInteractable(true, this);
-            myView.ReactivateCollider = false;
+            if (myView != null)
+            {
+                myView.ReactivateCollider = false;
+            }
         }
 
         if (myAudio)
