@@ -5,7 +5,7 @@ public class Displace2DInteractable : DragInteractable
 
     [SerializeField] private Transform target;
 
-    private bool isFinished;
+    private bool reachedTarget;
 
     protected override void Start()
     {
@@ -21,29 +21,25 @@ public class Displace2DInteractable : DragInteractable
     {
         base.Update();
 
-        if (IsInteracting && !isFinished)
+        if (IsInteracting && !reachedTarget)
         {
-            Vector2 fdsa = InputProcessor.instance.GetDeltaPosition() / (Screen.width * 2);
+            Vector2 dragStep = InputProcessor.instance.GetDeltaPosition() / (Screen.width * 2);
 
             Vector3 currentPosition = transform.localPosition;
 
-            transform.localPosition = new Vector3(-0.0335f, Mathf.Clamp(currentPosition.y - fdsa.x, -0.0737f, 0.0556f), Mathf.Clamp(currentPosition.z + fdsa.y, -0.1041f, 0.1184f));
+            transform.localPosition = new Vector3(-0.0335f, Mathf.Clamp(currentPosition.y - dragStep.x, -0.0737f, 0.0556f), Mathf.Clamp(currentPosition.z + dragStep.y, -0.1041f, 0.1184f));
 
-            Quaternion referenz = Quaternion.LookRotation(startCable.position - transform.position);
+            Quaternion lookAtCable = Quaternion.LookRotation(startCable.position - transform.position);
 
-            transform.rotation = referenz;
+            transform.rotation = lookAtCable;
 
-            float fghj = transform.localEulerAngles.x;
-            transform.localEulerAngles = new Vector3(180 - fghj, -90, 180);
+            float tiltAngle = transform.localEulerAngles.x;
+            transform.localEulerAngles = new Vector3(180 - tiltAngle, -90, 180);
 
 
 
-            Vector3 fghjk = (transform.position - startCable.position) - (transform.position - startCable.position).x * Vector3.right;
 
-            Quaternion referenz2 = Quaternion.LookRotation(fghjk);
-            Quaternion referenz3 = Quaternion.LookRotation(-fghjk);
-
-            startCable.localEulerAngles = new Vector3(-fghj, 0, 0);
+            startCable.localEulerAngles = new Vector3(-tiltAngle, 0, 0);
         }
     }
 
@@ -57,19 +53,15 @@ public class Displace2DInteractable : DragInteractable
 
         foreach(RaycastHit hit in hits) {
             if(hit.transform == target) {
-                isFinished = true;
+                reachedTarget = true;
                 transform.position = target.position;
 
-                Quaternion referenz = Quaternion.LookRotation(startCable.position - transform.position);
+                Quaternion lookAtCable = Quaternion.LookRotation(startCable.position - transform.position);
 
-                transform.rotation = referenz;
+                transform.rotation = lookAtCable;
 
                 transform.localEulerAngles += Vector3.up * 180 - transform.localEulerAngles.x * Vector3.right * 2;
 
-                Vector3 fghjk = (transform.position - startCable.position) - (transform.position - startCable.position).x * Vector3.right;
-
-                Quaternion referenz2 = Quaternion.LookRotation(fghjk);
-                Quaternion referenz3 = Quaternion.LookRotation(-fghjk);
 
                 startCable.localEulerAngles = new Vector3(transform.localEulerAngles.x, -90, 0);
             }

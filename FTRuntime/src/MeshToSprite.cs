@@ -7,34 +7,34 @@ using UnityEngine;
 public class MeshToSprite : MonoBehaviour
 {
     public Texture2D BigTexture;
-    Color[,] uberArray;
+    Color[,] compositePixels;
     int internalCount;
 
     //gets the ratio for the texture pixels and gameobject units
     float FindRatio(Mesh bigMesh)
     {
         int bestIndex = 0;
-        bool hor = true;
-        float lastMag = 0;
+        bool isHorizontal = true;
+        float largestExtent = 0;
         //gets the largest magnitude
         for (int i = 0; i < bigMesh.vertices.Length; i += 4)
         {
-            if (System.Math.Abs(bigMesh.vertices[i].x - bigMesh.vertices[i + 1].x) > lastMag)
+            if (System.Math.Abs(bigMesh.vertices[i].x - bigMesh.vertices[i + 1].x) > largestExtent)
             {
                 bestIndex = i;
-                hor = true;
-                lastMag = System.Math.Abs(bigMesh.vertices[i].x - bigMesh.vertices[i + 1].x);
+                isHorizontal = true;
+                largestExtent = System.Math.Abs(bigMesh.vertices[i].x - bigMesh.vertices[i + 1].x);
             }
-            if (System.Math.Abs(bigMesh.vertices[i].y - bigMesh.vertices[i + 2].y) > lastMag)
+            if (System.Math.Abs(bigMesh.vertices[i].y - bigMesh.vertices[i + 2].y) > largestExtent)
             {
                 bestIndex = i;
-                hor = false;
-                lastMag = System.Math.Abs(bigMesh.vertices[i].y - bigMesh.vertices[i + 2].y);
+                isHorizontal = false;
+                largestExtent = System.Math.Abs(bigMesh.vertices[i].y - bigMesh.vertices[i + 2].y);
             }
         }
 
         //finds the closest ratio as possible bewteeen the two meshes
-        if (hor)
+        if (isHorizontal)
         {
             return (Mathf.Abs(BigTexture.width * bigMesh.uv[bestIndex].x - BigTexture.width * bigMesh.uv[bestIndex + 1].x) / (Mathf.Abs(bigMesh.vertices[bestIndex].x - bigMesh.vertices[bestIndex + 1].x)));
 
@@ -78,22 +78,22 @@ public class MeshToSprite : MonoBehaviour
         float ratio = FindRatio(gameObjectMesh);
 
         //creates the gameobject super texture
-        int guws = Mathf.CeilToInt(Mathf.Abs(gameObjectMesh.vertices[indexMinX].x - gameObjectMesh.vertices[indexMaxX].x) * ratio);
-        int guhs = Mathf.CeilToInt(Mathf.Abs(gameObjectMesh.vertices[indexMinY].y - gameObjectMesh.vertices[indexMaxY].y) * ratio);
-        Texture2D gu = new Texture2D(guws, guhs);
+        int textureWidth = Mathf.CeilToInt(Mathf.Abs(gameObjectMesh.vertices[indexMinX].x - gameObjectMesh.vertices[indexMaxX].x) * ratio);
+        int textureHeight = Mathf.CeilToInt(Mathf.Abs(gameObjectMesh.vertices[indexMinY].y - gameObjectMesh.vertices[indexMaxY].y) * ratio);
+        Texture2D spriteTexture = new Texture2D(textureWidth, textureHeight);
 
-        uberArray = new Color[gu.width, gu.height];
+        compositePixels = new Color[spriteTexture.width, spriteTexture.height];
 
         //parses UVS by 4 because this texture includes all submeshes
         for (int m = 0; m < gameObjectMesh.vertices.Length; m += 4)
         {
             Mesh smallMesh = CreateMesh(gameObjectMesh, m);
             //gets the width and height using uvs of the mesh
-            int width1 = (int)Mathf.Abs(BigTexture.width * smallMesh.uv[0].x - BigTexture.width * smallMesh.uv[1].x) + 1;
-            int height1 = (int)Mathf.Abs(BigTexture.width * smallMesh.uv[0].y - BigTexture.width * smallMesh.uv[2].y) + 1;
+            int quadWidth = (int)Mathf.Abs(BigTexture.width * smallMesh.uv[0].x - BigTexture.width * smallMesh.uv[1].x) + 1;
+            int quadHeight = (int)Mathf.Abs(BigTexture.width * smallMesh.uv[0].y - BigTexture.width * smallMesh.uv[2].y) + 1;
 
             //gets the pixels from the texture of those dimensions
-            Color[] colorMaps = BigTexture.GetPixels((int)(BigTexture.width * smallMesh.uv[0].x), (int)(BigTexture.width * smallMesh.uv[0].y), width1, height1);
+            Color[] colorMaps = BigTexture.GetPixels((int)(BigTexture.width * smallMesh.uv[0].x), (int)(BigTexture.width * smallMesh.uv[0].y), quadWidth, quadHeight);
 
             //gets positions in pixel dimensions of submesh
             int superXStart = Mathf.RoundToInt(Mathf.Abs(smallMesh.vertices[0].x - minPoint.x) * ratio);
@@ -101,36 +101,36 @@ public class MeshToSprite : MonoBehaviour
 
 
             int locInColorMaps = 0;
-            for (int y = 0; y < height1; y++)
+            for (int y = 0; y < quadHeight; y++)
             {
-                for (int x = 0; x < width1; x++)
+                for (int x = 0; x < quadWidth; x++)
                 {
-                    Color a = colorMaps[locInColorMaps];
+                    Color sourceColor = colorMaps[locInColorMaps];
                     locInColorMaps += 1;
-                    if (a.a != 0)
+                    if (sourceColor.a != 0)
                     {
 
-                        if (x + superXStart >= uberArray.GetLength(0) || height1 - 1 - y + superYStart >= uberArray.GetLength(1) || x + superXStart < 0 || height1 - 1 - y + superYStart < 0)
+                        if (x + superXStart >= compositePixels.GetLength(0) || quadHeight - 1 - y + superYStart >= compositePixels.GetLength(1) || x + superXStart < 0 || quadHeight - 1 - y + superYStart < 0)
                         {
                             continue;
                         }
 
                         //if there is already a color do stuff like this
-                        if (uberArray[x + superXStart, height1 - 1 - y + superYStart] != default)
+                        if (compositePixels[x + superXStart, quadHeight - 1 - y + superYStart] != default)
                         {
-                            Color bb = uberArray[x + superXStart, height1 - 1 - y + superYStart];
+                            Color existingColor = compositePixels[x + superXStart, quadHeight - 1 - y + superYStart];
 
-                            Color cf = (bb * (1 - a.a) + a * a.a);
+                            Color blendedColor = (existingColor * (1 - sourceColor.a) + sourceColor * sourceColor.a);
 
                             //alpha composite
 
-                            cf.a = Mathf.Min(bb.a + a.a, 1);
+                            blendedColor.a = Mathf.Min(existingColor.a + sourceColor.a, 1);
 
-                            uberArray[x + superXStart, height1 - 1 - y + superYStart] = cf;
+                            compositePixels[x + superXStart, quadHeight - 1 - y + superYStart] = blendedColor;
                         }
                         else
                         {
-                            uberArray[x + superXStart, height1 - 1 - y + superYStart] = a;
+                            compositePixels[x + superXStart, quadHeight - 1 - y + superYStart] = sourceColor;
                         }
 
 
@@ -139,7 +139,7 @@ public class MeshToSprite : MonoBehaviour
             }
         }
 
-        Color[] finalColorMaps = MultiArrayToSingle(uberArray);
+        Color[] finalColorMaps = MultiArrayToSingle(compositePixels);
 
         for (int i = 0; i < finalColorMaps.Length; i++)
         {
@@ -152,24 +152,24 @@ public class MeshToSprite : MonoBehaviour
             }
         }
 
-        gu.SetPixels(finalColorMaps);
+        spriteTexture.SetPixels(finalColorMaps);
 
 
-        File.WriteAllBytes(Application.dataPath + "/Resources/Sprites/" + folderPath + "/" + folderPath + " " + internalCount.ToString() + ".png", gu.EncodeToPNG());
+        File.WriteAllBytes(Application.dataPath + "/Resources/Sprites/" + folderPath + "/" + folderPath + " " + internalCount.ToString() + ".png", spriteTexture.EncodeToPNG());
 
 
     }
 
-    //converts uberArray to Colors
+    //converts compositePixels to Colors
     Color[] MultiArrayToSingle(Color[,] array)
     {
         int single = 0;
-        int arrayLength0aka5 = array.GetLength(0);
-        int arrayLength1aka6 = array.GetLength(1);
-        Color[] finalArray = new Color[arrayLength0aka5 * arrayLength1aka6];
-        for (int x = 0; x < arrayLength1aka6; x++)
+        int width = array.GetLength(0);
+        int height = array.GetLength(1);
+        Color[] finalArray = new Color[width * height];
+        for (int x = 0; x < height; x++)
         {
-            for (int y = 0; y < arrayLength0aka5; y++)
+            for (int y = 0; y < width; y++)
             {
                 finalArray[single] = array[y, x];
 
