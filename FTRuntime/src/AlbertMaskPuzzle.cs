@@ -207,9 +207,9 @@ public class AlbertMaskPuzzle : PuzzleBase {
     private IEnumerator DelayMaskCheck() {
         yield return null;
         for (int i = 0; i < 3; i++) {
-            Debug.Log(InventorySystem.instance.interactables.FirstOrDefault(intera => intera.Name == masks[i].Name));
+            Debug.Log(InventorySystem.instance.interactables.FirstOrDefault(item => item.Name == masks[i].Name));
 
-            if (InventorySystem.instance.interactables.FirstOrDefault(intera => intera.Name == masks[i].Name) == null) {
+            if (InventorySystem.instance.interactables.FirstOrDefault(item => item.Name == masks[i].Name) == null) {
                 InventorySystem.instance.AddInteractable(masks[i]);
             }
         }

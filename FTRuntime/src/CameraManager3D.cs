@@ -248,8 +248,8 @@ public class CameraManager3D : CameraManager {
                     if (zoomNode) {
                          // Turn toward zoomNode's first child grows with distance/600. Negative
                          // distances clamp to 0 and keep the start rotation.
-                         Quaternion targer = Quaternion.LookRotation(zoomNode.transform.GetChild(0).position - transform.position);
-                         transform.rotation = Quaternion.Slerp(zoomStartRotation, targer, Mathf.Clamp(distance / 600, 0, 1));
+                         Quaternion zoomTargetRotation = Quaternion.LookRotation(zoomNode.transform.GetChild(0).position - transform.position);
+                         transform.rotation = Quaternion.Slerp(zoomStartRotation, zoomTargetRotation, Mathf.Clamp(distance / 600, 0, 1));
                     }
                }
                else {

@@ -13,17 +13,17 @@ public class MaskPuzzle : PuzzleBase
     {
         base.InteractableCompleted(isFinished, interactable);
 
-        int temp = 0;
+        int correctCount = 0;
 
         foreach(MaskDragInteractable mask in interactables)
         {
             if(mask.isCorrect)
             {
-                temp++;
+                correctCount++;
             }
         }
 
-        if(temp == interactables.Count)
+        if(correctCount == interactables.Count)
         {
             Debug.Log("Complete!!!!!!!!!!!!!!!");
             CompletePuzzle();

@@ -119,11 +119,11 @@ public class PaintingFlipInteractable : InteractableBase
                 }
             }
             yield return new WaitForSeconds(1.5f);
-            List<GameObject> examp = new List<GameObject>();
-            examp.Add(allFlipObjects[CurrentIndex][0]);
-            examp.Add(hintObjects[1]);
-            examp.Add(allFlipObjects[CurrentIndex][2]);
-            yield return StartCoroutine(FlipObject(examp, hintObjects, 600));
+            List<GameObject> hintFlipObjects = new List<GameObject>();
+            hintFlipObjects.Add(allFlipObjects[CurrentIndex][0]);
+            hintFlipObjects.Add(hintObjects[1]);
+            hintFlipObjects.Add(allFlipObjects[CurrentIndex][2]);
+            yield return StartCoroutine(FlipObject(hintFlipObjects, hintObjects, 600));
             foreach (var item in hintObjects)
             {
                 if (item.GetComponent<FlickerEmission>() != null)

@@ -154,20 +154,20 @@ public class PeekholeRotateInteractable : DragInteractable
                 lastDistance = Mathf.Min( beforeCollider.bounds.SqrDistance(transform.position + transform.right * -0.05f), afterCollider.bounds.SqrDistance(transform.position + transform.right * -0.05f));
             }
 
-            Vector3 vector2 = Camera.main.WorldToScreenPoint(transform.position);
+            Vector3 screenCentre = Camera.main.WorldToScreenPoint(transform.position);
 
-            Vector3 mouseVector = (Vector3)InputProcessor.instance.GetPointerPosition();
-            Vector3 TestVector = mouseVector - vector2;
+            Vector3 pointerPosition = (Vector3)InputProcessor.instance.GetPointerPosition();
+            Vector3 pointerOffset = pointerPosition - screenCentre;
 
             lastGoalAngle = goalAngle;
             if (rotationIsInverted == false)
             {
 
-                goalAngle = Mathf.Atan2(TestVector.y, TestVector.x) * Mathf.Rad2Deg - rotationOnStartInteraction;
+                goalAngle = Mathf.Atan2(pointerOffset.y, pointerOffset.x) * Mathf.Rad2Deg - rotationOnStartInteraction;
             }
             else
             {
-                goalAngle = -Mathf.Atan2(TestVector.y, TestVector.x) * Mathf.Rad2Deg - rotationOnStartInteraction;
+                goalAngle = -Mathf.Atan2(pointerOffset.y, pointerOffset.x) * Mathf.Rad2Deg - rotationOnStartInteraction;
             }
 
 
@@ -291,17 +291,17 @@ public class PeekholeRotateInteractable : DragInteractable
         myAudio.loop = true;
         myAudio.velocityUpdateMode = AudioVelocityUpdateMode.Auto;
 
-        Vector3 vector = Camera.main.WorldToScreenPoint(transform.position);
-        Vector3 mouseVector = (Vector3)InputProcessor.instance.GetPointerPosition();
-        Vector3 TestVector = mouseVector - vector;
+        Vector3 screenCentre = Camera.main.WorldToScreenPoint(transform.position);
+        Vector3 pointerPosition = (Vector3)InputProcessor.instance.GetPointerPosition();
+        Vector3 pointerOffset = pointerPosition - screenCentre;
 
         if (rotationIsInverted == false)
         {
-            rotationOnStartInteraction = Mathf.Atan2(TestVector.y, TestVector.x) * Mathf.Rad2Deg - currentAngle;
+            rotationOnStartInteraction = Mathf.Atan2(pointerOffset.y, pointerOffset.x) * Mathf.Rad2Deg - currentAngle;
         }
         else
         {
-            rotationOnStartInteraction = -Mathf.Atan2(TestVector.y, TestVector.x) * Mathf.Rad2Deg - currentAngle;
+            rotationOnStartInteraction = -Mathf.Atan2(pointerOffset.y, pointerOffset.x) * Mathf.Rad2Deg - currentAngle;
         }
 
         beforeCollider.size = new Vector3(0.022f, 0.022f, 0.022f);

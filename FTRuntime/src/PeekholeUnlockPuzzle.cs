@@ -994,14 +994,14 @@ public class PeekholeUnlockPuzzle : PuzzleBase
 	    ActivateBubbles();
 	    yield return new WaitForSeconds(0.1f);
 	    
-	    int counr = 0;
+	    int bonesDone = 0;
 	    
 	    foreach (var bone in bones)
 	    {
 		    ActivateBubbles();
-		    counr++;
-		    CSBody.color = new Color(1,1,1, 1 - (counr * 0.05f));
-		    CSHead.color = new Color(1,1,1, 1 - (counr * 0.05f));
+		    bonesDone++;
+		    CSBody.color = new Color(1,1,1, 1 - (bonesDone * 0.05f));
+		    CSHead.color = new Color(1,1,1, 1 - (bonesDone * 0.05f));
 		    bone.transform.localPosition -= Vector3.up * 10;
 		    bone.enabled = true;
 		    MoveBone(bone);

@@ -804,8 +804,8 @@ public class SoulMachinePuzzle : PuzzleBase
         interactables[0].enabled = true; interactables[0].onInteractableComplete += InteractableCompleted;
     }
 
-    private void CheckViewFinal(Camera2DView ciew) {
-        if (ciew == myView) {
+    private void CheckViewFinal(Camera2DView view) {
+        if (view == myView) {
             CameraManager2D.instance.onViewChanged -= CheckViewFinal;
             pointerBlack.transform.DORotate(new Vector3(0, 0, 1230), 2.4f, RotateMode.FastBeyond360).SetEase(Ease.OutCirc);
             pointerWhite.transform.DORotate(new Vector3(0, 0, 1350), 2.1f, RotateMode.FastBeyond360).SetEase(Ease.OutCirc);

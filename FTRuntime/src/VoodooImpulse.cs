@@ -149,7 +149,7 @@ public class VoodooImpulse : InteractableBase
         hook.onInteractableComplete += PickedUpHook;
     }
 
-    private void PickedUpHook(bool selected, InteractableBase hoook)
+    private void PickedUpHook(bool selected, InteractableBase interactable)
     {
         needle.GetComponent<Collider>().enabled = true;
     }
