@@ -101,6 +101,6 @@ public class ClockTimePuzzle : PuzzleBase
         if (IsFinished) return;
         IsFinished = true;
         if (onPuzzleComplete != null) onPuzzleComplete(true, this);
-        MyCurrentState = 2;
+        MyCurrentState = CurrentState.Completed;
     }
 }

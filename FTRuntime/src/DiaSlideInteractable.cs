@@ -26,7 +26,7 @@ using UnityEngine;
 
         public override void Initialize() {
             base.Initialize();
-            if(MyCurrentState == 2) {
+            if(MyCurrentState == CurrentState.Completed) {
                 lerpValue = 1;
                 currentValue = 1;
 

@@ -45,7 +45,7 @@ public class IndexSliderInteractable : DragInteractable
     public override void Initialize()
     {
         base.Initialize();
-        if(MyCurrentState == 2)
+        if(MyCurrentState == CurrentState.Completed)
         {
             lerpValue = 1;
             currentValue = 1;

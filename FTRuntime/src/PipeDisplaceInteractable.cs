@@ -20,7 +20,7 @@ public class PipeDisplaceInteractable : DragInteractable
     public override void Initialize()
     {
         base.Initialize();
-        if(MyCurrentState == 2)
+        if(MyCurrentState == CurrentState.Completed)
         {
             lerpValue = 1;
             currentValue = 1;

@@ -94,7 +94,7 @@ public class PuzzleBase : MonoBehaviour
             IsFinished = true;
             // Listeners run before MyCurrentState becomes 2, so they still read the earlier state.
             if (onPuzzleComplete != null) onPuzzleComplete(true, this);
-            MyCurrentState = 2;
+            MyCurrentState = CurrentState.Completed;
         }
     }
 
@@ -115,7 +115,7 @@ public class PuzzleBase : MonoBehaviour
                 if (switchedOff.Contains(cameraNode))
                     cameraNode.gameObject.SetActive(true);
         switchedOff.Clear();
-        MyCurrentState = 1;
+        MyCurrentState = CurrentState.Started;
     }
 
     protected virtual void OnDisable()

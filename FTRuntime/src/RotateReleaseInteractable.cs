@@ -80,13 +80,13 @@ public class RotateReleaseInteractable : DragInteractable
                 lastGoalAngle = goalAngle;
                 if (!rotationIsInverted)
                 {
-                    // Atan2 gives the pointer's screen angle in radians and 57.29578 converts it
+                    // Atan2 gives the pointer's screen angle in radians and Mathf.Rad2Deg converts it
                     // to degrees.
-                    goalAngle = Mathf.Atan2(dir.y, dir.x) * 57.29578f - rotationOnStartInteraction;
+                    goalAngle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg - rotationOnStartInteraction;
                 }
                 else
                 {
-                    goalAngle = -Mathf.Atan2(dir.y, dir.x) * 57.29578f - rotationOnStartInteraction;
+                    goalAngle = -Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg - rotationOnStartInteraction;
                 }
             }
         }
@@ -155,11 +155,11 @@ public class RotateReleaseInteractable : DragInteractable
         if (!rotationIsInverted)
         {
             // The goal in Update becomes CurrentAngle plus the pointer's turn since the grab.
-            rotationOnStartInteraction = Mathf.Atan2(dir.y, dir.x) * 57.29578f - CurrentAngle;
+            rotationOnStartInteraction = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg - CurrentAngle;
         }
         else
         {
-            rotationOnStartInteraction = -Mathf.Atan2(dir.y, dir.x) * 57.29578f - CurrentAngle;
+            rotationOnStartInteraction = -Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg - CurrentAngle;
         }
     }
 }

@@ -38,7 +38,7 @@ public class ScrollDisplaceInteractable : DragInteractable
     public override void Initialize()
     {
         base.Initialize();
-        if (MyCurrentState == 2)
+        if (MyCurrentState == CurrentState.Completed)
         {
             lerpValue = 1f;
             currentValue = 1f;

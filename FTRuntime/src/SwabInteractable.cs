@@ -33,7 +33,7 @@ public class SwabInteractable : DragInteractable
     {
         base.Initialize();
 
-        if (MyCurrentState == 2)
+        if (MyCurrentState == CurrentState.Completed)
         {
             lerpValue = 1;
             currentValue = 1;

@@ -54,11 +54,11 @@ public class ZoomInteractable : InteractableBase
 
 		if (selected)
 		{
-			MyCurrentState = 1;
+			MyCurrentState = CurrentState.Active;
 		}
 		else
 		{
-			MyCurrentState = 0;
+			MyCurrentState = CurrentState.Inactive;
 		}
 	}
 
