@@ -23,7 +23,7 @@ public class MoveWithCursor : MonoBehaviour
 
 	private void Start()
 	{
-		rect = ((Component)(object)this).GetComponent<RectTransform>();
+		rect = GetComponent<RectTransform>();
 		InputProcessor.instance.onDoubleClick += StopFollowing;
 		sceneLoad = SceneManager.LoadSceneAsync(2);
 		sceneLoad.allowSceneActivation = false;
@@ -33,7 +33,7 @@ public class MoveWithCursor : MonoBehaviour
 	{
 		if (isFollowing)
 		{
-			rect.anchoredPosition = (Vector2)((Input.mousePosition - new Vector3((float)(Screen.width / 2), (float)(Screen.height / 2))) / ((Component)(object)this).GetComponentInParent<Canvas>().scaleFactor);
+			rect.anchoredPosition = (Vector2)((Input.mousePosition - new Vector3((float)(Screen.width / 2), (float)(Screen.height / 2))) / GetComponentInParent<Canvas>().scaleFactor);
 		}
 	}
 
@@ -41,8 +41,8 @@ public class MoveWithCursor : MonoBehaviour
 	{
 		InputProcessor.instance.onDoubleClick -= StopFollowing;
 		isFollowing = false;
-		((Graphic)((Component)(object)this).GetComponent<Image>()).CrossFadeAlpha(0f, 0.5f, ignoreTimeScale: true);
-		((Graphic)text).CrossFadeAlpha(0f, 0.5f, ignoreTimeScale: true);
+		GetComponent<Image>().CrossFadeAlpha(0f, 0.5f, ignoreTimeScale: true);
+		text.CrossFadeAlpha(0f, 0.5f, ignoreTimeScale: true);
 		StartCoroutine(MoveGradient());
 	}
 
@@ -54,7 +54,7 @@ public class MoveWithCursor : MonoBehaviour
 		{
 			if (timer > 1.4f && !audioPlayed)
 			{
-				((Component)this).GetComponent<AudioSource>().Play();
+				GetComponent<AudioSource>().Play();
 				audioPlayed = true;
 			}
 			rectGradient.anchoredPosition = Vector3.up * 3300f * curve.Evaluate(timer / 5f);

@@ -31,8 +31,8 @@ public class PanelOptimalisation : MonoBehaviour
 			currentCamera = Camera.main;
 			return;
 		}
-		Vector3 forward = ((Component)currentCamera).transform.forward;
-		if ((bool)CameraManager3D.instance)
+		Vector3 forward = currentCamera.transform.forward;
+		if (CameraManager3D.instance)
 		{
 			if (Mathf.Abs(forward.x) > Mathf.Abs(forward.z))
 			{
@@ -67,7 +67,7 @@ public class PanelOptimalisation : MonoBehaviour
 			}
 			return;
 		}
-		if (((Component)currentCamera).transform.forward.x < 0f - threshold)
+		if (currentCamera.transform.forward.x < -threshold)
 		{
 			BackPanel.SetActive(false);
 		}
@@ -75,7 +75,7 @@ public class PanelOptimalisation : MonoBehaviour
 		{
 			BackPanel.SetActive(true);
 		}
-		if (((Component)currentCamera).transform.forward.x > threshold)
+		if (currentCamera.transform.forward.x > threshold)
 		{
 			FrontPanel.SetActive(false);
 		}
@@ -83,7 +83,7 @@ public class PanelOptimalisation : MonoBehaviour
 		{
 			FrontPanel.SetActive(true);
 		}
-		if (((Component)currentCamera).transform.forward.z > threshold)
+		if (currentCamera.transform.forward.z > threshold)
 		{
 			RightPanel.SetActive(false);
 		}
@@ -91,7 +91,7 @@ public class PanelOptimalisation : MonoBehaviour
 		{
 			RightPanel.SetActive(true);
 		}
-		if (((Component)currentCamera).transform.forward.z < 0f - threshold)
+		if (currentCamera.transform.forward.z < -threshold)
 		{
 			LeftPanel.SetActive(false);
 		}

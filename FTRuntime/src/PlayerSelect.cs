@@ -106,10 +106,10 @@ public class PlayerSelect : MonoBehaviour
 	{
 		for (float timer = 0f; timer < 1f; timer += Time.deltaTime)
 		{
-			((Graphic)fadeImg).color = new Color(colorToFadeTo.r, colorToFadeTo.g, colorToFadeTo.b, timer);
+			fadeImg.color = new Color(colorToFadeTo.r, colorToFadeTo.g, colorToFadeTo.b, timer);
 			yield return new WaitForEndOfFrame();
 		}
-		((Graphic)fadeImg).color = colorToFadeTo;
+		fadeImg.color = colorToFadeTo;
 	}
 
 	private IEnumerator FadeIn()
@@ -117,7 +117,7 @@ public class PlayerSelect : MonoBehaviour
 		float timer = 1f;
 		while (timer > 0f)
 		{
-			((Graphic)fadeImg).color = new Color(0f, 0f, 0f, timer);
+			fadeImg.color = new Color(0f, 0f, 0f, timer);
 			yield return new WaitForEndOfFrame();
 			timer -= Time.deltaTime;
 		}

@@ -38,11 +38,11 @@ public class ScrollInteractable : InteractableBase
         {
             // Renderer.material gives this renderer its own material instance, so the scroll does
             // not change other objects that share the material.
-            myMaterial = ((Renderer) GetComponent<Renderer>()).material;
+            myMaterial = GetComponent<Renderer>().material;
         }
         else
         {
-            myMaterial = ((Image) GetComponent<Image>()).materialForRendering;
+            myMaterial = GetComponent<Image>().materialForRendering;
         }
     }
 

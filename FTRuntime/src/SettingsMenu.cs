@@ -29,28 +29,28 @@ public class SettingsMenu : MonoBehaviour
 
 	private IEnumerator MenuTransition()
 	{
-		((Component)(object)fadeBlackImage).gameObject.SetActive(true);
-		((Graphic)fadeBlackImage).color = Color.black;
-		((Graphic)fadeBlackImage).canvasRenderer.SetAlpha(0f);
-		((Graphic)fadeBlackImage).CrossFadeAlpha(1f, 0.25f, ignoreTimeScale: true);
+		fadeBlackImage.gameObject.SetActive(true);
+		fadeBlackImage.color = Color.black;
+		fadeBlackImage.canvasRenderer.SetAlpha(0f);
+		fadeBlackImage.CrossFadeAlpha(1f, 0.25f, ignoreTimeScale: true);
 		yield return new WaitForSeconds(0.25f);
-		((Component)(object)holder).gameObject.SetActive(true);
-		((Graphic)fadeBlackImage).CrossFadeAlpha(0f, 0.25f, ignoreTimeScale: true);
+		holder.gameObject.SetActive(true);
+		fadeBlackImage.CrossFadeAlpha(0f, 0.25f, ignoreTimeScale: true);
 		yield return new WaitForSeconds(0.25f);
-		((Component)(object)fadeBlackImage).gameObject.SetActive(false);
+		fadeBlackImage.gameObject.SetActive(false);
 	}
 
 	private IEnumerator GameTransition()
 	{
-		((Component)(object)fadeBlackImage).gameObject.SetActive(true);
-		((Graphic)fadeBlackImage).color = Color.black;
-		((Graphic)fadeBlackImage).canvasRenderer.SetAlpha(0f);
-		((Graphic)fadeBlackImage).CrossFadeAlpha(1f, 0.25f, ignoreTimeScale: true);
+		fadeBlackImage.gameObject.SetActive(true);
+		fadeBlackImage.color = Color.black;
+		fadeBlackImage.canvasRenderer.SetAlpha(0f);
+		fadeBlackImage.CrossFadeAlpha(1f, 0.25f, ignoreTimeScale: true);
 		yield return new WaitForSeconds(0.25f);
-		((Component)(object)holder).gameObject.SetActive(false);
-		((Graphic)fadeBlackImage).CrossFadeAlpha(0f, 0.25f, ignoreTimeScale: true);
+		holder.gameObject.SetActive(false);
+		fadeBlackImage.CrossFadeAlpha(0f, 0.25f, ignoreTimeScale: true);
 		yield return new WaitForSeconds(0.25f);
-		((Component)(object)fadeBlackImage).gameObject.SetActive(false);
+		fadeBlackImage.gameObject.SetActive(false);
 		InteractionManager.instance.SetInteractionMode(E_InteractionMode.Interacting, changeCaseMode: false);
 	}
 
