@@ -161,9 +161,14 @@ public class Serializer : MonoBehaviour
         }        
     }
 
+    private string EndStatesPath()
+    {
+        return System.IO.Path.Combine(Application.persistentDataPath, "EndStates") + SceneManager.GetActiveScene().name + ".json";
+    }
+
     private void RetrieveInteractableEndStates()
     {
-        string path = System.IO.Path.Combine(Application.persistentDataPath, "EndStates") + SceneManager.GetActiveScene().name + ".json";
+        string path = EndStatesPath();
         string json = "";
         if (File.Exists(path))
         {
@@ -181,8 +186,7 @@ public class Serializer : MonoBehaviour
         SaveAutoSaveData();
         if (endStateInteractables != null)
         {
-            string path = System.IO.Path.Combine(Application.persistentDataPath, "EndStates") + SceneManager.GetActiveScene().name + ".json";
-            File.WriteAllText(path, JsonConvert.SerializeObject(endStateInteractables, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore }));
+            File.WriteAllText(EndStatesPath(), JsonConvert.SerializeObject(endStateInteractables, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore }));
         }
     }
 
