@@ -260,7 +260,6 @@ public class MouseManager : PuzzleBase
 				stationaryMouse.GetComponentInChildren<Animator>().Play("StationaryMouse", 0);
 				stationaryMouse.GetComponentInChildren<Animator>().enabled = false;
 				stationaryMouse.transform.GetChild(1).GetComponent<SpriteRenderer>().sprite = sittingMouseSprite;
-				startPosMouse = stationaryMouse.transform.localPosition;
 			}
 			clickedMouseThisView = false;
 		}

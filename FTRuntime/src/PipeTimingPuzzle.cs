@@ -75,11 +75,8 @@ public class PipeTimingPuzzle : PuzzleBase
         doorOpen = true;
         interactables[0].enabled = true;
         interactables[0].onInteractableComplete += InteractableCompleted;
-        for (float timer = 1; timer <= 1; timer++)
-        {
-            blood.localScale = new Vector3(1, timer, 1);
-            door.localEulerAngles = new Vector3(-130, 0, 0) * curve.Evaluate(timer);
-        }
+        blood.localScale = new Vector3(1, 1, 1);
+        door.localEulerAngles = new Vector3(-130, 0, 0) * curve.Evaluate(1);
     }
 
     void LoadStep2()
