@@ -113,8 +113,8 @@ public class VoodooImpulse : InteractableBase
     }
 
     /// <summary>
-    /// With saveFile true the camera is not moved to the fallen node; the rest of the fall runs the
-    /// same way.
+    /// With saveFile true the camera is not moved to the fallen node and the puzzle, whose load steps
+    /// restore the fall, is not told; the rest of the fall runs the same way.
     /// </summary>
     public void Complete(bool saveFile = false)
     {
@@ -128,7 +128,7 @@ public class VoodooImpulse : InteractableBase
 
     /// <summary>
     /// Waits 0.75 seconds before the fall sound and 0.1 seconds more before notifying the scene's
-    /// VoodooDollPuzzle1, which must exist for FindObjectOfType to return it.
+    /// VoodooDollPuzzle1 (outside a load), which must exist for FindObjectOfType to return it.
     /// </summary>
     IEnumerator EnableFallenVoodooDoll(bool saveFile = false)
     {
@@ -139,7 +139,7 @@ public class VoodooImpulse : InteractableBase
         yield return new WaitForSeconds(0.75f);
         voodooFall.Play(myAudio);
         yield return new WaitForSeconds(0.1f);
-        FindObjectOfType<VoodooDollPuzzle1>().VoodooDollHasFallen();
+        if (!saveFile) FindObjectOfType<VoodooDollPuzzle1>().VoodooDollHasFallen();
         voodooDollNode.SetActive(true);
         // DisableNode unsubscribes itself, so the hanging node is hidden only on the first
         // selection of the fallen node.

@@ -1,6 +1,6 @@
 // Job: 3D room puzzles, gears and voodoo: the hanging doll, punched enough times while zoomed in,
-// falls, moves the view to the floor and frees the hook; picking the hook up arms the needle. The
-// gear compartments, restored with two gears taken, give up the third once it is opened.
+// falls, moves the view to the floor and frees the hook; picking the hook up arms the needle, and a
+// doll restored as fallen hands the needle to the puzzle once. The gear compartments, restored with two gears taken, give up the third once it is opened.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -15,11 +15,11 @@ public class GearVoodooTest : EngineTest
         return node;
     }
 
-    [Fact]
-    public void PunchingTheZoomedDollFiveTimesDropsItAndThePickedHookArmsTheNeedle()
+    VoodooImpulse doll; VoodooDollPuzzle1 puzzle; CameraNode hangNode, floorNode;
+    PickUpInteractable hook; PlaceInteractable needle; CameraManager3D rig;
+
+    void BuildVoodooRoom()
     {
-        VoodooImpulse doll = null; VoodooDollPuzzle1 puzzle = null; CameraNode hangNode = null, floorNode = null;
-        PickUpInteractable hook = null; PlaceInteractable needle = null; CameraManager3D rig = null;
         Host.Build(() =>
         {
             Rooms.Camera3D();
@@ -57,6 +57,12 @@ public class GearVoodooTest : EngineTest
             Set(puzzle, "hook", hook.gameObject);
             Set(puzzle, "impulse", doll);
         });
+    }
+
+    [Fact]
+    public void PunchingTheZoomedDollFiveTimesDropsItAndThePickedHookArmsTheNeedle()
+    {
+        BuildVoodooRoom();
         Host.Run(2f);
 
         // Punches from the overview do not count.
@@ -79,6 +85,18 @@ public class GearVoodooTest : EngineTest
         Assert.Equal(3, puzzle.CurrentPuzzleStep);
         Assert.Contains(hook, InventorySystem.instance.interactables);
         Assert.True(needle.GetComponent<Collider>().enabled);
+    }
+
+    [Fact]
+    public void ADollRestoredAsFallenSubscribesThePuzzleToTheNeedleOnce()
+    {
+        BuildVoodooRoom();
+        needle.enabled = false;
+        Host.Frame();
+        puzzle.CurrentPuzzleStep = 2;
+        puzzle.Initialize();
+        Host.Run(1.5f);
+        Assert.Single(needle.onInteractableComplete.GetInvocationList(), d => d.Target == puzzle);
     }
 
     [Fact]
