@@ -40,10 +40,6 @@ public class AlbertChessInteractable : DragInteractable
         myAudio = GetComponent<AudioSource>();
         whiteSource = whitePiece.GetComponent<AudioSource>();
         mainCamera = Camera.main;
-        if (!loadingFromSave)
-        {
-            Reset();
-        }
         if (GameTokenManager.instance != null)
         {
             idVersion = GameTokenManager.instance.id;
@@ -52,6 +48,10 @@ public class AlbertChessInteractable : DragInteractable
         {
             whitePositions = whitePositionsAlt;
             blackPositions = blackPositionsAlt;
+        }
+        if (!loadingFromSave)
+        {
+            Reset();
         }
         myFrontRenderer = GetComponent<SpriteRenderer>();
         myChildRenderer = transform.GetChild(0).GetComponent<SpriteRenderer>();

@@ -20,9 +20,9 @@ public class HouseChessTest : EngineTest
     [InlineData(1)]
     public void TheVariantsMovesOpenTheHatch(int tokenId)
     {
-        // Both variants start on the same square; their moves differ from there.
+        // The variants start on different squares and move differently.
         var black = Squares(1, 1, 2, 3, -1, 2, -3, -1, 2, -2);
-        var blackAlt = Squares(1, 1, -2, -3, 1, -2, 3, 2, -2, 2);
+        var blackAlt = Squares(-1, -1, -2, -3, 1, -2, 3, 2, -2, 2);
         AlbertChessPuzzle puzzle = null;
         AlbertChessInteractable piece = null;
         PickUpInteractable coin = null;
@@ -74,6 +74,8 @@ public class HouseChessTest : EngineTest
         Host.Run(2f);
 
         List<Vector3> moves = tokenId == 0 ? black : blackAlt;
+        Assert.Equal(Centre(moves[0]).x, piece.transform.position.x, 1);
+        Assert.Equal(Centre(moves[0]).y, piece.transform.position.y, 1);
         DragTo(piece, Centre(moves[1]));
         DragTo(piece, Centre(moves[4]));
         Assert.Equal(Centre(moves[0]).x, piece.transform.position.x, 1);
