@@ -54,8 +54,8 @@ public class RotateReleaseInteractable : DragInteractable
         base.Start();
         
         // Projects the Euler angles onto rotationAxis to get one angle; with axis (0,0,1) and
-        // Euler (0,0,45) both angles start at 45.
-        currentAngle = goalAngle = Vector3.Dot(transform.localRotation.eulerAngles, rotationAxis);
+        // Euler (0,0,45) the angles start at 45.
+        CurrentAngle = currentAngle = goalAngle = Vector3.Dot(transform.localRotation.eulerAngles, rotationAxis);
         transform.localRotation = Quaternion.AngleAxis(currentAngle, rotationAxis);
 
         // Base position for the sideways creep applied in Update.
@@ -102,21 +102,21 @@ public class RotateReleaseInteractable : DragInteractable
         {
             tempCurrentAngle = Mathf.LerpAngle(CurrentAngle, goalAngle, 30f * Time.deltaTime);
         }
-        // Keeps the new angle within 30 degrees of the old one by adding or removing whole turns,
+        // Keeps the new angle within half a turn of the old one by adding or removing whole turns,
         // so CurrentAngle can count past 360; with CurrentAngle 365 and a step result of 6, it
         // becomes 366.
-        if (Mathf.Abs(tempCurrentAngle - CurrentAngle) > 30)
+        if (Mathf.Abs(tempCurrentAngle - CurrentAngle) > 180)
         {
             if (tempCurrentAngle < CurrentAngle)
             {
-                while (tempCurrentAngle + 30 < CurrentAngle)
+                while (tempCurrentAngle + 180 < CurrentAngle)
                 {
                     tempCurrentAngle += 360;
                 }
             }
             else
             {
-                while (tempCurrentAngle - 30 > CurrentAngle)
+                while (tempCurrentAngle - 180 > CurrentAngle)
                 {
                     tempCurrentAngle -= 360;
                 }

@@ -1,6 +1,7 @@
 // Job: interactable controls, the rotations family: a dial turned by the pointer past its target
 // angle completes once and one turned short does not; a crank adds up its turn over several grabs,
-// a snapping dial rests on its stops, a key must be turned twice round in one grab.
+// a snapping dial rests on its stops, a key must be turned twice round in one grab. A crank starts at
+// its own angle, and a long frame turns it forward.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -93,5 +94,30 @@ public class RotateControlsTest : EngineTest
         Assert.Equal(0f, key.transform.localEulerAngles.z, 1);
         Turn(key.transform, 760);
         Assert.Equal(new[] { "Past:True", "Crank:True", "Key:True" }, reports);
+    }
+
+    [Fact]
+    public void ACrankStartsAtItsOwnAngleAndALongFrameStillTurnsItForward()
+    {
+        RotateReleaseInteractable crank = null;
+        Host.Build(() =>
+        {
+            Rooms.Camera3D();
+            crank = Dial<RotateReleaseInteractable>("Crank", Vector3.zero);
+            crank.transform.localRotation = Quaternion.Euler(0, 0, 30);
+        });
+        Host.Frame();
+        Host.Frame();
+        Assert.Equal(30f, crank.transform.localEulerAngles.z, 1);
+
+        // Grabbed at 30 degrees, the pointer moves to 90 in one frame of a twentieth of a second.
+        Vector3 c = Camera.main.WorldToScreenPoint(crank.transform.position);
+        float r = Camera.main.WorldToScreenPoint(crank.transform.position + Vector3.right * 0.2f).x - c.x;
+        Host.Pointer(c.x + r * Mathf.Cos(30 * Mathf.Deg2Rad), c.y + r * Mathf.Sin(30 * Mathf.Deg2Rad));
+        Host.Press();
+        Host.Frame();
+        Host.Pointer(c.x, c.y + r);
+        Host.Frame(1f / 20);
+        Assert.InRange(crank.transform.localEulerAngles.z, 60f, 70f);
     }
 }
