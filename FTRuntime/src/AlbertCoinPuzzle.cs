@@ -233,6 +233,7 @@ public class AlbertCoinPuzzle : PuzzleBase
                 pretaCoffin.onInteractableComplete -= InteractableCompleted;
                 pretaCoffin.onInteractableComplete += InteractableCompleted;
             }
+            CameraManager2D.instance.onViewChanged += TimeReady;
         }
     }
     void LoadStep9()

@@ -1,6 +1,7 @@
 // Job: 2D house puzzles, coffin letters and coin: once the letters are activated, toggling the
 // variant's answer opens the coffin and a press on the lid slides it away, the other variant's
-// answer leaves it shut; the two coins laid on Albert's eyes raise the Preta from the coffin.
+// answer leaves it shut; the two coins laid on Albert's eyes raise the Preta from the coffin, and
+// restored at the last Preta the coin puzzle still unlocks the clock's third effect from the last view.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -95,17 +96,15 @@ public class HouseCoffinTest : EngineTest
         Host.Run(0.3f);
     }
 
-    [Theory]
-    [InlineData(0)]
-    [InlineData(1)]
-    public void TheCoinsOnTheEyesRaiseThePreta(int tokenId)
+    AlbertCoinPuzzle coins;
+    List<PickUpInteractable> pickups;
+    List<PlaceInteractable> eyes;
+    List<UIInteractable> slots;
+    ChangeCameraView2D preta;
+    GameObject old, firstNew, secondNew, photoRose;
+
+    void BuildCoinRoom(int tokenId)
     {
-        AlbertCoinPuzzle coins = null;
-        List<PickUpInteractable> pickups = null;
-        List<PlaceInteractable> eyes = null;
-        List<UIInteractable> slots = null;
-        ChangeCameraView2D preta = null;
-        GameObject old = null, firstNew = null, secondNew = null, photoRose = null;
         Host.Build(() =>
         {
             Camera cam = Rooms.Camera3D();
@@ -199,6 +198,14 @@ public class HouseCoffinTest : EngineTest
             foreach (string f in new[] { "RaiseFromCoffin", "ClimbOutCoffin", "Crawl" })
                 Set(coins, f, (SimpleAudioEvent)Rooms.Sound());
         });
+    }
+
+    [Theory]
+    [InlineData(0)]
+    [InlineData(1)]
+    public void TheCoinsOnTheEyesRaiseThePreta(int tokenId)
+    {
+        BuildCoinRoom(tokenId);
         Host.Frame();
         Assert.Equal(tokenId == 1, photoRose.activeSelf);
 
@@ -226,4 +233,36 @@ public class HouseCoffinTest : EngineTest
         Assert.True(secondNew.GetComponent<Animator>().enabled);
     }
 
+    [Fact]
+    public void ACoinPuzzleRestoredAtTheLastPretaStillUnlocksTheClocksThirdEffect()
+    {
+        BuildCoinRoom(0);
+        ClockTimePuzzle clock = null;
+        Camera2DView lastView = null;
+        List<GameObject> effects = null;
+        Host.Build(() =>
+        {
+            lastView = new GameObject("LastView").AddComponent<Camera2DView>();
+            lastView.transform.position = new Vector3(0, 20, -10);
+            var stone = new GameObject("Stone", typeof(SpriteRenderer)).AddComponent<ButtonInteractable>();
+            coins.interactables.Add(stone);
+            Set(coins, "lastView", lastView);
+            effects = Enumerable.Range(0, 3).Select(i => new GameObject("Effect" + i)).ToList();
+            effects.ForEach(e => e.SetActive(false));
+            clock = new GameObject("Clock").AddComponent<ClockTimePuzzle>();
+            clock.interactables = new List<InteractableBase>();
+            Set(clock, "effects", effects);
+        });
+        Host.Frame();
+        clock.CurrentPuzzleStep = 2;
+        clock.Initialize();
+        coins.CurrentPuzzleStep = 8;
+        coins.Initialize();
+        Host.Run(1f);
+
+        CameraManager2D.instance.SetCameraNode(lastView, E_ViewDirection.Forward, true);
+        Host.Run(1f);
+        Assert.True(effects[2].activeSelf);
+        Assert.Equal(3, clock.CurrentPuzzleStep);
+    }
 }
