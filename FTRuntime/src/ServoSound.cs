@@ -52,12 +52,12 @@ public class ServoSound : MonoBehaviour
     }
     public void StartCardCutscene()
     {
-        cutsceneStartCards.Play(myAudio, 0);
+        cutsceneCards.Play(myAudio, 0);
         myAudio.loop = false;
     }
     public void StartStartCardCutscene()
     {
-        cutsceneCards.Play(myAudio, 0);
+        cutsceneStartCards.Play(myAudio, 0);
         myAudio.loop = false;
     }
 

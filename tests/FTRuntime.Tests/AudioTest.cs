@@ -1,6 +1,7 @@
 // Job: audio events, music and sound hooks: a pressed object's sound event plays one of its clips
 // within its ranges, AudioManager fades a sound in, MusicManager changes and restores the track, and
-// the servo and wood-creak hooks sound for the time asked, then stop.
+// the servo and wood-creak hooks sound for the time asked, then stop, and each card cutscene plays
+// its own sound.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -98,11 +99,15 @@ public class AudioTest : EngineTest
     public void ServoAndCreakSoundForTheTimeAskedAndACallWhileSoundingExtendsIt()
     {
         AudioClip servoClip = Host.MakeAudioClip("servo", 0.2f), creakClip = Host.MakeAudioClip("creak", 0.2f);
+        AudioClip cardsClip = Host.MakeAudioClip("cards", 0.2f), startCardsClip = Host.MakeAudioClip("startCards", 0.2f);
         AudioSource servo = null, creak = null;
         Host.Build(() =>
         {
             servo = new GameObject("Servo").AddComponent<AudioSource>();
-            Set(servo.gameObject.AddComponent<ServoSound>(), "servoSound", Event(0.5f, servoClip));
+            var servoSound = servo.gameObject.AddComponent<ServoSound>();
+            Set(servoSound, "servoSound", Event(0.5f, servoClip));
+            Set(servoSound, "cutsceneCards", Event(0.5f, cardsClip));
+            Set(servoSound, "cutsceneStartCards", Event(0.5f, startCardsClip));
             creak = new GameObject("Creak").AddComponent<AudioSource>();
             Set(creak.gameObject.AddComponent<WoodCreakSound>(), "woodCreakSound", Event(0.5f, creakClip));
         });
@@ -119,5 +124,11 @@ public class AudioTest : EngineTest
         Assert.False(creak.isPlaying);
         Host.Run(0.6f);
         Assert.False(servo.isPlaying);
+
+        // Each card cutscene plays its own sound.
+        ServoSound.instance.StartStartCardCutscene();
+        Assert.Same(startCardsClip, servo.clip);
+        ServoSound.instance.StartCardCutscene();
+        Assert.Same(cardsClip, servo.clip);
     }
 }
