@@ -1,6 +1,7 @@
 // Job: the settings menu (MainMenu, SettingBaseMenu): music and sound volume to the mixer and the
 // settings file, a second language for every Localize label, and the fullscreen toggle (the game
-// starts fullscreen), the volumes and language kept for the next start.
+// starts fullscreen), the volumes and language kept for the next start; the language toggle steps
+// through the languages.
 using System.Collections.Generic;
 using System.IO;
 using I2.Loc;
@@ -139,5 +140,15 @@ public class SettingsMenuTest : EngineTest
         Assert.Equal(-6.02f, Db(mixer, "MusicVolume"), 2);
         Assert.Equal("French", LocalizationManager.CurrentLanguage);
         Assert.Equal("Jouer", label.GetComponent<TMP_Text>().text);
+    }
+
+    [Fact]
+    public void TheLanguageToggleMovesToTheNextLanguageEveryThreeSeconds()
+    {
+        Host.Build(() => new GameObject("Toggle").AddComponent<ToggleLanguage>());
+        Host.Run(3.1f);
+        Assert.Equal("French", LocalizationManager.CurrentLanguage);
+        Host.Run(3f);
+        Assert.Equal("German", LocalizationManager.CurrentLanguage);
     }
 }

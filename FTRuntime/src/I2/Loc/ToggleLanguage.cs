@@ -1,5 +1,5 @@
 /*
- * Every three seconds, finds the index of the language that follows the current one.
+ * Every three seconds, switches to the language that follows the current one.
  */
 using UnityEngine;
 
@@ -18,6 +18,7 @@ namespace I2.Loc{
                 n = 0;
             else
                 n = (n + 1) % languages.Count;
+            LocalizationManager.CurrentLanguage = languages[n];
             Invoke("test", 3);
 
         }
