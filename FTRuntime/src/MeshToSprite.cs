@@ -41,7 +41,7 @@ public class MeshToSprite : MonoBehaviour
         }
         else
         {
-            return (Mathf.Abs(BigTexture.width * bigMesh.uv[bestIndex].y - BigTexture.width * bigMesh.uv[bestIndex + 2].y) / (Mathf.Abs(bigMesh.vertices[bestIndex].y - bigMesh.vertices[bestIndex + 2].y)));
+            return (Mathf.Abs(BigTexture.height * bigMesh.uv[bestIndex].y - BigTexture.height * bigMesh.uv[bestIndex + 2].y) / (Mathf.Abs(bigMesh.vertices[bestIndex].y - bigMesh.vertices[bestIndex + 2].y)));
         }
 
     }
@@ -90,10 +90,10 @@ public class MeshToSprite : MonoBehaviour
             Mesh smallMesh = CreateMesh(gameObjectMesh, m);
             //gets the width and height using uvs of the mesh
             int quadWidth = (int)Mathf.Abs(BigTexture.width * smallMesh.uv[0].x - BigTexture.width * smallMesh.uv[1].x) + 1;
-            int quadHeight = (int)Mathf.Abs(BigTexture.width * smallMesh.uv[0].y - BigTexture.width * smallMesh.uv[2].y) + 1;
+            int quadHeight = (int)Mathf.Abs(BigTexture.height * smallMesh.uv[0].y - BigTexture.height * smallMesh.uv[2].y) + 1;
 
             //gets the pixels from the texture of those dimensions
-            Color[] colorMaps = BigTexture.GetPixels((int)(BigTexture.width * smallMesh.uv[0].x), (int)(BigTexture.width * smallMesh.uv[0].y), quadWidth, quadHeight);
+            Color[] colorMaps = BigTexture.GetPixels((int)(BigTexture.width * smallMesh.uv[0].x), (int)(BigTexture.height * smallMesh.uv[0].y), quadWidth, quadHeight);
 
             //gets positions in pixel dimensions of submesh
             int superXStart = Mathf.RoundToInt(Mathf.Abs(smallMesh.vertices[0].x - minPoint.x) * ratio);

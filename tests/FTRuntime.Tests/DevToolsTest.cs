@@ -97,6 +97,19 @@ public class DevToolsTest : EngineTest
             png = File.ReadAllBytes(Path.Combine(folder, "DevToolsTest 3.png"));
             Assert.Equal(4, png[19]);
             Assert.Equal(2, png[23]);
+
+            // A texture twice as tall as it is wide: the tall quad's half of it is two pixels high,
+            // so the 1 x 2 quad gives a 1 x 2 image.
+            cutter.BigTexture = new Texture2D(2, 4);
+            cutter.BigTexture.SetPixels(Enumerable.Repeat(Color.red, 8).ToArray());
+            mesh.vertices = new[] { new Vector3(0, 2), new Vector3(1, 2), new Vector3(0, 0), new Vector3(1, 0) };
+            mesh.uv = new[] { new Vector2(0, 0), new Vector2(0.5f, 0), new Vector2(0, 0.5f), new Vector2(0.5f, 0.5f) };
+            mesh.uv2 = new Vector2[4];
+            mesh.colors = Enumerable.Repeat(Color.white, 4).ToArray();
+            cutter.CreateSprite("DevToolsTest");
+            png = File.ReadAllBytes(Path.Combine(folder, "DevToolsTest 4.png"));
+            Assert.Equal(1, png[19]);
+            Assert.Equal(2, png[23]);
         }
         finally
         {
