@@ -1,5 +1,6 @@
 // Job: the rooms' visual effects: the screen fade (FadeImage), a flicker and a camera shake with its
-// animation hook (FlickerRedLight, CameraShake, SubwooferShake), and the Flash clips (MeshLoader, SwfClipController).
+// animation hook (FlickerRedLight, CameraShake, SubwooferShake), the Flash clips (MeshLoader, SwfClipController),
+// and the cutout mask's stencil material.
 using System.Collections.Generic;
 using FTRuntime;
 using UnityEngine;
@@ -115,5 +116,15 @@ public class EffectsTest : EngineTest
         Assert.Equal(4, controller.clip.currentFrame);
         Assert.True(controller.isStopped);
         Assert.Equal(new[] { controller }, stopped);
+    }
+
+    [Fact]
+    public void TheCutoutMaskDrawsWithOneStencilMaterialHowEverOftenItIsAsked()
+    {
+        CutoutMaskUI cutout = null;
+        Host.Build(() => cutout = new GameObject("Cutout").AddComponent<CutoutMaskUI>());
+        Material first = cutout.materialForRendering;
+        Assert.Equal((float)UnityEngine.Rendering.CompareFunction.NotEqual, first.GetFloat("_StencilComp"));
+        Assert.Same(first, cutout.materialForRendering);
     }
 }
