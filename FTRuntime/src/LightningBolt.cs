@@ -59,9 +59,9 @@ public class LightningBolt : MonoBehaviour
         //-- Load the next chapter in background & prevent scene activation --//
         Application.backgroundLoadingPriority = ThreadPriority.BelowNormal;
         load = SceneManager.LoadSceneAsync("ChapterLoader");
+        load.allowSceneActivation = false;
         ChapterLoadHelper.instance.levelToLoad = "2DTestLevel2";
         yield return null;
-        load.allowSceneActivation = false;
 
         //-- FOV zoom-in --//
         StartCoroutine(FOVTransition());
