@@ -590,10 +590,10 @@ public class PlayerSelectManager : MonoBehaviour
         if (canContinue)
         {
             CameraManager.instance.SetCameraNode(cameraPositions[5], false, false, false);
-            yesButton.GetComponentInChildren<TMP_Text>().StopAllCoroutines();
-            noButton.GetComponentInChildren<TMP_Text>().StopAllCoroutines();
-            yesButton.GetComponentInChildren<TMP_Text>().canvasRenderer.SetAlpha(0.0f);
-            noButton.GetComponentInChildren<TMP_Text>().canvasRenderer.SetAlpha(0.0f);
+            yesButton.GetComponentInChildren<TMP_Text>(true).StopAllCoroutines();
+            noButton.GetComponentInChildren<TMP_Text>(true).StopAllCoroutines();
+            yesButton.GetComponentInChildren<TMP_Text>(true).canvasRenderer.SetAlpha(0.0f);
+            noButton.GetComponentInChildren<TMP_Text>(true).canvasRenderer.SetAlpha(0.0f);
             yesButton.gameObject.SetActive(false);
             noButton.gameObject.SetActive(false);
         

@@ -1,5 +1,6 @@
 // Job: the player-select dialogue (PlayerSelectManager): the player goes through its questions with
-// the continue, yes and no buttons, picks the butterfly, and the level it loaded behind is entered.
+// the continue, yes and no buttons, picks the butterfly, and the level it loaded behind is entered,
+// also after a "no" to being ready.
 using System.Collections.Generic;
 using System.Linq;
 using TMPro;
@@ -56,8 +57,11 @@ public class PlayerSelectTest : EngineTest
         SettingsMenuTest.Press(buttons[name]);
     }
 
-    [Fact]
-    public void TheDialogueTakesThePlayerToTheButterflyAndLoadsTheLevel()
+    // A "no" to being ready brings up the memory, and "continue" asks again.
+    [Theory]
+    [InlineData("yesButton yesButton continueButton")]
+    [InlineData("yesButton noButton continueButton yesButton continueButton")]
+    public void TheDialogueTakesThePlayerToTheButterflyAndLoadsTheLevel(string answers)
     {
         Host.SetBuildScenes("Intro", "PlayerSelect", "Level");
         Host.OnSceneLoad("PlayerSelect", BuildDialogue);
@@ -67,7 +71,7 @@ public class PlayerSelectTest : EngineTest
         foreach (string b in new[] { "playerSelectButton", "continueButton", "continueButton", "yesButton", "continueButton", "butterflyButton" })
             Press(b);
         Assert.Equal(1, GameTokenManager.instance.id);
-        foreach (string b in new[] { "yesButton", "yesButton", "continueButton" })
+        foreach (string b in answers.Split(' '))
             Press(b);
         Assert.True(Host.RunUntil(() => SceneManager.GetActiveScene().name == "Level", 5f));
     }
