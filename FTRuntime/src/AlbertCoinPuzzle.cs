@@ -323,7 +323,7 @@ public class AlbertCoinPuzzle : PuzzleBase
     {
         if (interactable is PickUpInteractable)
         {
-            CurrentPuzzleStep = 1;
+            if (CurrentPuzzleStep == 0) CurrentPuzzleStep = 1;
             return;
         }
         if (interactable is PlaceInteractable)

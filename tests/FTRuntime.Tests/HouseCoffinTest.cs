@@ -1,7 +1,8 @@
 // Job: 2D house puzzles, coffin letters and coin: once the letters are activated, toggling the
 // variant's answer opens the coffin and a press on the lid slides it away, the other variant's
-// answer leaves it shut; the two coins laid on Albert's eyes raise the Preta from the coffin, and
-// restored at the last Preta the coin puzzle still unlocks the clock's third effect from the last view.
+// answer leaves it shut; the two coins laid on Albert's eyes, taken together or one at a time, raise
+// the Preta from the coffin, and restored at the last Preta the coin puzzle still unlocks the clock's
+// third effect from the last view.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -231,6 +232,23 @@ public class HouseCoffinTest : EngineTest
         Press(secondNew.GetComponent<ButtonInteractable>());
         Assert.Equal(6, coins.CurrentPuzzleStep);
         Assert.True(secondNew.GetComponent<Animator>().enabled);
+    }
+
+    [Fact]
+    public void CoinsTakenAndLaidOneAtATimeAlsoWakeThePreta()
+    {
+        BuildCoinRoom(0);
+        Host.Frame();
+        for (int i = 0; i < 2; i++)
+        {
+            Press(pickups[i]);
+            Host.Run(0.5f);
+            Rooms.DragFromSlot(slots[0], eyes[i].transform.position);
+            Host.Run(0.5f);
+        }
+        Assert.Equal(4, coins.CurrentPuzzleStep);
+        Host.Run(2f);
+        Assert.True(preta.enabled);
     }
 
     [Fact]
