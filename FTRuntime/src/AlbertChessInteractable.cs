@@ -53,6 +53,10 @@ public class AlbertChessInteractable : DragInteractable
         {
             Reset();
         }
+        else
+        {
+            SetFinal();
+        }
         myFrontRenderer = GetComponent<SpriteRenderer>();
         myChildRenderer = transform.GetChild(0).GetComponent<SpriteRenderer>();
         move.Play(myAudio);

@@ -1,6 +1,6 @@
 // Job: 2D house puzzles, 2D chess: with both pieces placed (a saved step restored), dragging the
 // black piece through the variant's moves opens the hatch and gives the coin; a wrong move sends
-// the piece back to its start.
+// the piece back to its start. A solved board is restored on the variant's own last square.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -15,17 +15,15 @@ public class HouseChessTest : EngineTest
     static Vector3 Centre(Vector3 square) =>
         new Vector3(square.x - 0.5f * Mathf.Sign(square.x), square.y - 0.5f * Mathf.Sign(square.y), 0);
 
-    [Theory]
-    [InlineData(0)]
-    [InlineData(1)]
-    public void TheVariantsMovesOpenTheHatch(int tokenId)
+    // The variants start on different squares and move differently.
+    static readonly List<Vector3> black = Squares(1, 1, 2, 3, -1, 2, -3, -1, 2, -2);
+    static readonly List<Vector3> blackAlt = Squares(-1, -1, -2, -3, 1, -2, 3, 2, -2, 2);
+    AlbertChessPuzzle puzzle;
+    AlbertChessInteractable piece;
+    PickUpInteractable coin;
+
+    void BuildChessRoom(int tokenId)
     {
-        // The variants start on different squares and move differently.
-        var black = Squares(1, 1, 2, 3, -1, 2, -3, -1, 2, -2);
-        var blackAlt = Squares(-1, -1, -2, -3, 1, -2, 3, 2, -2, 2);
-        AlbertChessPuzzle puzzle = null;
-        AlbertChessInteractable piece = null;
-        PickUpInteractable coin = null;
         Host.Build(() =>
         {
             Rooms.Camera3D();
@@ -68,6 +66,14 @@ public class HouseChessTest : EngineTest
             Set(puzzle, "coinThingy", coinThingy);
             Set(puzzle, "hatchOpen", Rooms.Sound());
         });
+    }
+
+    [Theory]
+    [InlineData(0)]
+    [InlineData(1)]
+    public void TheVariantsMovesOpenTheHatch(int tokenId)
+    {
+        BuildChessRoom(tokenId);
         Host.Frame();
         puzzle.CurrentPuzzleStep = 3;
         puzzle.Initialize();
@@ -88,6 +94,18 @@ public class HouseChessTest : EngineTest
         Host.Run(0.5f);
         Assert.Equal(5, puzzle.CurrentPuzzleStep);
         Assert.Contains(coin, InventorySystem.instance.interactables);
+    }
+
+    [Fact]
+    public void TheSecondVariantsSolvedBoardIsRestoredOnItsOwnLastSquare()
+    {
+        BuildChessRoom(1);
+        Host.Frame();
+        puzzle.CurrentPuzzleStep = 4;
+        puzzle.Initialize();
+        Host.Run(2f);
+        Assert.Equal(Centre(blackAlt[4]).x, piece.transform.position.x, 1);
+        Assert.Equal(Centre(blackAlt[4]).y, piece.transform.position.y, 1);
     }
 
     static void DragTo(Component piece, Vector3 world)
