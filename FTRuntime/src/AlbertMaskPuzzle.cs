@@ -340,6 +340,7 @@ public class AlbertMaskPuzzle : PuzzleBase {
 
             if (placed != null) {
                 placed.GetComponent<SpriteRenderer>().enabled = false;
+                placed.SetIsFinished(false);
             }
 
             placed = null;

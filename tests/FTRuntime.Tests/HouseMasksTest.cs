@@ -1,7 +1,8 @@
 // Job: 2D house puzzles, masks and cube ending: a press on Albert's breast pocket opens it
 // (new sprite, the paper shows, the pocket's view change becomes usable) once only; with the
 // cube placed (a saved step restored), holding it five seconds ends the level; with the music
-// mask on Albert, looking at the radio counts the music as heard.
+// mask on Albert, looking at the radio counts the music as heard, and a mask taken off can be put
+// on again.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering;
@@ -106,7 +107,8 @@ public class HouseMasksTest : EngineTest
         AlbertMaskPuzzle masks = null;
         PickUpInteractable musicMask = null;
         PlaceInteractable musicPlace = null;
-        ChangeCameraView2D toRadio = null;
+        ChangeCameraView2D toRadio = null, toAlbert = null;
+        ButtonInteractable takeOff = null;
         Host.Build(() =>
         {
             Camera cam = Rooms.Camera3D();
@@ -124,6 +126,9 @@ public class HouseMasksTest : EngineTest
             toRadio = Rooms.Box("ToRadio", new Vector3(2, -2, 0)).AddComponent<ChangeCameraView2D>();
             toRadio.direction = E_ViewDirection.Right;
             toRadio.view = radioView;
+            toAlbert = Rooms.Box("ToAlbert", new Vector3(22, -2, 0)).AddComponent<ChangeCameraView2D>();
+            toAlbert.direction = E_ViewDirection.Left;
+            toAlbert.view = albertView;
 
             SettingsButton();
             var music = new GameObject("Music", typeof(AudioSource), typeof(AudioSource)).AddComponent<MusicManager>();
@@ -133,6 +138,8 @@ public class HouseMasksTest : EngineTest
             Set(mood, "vignette", new GameObject("Vignette").AddComponent<Image>());
             Set(mood, "flickerImg", new GameObject("Flicker").AddComponent<Image>());
             Set(mood, "postFXVolume", mood.GetComponent<Volume>());
+            mood.GetComponent<Volume>().sharedProfile = ScriptableObject.CreateInstance<VolumeProfile>();
+            mood.GetComponent<Volume>().sharedProfile.Add<UnityEngine.Rendering.Universal.ColorAdjustments>();
             var radio = Rooms.Box("Radio", new Vector3(20, 0, 0)).AddComponent<RadioInteractable>();
             radio.gameObject.AddComponent<AudioSource>();
             Set(radio, "myInteractAudio", Rooms.Sound());
@@ -150,6 +157,7 @@ public class HouseMasksTest : EngineTest
             PlaceInteractable Face(string wants, float x)
             {
                 var p = Rooms.Box(wants + "Place", new Vector3(x, 1, 0)).AddComponent<PlaceInteractable>();
+                p.gameObject.AddComponent<SpriteRenderer>();
                 p.ObjectName = wants;
                 p.InteractablesToEnable = new List<InteractableBase>();
                 p.RenderersToEnable = new List<Renderer>();
@@ -158,7 +166,7 @@ public class HouseMasksTest : EngineTest
             PickUpInteractable deer = Mask("DeerMask", -2), snow = Mask("SnowMask", 2);
             musicMask = Mask("MusicMask", 0);
             musicPlace = Face("MusicMask", 0);
-            var takeOff = Rooms.Box("TakeOff", new Vector3(0, 3, 0)).AddComponent<ButtonInteractable>();
+            takeOff = Rooms.Box("TakeOff", new Vector3(0, 3, 0)).AddComponent<ButtonInteractable>();
             takeOff.enabled = false;
             masks = new GameObject("Albert", typeof(AudioSource)).AddComponent<AlbertMaskPuzzle>();
             masks.interactables = new List<InteractableBase> { Face("DeerMask", -2), musicPlace, Face("SnowMask", 2), takeOff };
@@ -166,10 +174,20 @@ public class HouseMasksTest : EngineTest
                 ("bloodMaskPickup", deer), ("musicMaskPickup", musicMask), ("snowMaskPickup", snow) })
                 Set(masks, field, mask);
             Set(masks, "cubePlace", Rooms.Box("CubePlace", new Vector3(4, 1, 0)).AddComponent<PlaceInteractable>());
-            foreach (string go in new[] { "bloodDrip", "oldBody", "normalStanding", "dancingStanding", "music" })
+            foreach (string go in new[] { "oldBody", "normalStanding", "dancingStanding", "music", "indicator", "codeSchool" })
                 Set(masks, go, new GameObject(go));
+            Set(masks, "bloodDrip", new GameObject("BloodDrip", typeof(SpriteRenderer)));
+            Set(masks, "blood", new GameObject("Blood", typeof(AudioSource)));
+            Set(masks, "snow", new GameObject("Snow").AddComponent<CanvasGroup>());
+            var soul = new GameObject("SoulMachine").AddComponent<SoulMachinePuzzle>();
+            soul.interactables = new List<InteractableBase>();
+            soul.enabled = false;
+            Set(soul, "blinkLightSmall", new GameObject("BlinkSmall"));
+            Set(soul, "blinkLightBig", new GameObject("BlinkBig"));
             Set(masks, "eyeRenderer", new GameObject("Eye").AddComponent<SpriteRenderer>());
-            Set(masks, "musicMaskSmall", new GameObject("MusicMaskSmall").AddComponent<SpriteRenderer>());
+            foreach (string small in new[] { "deerMaskSmall", "musicMaskSmall", "snowMaskSmall" })
+                Set(masks, small, new GameObject(small).AddComponent<SpriteRenderer>());
+            Set(masks, "windSource", masks.GetComponent<AudioSource>());
             Set(masks, "danceObjects", new List<Transform>());
             Set(masks, "myView", albertView);
             Set(masks, "radioView", radioView);
@@ -187,6 +205,15 @@ public class HouseMasksTest : EngineTest
         Rooms.Click(toRadio.transform.position);
         Host.Run(1f);
         Assert.Equal(3, masks.CurrentPuzzleStep);
+        // Taken off again, the mask goes back to the inventory and can be put on once more.
+        Rooms.Click(toAlbert.transform.position);
+        Host.Run(1f);
+        Rooms.Click(takeOff.transform.position);
+        Host.Run(0.5f);
+        Assert.Contains(musicMask, InventorySystem.instance.interactables);
+        Rooms.DragFromSlot(slot, musicPlace.transform.position);
+        Host.Run(2.5f);
+        Assert.DoesNotContain(musicMask, InventorySystem.instance.interactables);
     }
 
     UIInteractable slot;
