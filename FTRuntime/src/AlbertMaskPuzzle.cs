@@ -109,8 +109,10 @@ public class AlbertMaskPuzzle : PuzzleBase {
     }
 
     public void MasksPickedUp() {
-        CameraManager2D.instance.onViewChanged += CheckAlbertMaskView;
-        CurrentPuzzleStep = 1;
+        if (CurrentPuzzleStep < 2) {
+            CameraManager2D.instance.onViewChanged += CheckAlbertMaskView;
+            CurrentPuzzleStep = 1;
+        }
     }
 
     private void LoadStep1() {

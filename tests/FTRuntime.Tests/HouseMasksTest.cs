@@ -1,8 +1,8 @@
 // Job: 2D house puzzles, masks and cube ending: a press on Albert's breast pocket opens it
 // (new sprite, the paper shows, the pocket's view change becomes usable) once only; with the
 // cube placed (a saved step restored), holding it five seconds ends the level; with the music
-// mask on Albert, looking at the radio counts the music as heard, and a mask taken off can be put
-// on again.
+// mask on Albert, the box's last mask taken keeps the step, looking at the radio counts the music as
+// heard, and a mask taken off can be put on again.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering;
@@ -199,6 +199,9 @@ public class HouseMasksTest : EngineTest
         Host.Run(0.5f);
         Rooms.DragFromSlot(slot, musicPlace.transform.position);
         Host.Run(2.5f);
+        Assert.Equal(2, masks.CurrentPuzzleStep);
+        // The box's last mask taken while this one is worn leaves the step as it is.
+        masks.MasksPickedUp();
         Assert.Equal(2, masks.CurrentPuzzleStep);
 
         // With Albert dancing to the music mask, looking at the radio counts the music as heard.
