@@ -132,6 +132,13 @@ public class VoodooDollPuzzle1 : PuzzleBase
         hook.GetComponent<PickUpInteractable>().enabled = false;
         hook.transform.GetChild(0).GetComponent<MeshRenderer>().enabled = false;
         hook.GetComponent<BoxCollider>().size = Vector3.zero;
+
+        if (CurrentPuzzleStep == 3)
+        {
+            interactables[0].enabled = true;
+            interactables[0].onInteractableComplete += InteractableCompleted;
+            interactables[0].GetComponent<Collider>().enabled = true;
+        }
     }
 
     void LoadStep4()

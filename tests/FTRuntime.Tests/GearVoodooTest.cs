@@ -87,16 +87,21 @@ public class GearVoodooTest : EngineTest
         Assert.True(needle.GetComponent<Collider>().enabled);
     }
 
-    [Fact]
-    public void ADollRestoredAsFallenSubscribesThePuzzleToTheNeedleOnce()
+    // Restored before or after the hook is taken, the needle is armed for the puzzle once.
+    [Theory]
+    [InlineData(2)]
+    [InlineData(3)]
+    public void ADollRestoredAsFallenSubscribesThePuzzleToTheNeedleOnce(int step)
     {
         BuildVoodooRoom();
         needle.enabled = false;
+        for (int i = 0; i < 3; i++) Rooms.Box("HookPart" + i, hook.transform.position, 0.1f, hook.transform);
         Host.Frame();
-        puzzle.CurrentPuzzleStep = 2;
+        puzzle.CurrentPuzzleStep = step;
         puzzle.Initialize();
         Host.Run(1.5f);
         Assert.Single(needle.onInteractableComplete.GetInvocationList(), d => d.Target == puzzle);
+        Assert.Equal(step == 3, needle.GetComponent<Collider>().enabled);
     }
 
     [Fact]
