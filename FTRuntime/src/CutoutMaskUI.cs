@@ -8,10 +8,11 @@ public class CutoutMaskUI : Image {
 
     public override Material materialForRendering {
         get {
-            if (cutoutMaterial != null && cutoutSource == base.materialForRendering) return cutoutMaterial;
+            Material source = base.materialForRendering;
+            if (cutoutMaterial != null && cutoutSource == source) return cutoutMaterial;
             if (cutoutMaterial != null) Destroy(cutoutMaterial);
-            cutoutSource = base.materialForRendering;
-            Material m = new Material(base.materialForRendering);
+            cutoutSource = source;
+            Material m = new Material(source);
             m.SetInt("_StencilComp", (int)UnityEngine.Rendering.CompareFunction.NotEqual); //6
 
             cutoutMaterial = m;

@@ -1,6 +1,7 @@
 // Job: 3D room puzzles, gears and voodoo: the hanging doll, punched enough times while zoomed in,
 // falls, moves the view to the floor and frees the hook; picking the hook up arms the needle, and a
-// doll restored as fallen hands the needle to the puzzle once. The gear compartments, restored with two gears taken, give up the third once it is opened.
+// doll restored as fallen hands the needle to the puzzle once. The gear compartments, restored with
+// two gears taken, give up the third once it is opened.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
